@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace CI.WSANative.Mapping {
+	/// <summary>
+	/// Disabled is 0, so an unset value turns map interaction off.
+	/// </summary>
+	public enum WSAMapInteractionMode {
+		Disabled,
+		GestureOnly,
+		GestureAndControl
+	}
+}

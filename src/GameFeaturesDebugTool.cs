@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// MonoBehaviour with no members of its own.
+/// </summary>
+public class GameFeaturesDebugTool : MonoBehaviour {
+}

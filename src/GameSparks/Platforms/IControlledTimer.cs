@@ -1,0 +1,13 @@
+namespace GameSparks.Platforms
+{
+	public interface IControlledTimer : IGameSparksTimer
+	{
+
+		/// <summary>
+		/// ticks are passed in by the caller, so time on this timer only advances when Update is
+		/// called.
+		/// </summary>
+		void Update(long ticks);
+	}
+
+}

@@ -1,0 +1,13 @@
+using Boo.Lang;
+using UnityEngine;
+using UnityEngine.Rendering;
+using qualaVan.com.Utilities.Extensions;
+
+public enum PTLightingHelperMode
+{
+	/// <summary>
+	/// Game is 0 and is the default mode. BakeLightmaps is used while baking.
+	/// </summary>
+	Game,
+	BakeLightmaps
+};

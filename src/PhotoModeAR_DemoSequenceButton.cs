@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PhotoModeAR_DemoSequenceButton : MonoBehaviour
+{
+	public void PlayDemoSequence()
+    {
+        Analytics.GetCastedInstance().RecordEvent_PhotoModePlayCinematic();
+        PhotoModeAR_DemoSequence.Instance.Play();
+    }
+}

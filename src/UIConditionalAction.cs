@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+
+/// <summary>
+/// This class has no members, so attaching it adds no behaviour.
+/// </summary>
+public class UIConditionalAction : MonoBehaviour
+{
+}

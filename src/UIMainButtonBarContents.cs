@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class UIMainButtonBarContents : MonoBehaviour
+{
+	/// <summary>
+	/// Both methods are empty.
+	/// </summary>
+	private void Awake()
+	{
+		
+	}
+	
+	private void LateUpdate()
+	{
+
+	}
+
+}
