@@ -2,9 +2,6 @@ using System;
 using System.Text;
 
 using UnityEngine;
-using GameSparks.Core;
-using GameSparks.Api.Requests;
-using GameSparks.Api.Responses;
 
 // test w/ no platform, no country, and with both
 public class AWSTest : MonoBehaviour 

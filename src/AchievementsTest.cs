@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using GameSparks;
-using GameSparks.Api;
 
 public class AchievementsTest : MonoBehaviour
 {

@@ -30,6 +30,9 @@ public enum AttackType
     Stomp,
     LightningCannon,
     Graviton,
+    // Delivery: Normal is the default; Instant hits at once (shown as rapid-fire damage text)
+    Normal,
+    Instant,
     /// <summary>
     /// Keep last: with implicit values from zero, Count equals the number of attack types above it.
     /// </summary>
@@ -41,5 +44,8 @@ public enum AttackSource
     Player,
     Enemy,
     Environment,
-    NPCKnight
+    NPCKnight,
+    NPCSporebomb,
+    // No source: the player takes no damage from it
+    Null
 }

@@ -76,7 +76,7 @@ public class AttackableAirVehicle : AttackableWaypointNPC
 		if (m_PathTracker.EndReached()) 
 		{
 			int iWaypointId = m_PathTracker.GetFurthestWaypointPassed();
-			WayPoint waypoint = m_Spawner.GetWayPoint( iWaypointId );
+			SpawnerWaypoint waypoint = m_Spawner.GetWayPoint( iWaypointId );
             
 			List< WaypointCommand > lWaypointCommands = waypoint.lWaypointCommand;
 			bool bHasDomainEvent = false;

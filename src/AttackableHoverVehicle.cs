@@ -58,7 +58,7 @@ public class AttackableHoverVehicle : AttackableWaypointNPC
 		m_DyingState            = EDyingState.Not;
 		m_bPlayedCrashedExplosion  = false;
 
-		BehaviourHandler
+		BehaviourHandlerBase
 			waypointMovementBehavior = GetComponent <BehaviourHandlerWaypointMovement>();
 		waypointMovementBehavior.enabled = true;
 	}
@@ -134,7 +134,7 @@ public class AttackableHoverVehicle : AttackableWaypointNPC
 		fx.transform.position = transform.position;
 		Game.GetInstance().GetCameraManager().TriggerSmallShake();
 		
-		BehaviourHandler
+		BehaviourHandlerBase
 		waypointMovementBehavior = GetComponent <BehaviourHandlerWaypointMovement>();
 		// Movement is stopped and a zero pause is queued so waypoint logic doesn't fight the crash
 		// lerp.

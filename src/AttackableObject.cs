@@ -1,4 +1,3 @@
-using PowerTools;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

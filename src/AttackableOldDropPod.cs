@@ -1,9 +1,5 @@
 using UnityEngine;
-using Core.Utility;
-using Gameplay;
-using Analytics;
 using Math = System.Math;
-using Core.AdManager;
 using System;
 
 public class AttackableOldDropPod : AttackableObject

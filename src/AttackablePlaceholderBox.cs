@@ -1,5 +1,4 @@
 using UnityEngine;
-using Core.Utility;
 
 public class AttackablePlaceholderBox : AttackableObject
 {

@@ -1,4 +1,3 @@
-using Gameplay;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -629,7 +629,7 @@ public class BackEnd : MonoBehaviour, PTIBackEnd
 
     void OnFriendsInvited (int num, List<long> ids)
 	{
-		GameSettings settings = GameData.GetInstance().GetSettings();
+		GameDataSettings settings = GameData.GetInstance().GetSettings();
 		List<string> rewardedInvitedFBIDs = settings.RewardedInvitedFBFriendID;
 
 		List<string> friendsToReward = new List<string>();

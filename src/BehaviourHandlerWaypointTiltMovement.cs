@@ -190,7 +190,7 @@ public class BehaviourHandlerWaypointTiltMovement : BehaviourHandlerWaypointMove
 			else// For cliffs etc.
 				transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(fwd), Time.deltaTime * 4.0f);
 		}
-		else if (FaceTargetState == EFaceDir.None)
+		else if (FaceTargetState == EFaceDir.UnChanged)
 		{
 			//just do nothing
 		}

@@ -222,7 +222,7 @@ public class BootScene : MonoBehaviour
 			if (PTCloudFile.IsSignedIn)
 			{
 				// load customisation
-				WargearManagers.Get(KnightInstance.Player).Init(GameData.GetInstance().GetMainKnightState(), m_KnightRoot);
+				WargearManagers.Get(KnightInstance.Player).Init(GameData.GetInstance().GetMainKnightState(), m_KnightRoot, null, false);
 				
 				m_eState = EState.LoadUIScenes;
 			}

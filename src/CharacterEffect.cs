@@ -1,4 +1,3 @@
-using Ellelor;
 using UnityEngine;
 
 public class CharacterEffect : PTPoolable {

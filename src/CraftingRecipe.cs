@@ -329,9 +329,9 @@ public class CraftingRecipe
 		// Calculate our percentages
 		newParams.m_percentages = new float[5];
 		newParams.m_percentages[(int)ItemQuality.Common] = 0;
-		newParams.m_percentages[(int)ItemQuality.Uncommon] = 0;
-		newParams.m_percentages[(int)ItemQuality.Rare] = 0;
-		newParams.m_percentages[(int)ItemQuality.VeryRare] = 0;
+		newParams.m_percentages[(int)ItemQuality.Reinforced] = 0;
+		newParams.m_percentages[(int)ItemQuality.Superior] = 0;
+		newParams.m_percentages[(int)ItemQuality.Masterwork] = 0;
 		newParams.m_percentages[(int)ItemQuality.Artifact] = 0;
 		
 		// Splits the outcome between the chosen quality and the next one up; at Artifact the

@@ -1,7 +1,4 @@
 using System;
-using LeopotamGroup.Ecs;
-using LeopotamGroup.Globals;
-using Ellelor;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

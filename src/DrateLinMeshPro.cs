@@ -156,5 +156,37 @@ public class DrateLinMeshPro : TextMeshProUGUI
 		ApplyStyle();
 		base.Awake();
 	}
+
+	//----------------------------
+	/// <summary>
+	/// Leaves room for an image of width x height at the top left, e.g. a portrait; (0, 0) clears
+	/// it. TMP has no indent that ends at a height, so the left margin holds for the whole text.
+	/// </summary>
+	public void SetIndentUntil(float width, float height)
+	{
+		margin = new Vector4(height > 0f ? width : 0f, margin.y, margin.z, margin.w);
+	}
+
+	//----------------------------
+	/// <summary>
+	/// True when the font has no glyph for some character of text, so the caller shows a dynamic
+	/// font instead. With no font there is nothing to check against.
+	/// </summary>
+	public bool CheckForMissingCharacters(string text)
+	{
+		if(font == null || text == null)
+		{
+			return false;
+		}
+
+		for(int i = 0; i < text.Length; i++)
+		{
+			if(!font.characterDictionary.ContainsKey(text[i]))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
 	//----------------------------
 }

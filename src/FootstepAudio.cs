@@ -76,7 +76,7 @@ public class FootstepAudio : MonoBehaviour
 					// long walks the curve's shape past 1 sets the loudness.
 					m_VolCurrentProgr += m_VolCurveStep;
 
-					if ( (int)PerformanceManager.GetPerformanceLevel() > (int)PerformanceManager.PerformanceLevel.LOW && 
+					if ( (int)PerformanceManager.GetPerformanceLevel() > (int)EPerformanceLevel.Low && 
 						m_stompParticles.Length > i && null != m_stompParticles[i])
 					{
 						m_stompParticles[i].Play();

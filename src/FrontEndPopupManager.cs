@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MatchMaking;
-using Matches;
 
 /// <summary>
 /// Runs the Home screen's automatic pop-ups and grants. InitOrRefresh is called on each return to

@@ -776,7 +776,7 @@ public class GSManager : MonoBehaviour
                 {
                     if (gdc.GetChallengeType() == EChallengeType.Normal || gdc.GetChallengeType() == EChallengeType.Challenge)
                     {
-                        if (gdc.GetSpecialMissionType() == EChallengeSpecialMission.None && gdc.GetBestStars() > 0)
+                        if (gdc.GetSpecialMissionType() == SpecialMissionType.None && gdc.GetBestStars() > 0)
                         {
                             string id = GSManager.MakeLeaderboardStringID( gdc );
                             lbIDs.Add(id);

@@ -43,6 +43,15 @@ public class GameData
         NumOf,
     }
 
+    /// <summary>
+    /// Index of a story chapter in m_chapters (the Chapter order of the GameData XML, patrols
+    /// left out; 0 is the prologue).
+    /// </summary>
+    public enum eChapterType
+    {
+        ENEMY_WITHIN = 1,
+    }
+
     static private GameData s_instance = null;
 
     public const string c_filename = "savedata.dat";
@@ -175,7 +184,7 @@ public class GameData
         PTXmlResourceContainer.Load("InterventionData");
         PTInterventionSystem.Init((InterventionData)PTXmlResources.Instance.Find("InterventionData"));
 
-        PTXmlResourceContainer.Load("InappPurchases");
+        PTXmlResourceContainer.Load("InAppPurchases");
         m_FreebladeIAPs = (FreebladeIAPs)PTXmlResources.Instance.Find("InAppPurchases");
         m_FreebladeIAPs.Initialise();
 
@@ -275,7 +284,7 @@ public class GameData
         // The arrays are sized by the NumOf members, so any new FeatureAccess or ItemSubType must
         // be added before NumOf.
         m_featureUnlocksAt = new int[(int)FeatureAccess.NumOf];
-        m_itemSubTypeUnlocksAt = new int[(int)ItemSubType.NumOf];
+        m_itemSubTypeUnlocksAt = new int[(int)ItemSubType.Count];
 
         Analytics.GetCastedInstance().RegisterSaveGameHandler();
         ServerRewardManager.GetInstance(); // This will ensure the special rewards save handler is also registered
@@ -994,7 +1003,7 @@ public class GameData
         GetInstance().GetPlayerData().SetCurrentLevel(level);	// player is the same level as enemy
 
         // equip battle disk
-        for (int i = 1; i <= ((int)ItemSlot.NumOf); i++)
+        for (int i = 1; i <= ((int)ItemSlot.Weapon_Melee); i++)
         {
             ItemSlot slot = (ItemSlot)i;
 
@@ -1835,7 +1844,7 @@ public class GameData
     // Used for recommending what mission to play in various round.
     //--------------------------------------------------
     public int SuggestMission(bool includePatrols, bool includeChapters, bool includeOrks, bool includeChaos,
-        bool includeVehicles, bool includeMeleeEnemies)
+        bool includeVehicles = false, bool includeMeleeEnemies = false)
     {
         int suggestedLevelIndex = -1;
 

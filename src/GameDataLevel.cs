@@ -162,7 +162,7 @@ public class GameDataLevel
         return m_challenges[challengeIndex].GetNeedToPlayUnlockAnim();
     }
 
-    public void ClearNeedToPlayUnlockAnim(int challengeIndex)
+    public void ClearNeedToPlayUnlockAnim(int challengeIndex = 0)
     {
         m_challenges[challengeIndex].ClearNeedToPlayUnlockAnim();
     }

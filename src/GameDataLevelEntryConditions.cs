@@ -70,7 +70,7 @@ public class GameDataLevelEntryConditions
             List<ItemSlotCondition> highestScoreForSlot = new List<ItemSlotCondition>();
 
             // Load sub type conditions.
-            for (int nextSubType = 0; nextSubType < (int)ItemSubType.NUM; nextSubType++)
+            for (int nextSubType = 0; nextSubType < (int)ItemSubType.Count; nextSubType++)
             {
                 // Each sub type is read from a key named exactly as its enum member, so renaming
                 // an ItemSubType member changes which key is read.
@@ -139,7 +139,7 @@ public class GameDataLevelEntryConditions
                 // last share absorbs the rounding. For example, 100 short gives 17, 17, 17, 16,
                 // 17, 16. With fewer than six such sub types the loop ends early and part of the
                 // shortfall stays unassigned.
-                for (int nextSubType = 0; nextSubType < (int)ItemSubType.NUM; nextSubType++)
+                for (int nextSubType = 0; nextSubType < (int)ItemSubType.Count; nextSubType++)
                 {
                     WargearItemDef itemDef = WargearDatabase.GetInstance().GetItemDef((ItemSubType)nextSubType);
                     ItemSlot slot = itemDef.slot;

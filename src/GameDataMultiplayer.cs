@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using GameSparks.Api.Requests;
-using GameSparks.Api.Responses;
 
 public class GameDataMultiplayer 
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Runtime.Serialization.Formatters.Binary;
 
-using GameSparks.Core;
 
 /// <summary>
 /// A repeatable patrol mission. Its seed, environment and enemy level are regenerated after each

@@ -5,7 +5,6 @@ using System.Text;
 using System.Collections.Generic;
 using System.Globalization;
 
-using GameSparks.Core;
 
 
 

@@ -49,7 +49,7 @@ public class GameDataStatTracker
         return 0;
     }
 
-    public void Increment(string statID, int amount)
+    public void Increment(string statID, int amount = 1)
     {
         double value = 0;
         // A missing key leaves value at 0, so the first increment creates the entry.

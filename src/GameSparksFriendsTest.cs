@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using System.Collections.Generic;
-using GameSparks.Api.Requests;
-using GameSparks.Api.Responses;
 using UnityEngine.UI;
 using System;
 

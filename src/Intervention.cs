@@ -438,7 +438,7 @@ public class Intervention : PTUIIIntervention
         s_actions[(int)InterventionActionType.GoToNextLockedChapterGate] = DoAction_GoToNextLockedChapterGate;
         s_actions[(int)InterventionActionType.GoToAppStoreRating] = DoAction_GoToAppStoreRating;
         // HotspotOnly performs no action; the intervention still counts as shown and may complete.
-        s_actions[(int)InterventionActionType.HotspotOnly] = (x, y, z) => { return; };
+        s_actions[(int)InterventionActionType.NoAction] = (x, y, z) => { return; };
     }
 
     public void RegisterAsCompletionDependent(Intervention dependant)
@@ -649,7 +649,7 @@ public class Intervention : PTUIIIntervention
     { 
         // Gear checks fail in no wargear mode and in multiplayer mode, so both the OK and not-OK
         // checks are false there rather than opposites.
-        if ((UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.None) || (UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Multiplayer))
+        if ((UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Normal) || (UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Multiplayer))
         {
             return false;
         }
@@ -659,7 +659,7 @@ public class Intervention : PTUIIIntervention
 
     private bool Check_GearScoreNotOKForMission(string data)
     {
-        if ((UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.None) || (UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Multiplayer))
+        if ((UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Normal) || (UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Multiplayer))
         {
             return false;
         }
@@ -669,7 +669,7 @@ public class Intervention : PTUIIIntervention
 
     private bool Check_CanAutoEquipFullyForMission(string data)
     {
-        if ((UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.None) || (UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Multiplayer))
+        if ((UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Normal) || (UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Multiplayer))
         {
             return false;
         }
@@ -679,7 +679,7 @@ public class Intervention : PTUIIIntervention
 
     private bool Check_CannotAutoEquipFullyForMission(string data)
     {
-        if ((UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.None) || (UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Multiplayer))
+        if ((UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Normal) || (UIActions.GetInstance().GetWargearScreenMode() == WargearScreenMode.Multiplayer))
         {
             return false;
         }

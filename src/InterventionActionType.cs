@@ -3,13 +3,13 @@
 public enum InterventionActionType
 {
 	// Popups
-	InterventionPopup = 0,
+	PopupMessage = 0,
 
 	// By definition popups
-	DialogByDefinition = 1,
+	ShowDialog_DefinitionName = 1,
 
 	// Generic popups
-	Dialog = 2,
+	ShowDialog_RuntimeName = 2,
 
 	// Jumps
 	JumpToScreen = 3,

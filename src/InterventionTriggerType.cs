@@ -27,19 +27,19 @@ public enum InterventionTriggerType
 	ChapterGateLocked,
 	
 	// Level too low to equip for
-	LevelTooLow,
+	PlayerLessThanRequiredLevel,
 	
 	// Not a VIP
-	NotVIP,
+	VIP,
 	
 	// Not on facebook
-	NotOnFacebook,
+	Facebook,
 	
 	// Not on twitter
-	NotOnTwitter,
+	Twitter,
 	
 	// Not receiving game notifications
-	NotReceivingUpdates,
+	ReceiveUpdates,
 	
 	// Crafting items available
 	CraftingItemsAvailable,
@@ -99,10 +99,10 @@ public enum InterventionTriggerType
 	SalvageTeamNotAvailable,
 
 	// Is the intervention done?
-	IsInterventionDone,
+	InterventionDone,
 
 	// Is the intervention not done?
-	IsInterventionNotDone,
+	InterventionNotDone,
 
 	// Has low items
 	LowItems,
@@ -135,7 +135,7 @@ public enum InterventionTriggerType
 	/// This member has no comment of its own. It tests whether a craft item type is currently
 	/// selected.
 	/// </summary>
-	CraftItemTypeIsSelected,
+	IsCraftItemTypeSelected,
 
 	// Has an active deal been bought?
 	DealActive,
@@ -150,10 +150,10 @@ public enum InterventionTriggerType
 	UpgradeRequiredForMission,
 
 	// In the forge, upgrades mode
-	ForgeIsInUpgradesMode,
+	ForgeModeUpgrading,
 
 	// In the forge, forging mode
-	ForgeIsInForgingMode,
+	ForgeModeForging,
 
 	// Player can scrap obsolete gear
 	ScrappingUnlocked,
@@ -171,7 +171,7 @@ public enum InterventionTriggerType
 	InterventionFlagNotActive,
 
 	// Always
-	Always,
+	Check_Always,
 	
 	// Is an existing customer
 	ExistingCustomer,
@@ -180,7 +180,7 @@ public enum InterventionTriggerType
 	NotExistingCustomer,
 
 	// Multiplayer
-	CurrentEventIsMultiplayer,
+	EventIsMultiplayer,
 
 	// Single/Multi player specific conditions
 	IAPUnlocked,
@@ -193,7 +193,7 @@ public enum InterventionTriggerType
 	MultiplayerBattlesEntered,
 	MultiplayerBattlesWon,
 	MultiplayerBattlesLost,
-	MultiplayerTutorialCompleted,
+	MultiplayerTutCompleted,
 
 	// Has the Valor chest been claimed?
 	ValorChestClaimed,

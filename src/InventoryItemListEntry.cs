@@ -183,8 +183,8 @@ public class InventoryItemListEntry : PTPoolable
             ComparisonArrows[2].gameObject.SetActive(false);
             if (equippedItem != null)
             {
-                GearStats newItemStats = itm.GetStats();
-                GearStats currItemStats = equippedItem.GetStats();
+                ItemStats newItemStats = itm.GetStats();
+                ItemStats currItemStats = equippedItem.GetStats();
                 // The sign gives direction and the magnitude gives the arrow count, e.g. -2 shows
                 // two arrows flipped upside down. Magnitude must not exceed 3.
                 int comparisonResult = newItemStats.Compare(currItemStats);

@@ -283,7 +283,7 @@ public class ItemGenerator
     // Utility function for seeing if quality is in CSV of qualities
     public static bool QualityInString(ItemQuality q, string strQualities)
     {
-        if (q == ItemQuality.Shoddy)
+        if (q == ItemQuality.Common)
         {
             return strQualities.Contains("0");
         }
@@ -326,7 +326,7 @@ public class ItemGenerator
 	{
 		switch( eQuality )
 		{
-  			case ItemQuality.Shoddy:
+  			case ItemQuality.Common:
 				return fItemBudget * 0.70f;
 				
 			case ItemQuality.Reinforced:

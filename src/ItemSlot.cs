@@ -19,4 +19,9 @@ public enum ItemSlot
   Weapon_Cannon			= 8,
   Weapon_Carapace		= 9,
   Weapon_Melee			= 10,
+
+	/// <summary>
+	/// A crate of one named item (its item id), not a slot a knight equips.
+	/// </summary>
+	Named					= 11,
 };

@@ -36,7 +36,7 @@ public class KnightProfileStats : GSDataHelper
                 for (int m = 0; m < challenges.Count; ++m)
                 {
                     GameDataChallenge challenge = challenges[m];
-                    if (challenge.IsPatrol() || challenge.GetSpecialMissionType() != GameDataChallenge.SpecialMissionType.None)
+                    if (challenge.IsPatrol() || challenge.GetSpecialMissionType() != SpecialMissionType.None)
                     {
                         continue;
                     }

@@ -91,22 +91,22 @@ public class KnightState
 		// Weapon fields go to 0 and NONE when the slot is empty, so values from a previous loadout
 		// never carry over.
 		stats.m_fGunDamage = invItem == null ? 0 : invItem.GetStats().m_fWeaponDamage;
-		stats.m_gunSubtype = invItem == null ? ItemSubType.NONE : invItem.GetSubType();
+		stats.m_gunSubtype = invItem == null ? ItemSubType.None : invItem.GetSubType();
 
 		invItem = this.GetEquippedItem(ItemSlot.Weapon_Cannon);
 		stats.m_fCannonDamage = invItem == null? 0 : invItem.GetStats().m_fWeaponDamage;
 		// The blast radius is scaled by 0.01, so 250 becomes 2.5.
 		stats.m_fCannonBlastRadius = invItem == null? 0:invItem.GetStats().m_fBlastRadius * 0.01f;
-		stats.m_cannonSubtype = invItem == null ? ItemSubType.NONE : invItem.GetSubType();
+		stats.m_cannonSubtype = invItem == null ? ItemSubType.None : invItem.GetSubType();
 
 		invItem = GetEquippedItem(ItemSlot.Weapon_Carapace);
 		stats.m_fCarapaceDamage = invItem == null ? 0 : invItem.GetStats().m_fWeaponDamage;
 		stats.m_fCarapaceBlastRadius = invItem == null ? 0 : invItem.GetStats().m_fBlastRadius * 0.01f;
-		stats.m_carapaceSubtype = invItem == null ? ItemSubType.NONE : invItem.GetSubType();
+		stats.m_carapaceSubtype = invItem == null ? ItemSubType.None : invItem.GetSubType();
 
 		invItem = this.GetEquippedItem(ItemSlot.Weapon_Melee);
 		stats.m_fMeleeDamage = invItem == null ? 0 : invItem.GetStats().m_fWeaponDamage;
-		stats.m_meleeSubtype = invItem == null ? ItemSubType.NONE : invItem.GetSubType();
+		stats.m_meleeSubtype = invItem == null ? ItemSubType.None : invItem.GetSubType();
 
 		invItem = this.GetEquippedItem( ItemSlot.Shield );
 		stats.m_fShieldBlockValue = invItem == null ? 0 : invItem.GetStats().m_fBlockPercent * 0.01f;

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
-using GX;
-using Fabric;
 using PT;
-using KeyFSM;
-using PT.Network;
 
 public class KnightStateWithSaveableCustomisation : KnightState {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Chromatica.Operators;
-using qualaVan.com.Utilities.Extensions;
 
 /// <summary>
 /// Serializable, so stored values follow the ordinal. Keep Single at 0 and Dual at 1.

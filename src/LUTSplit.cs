@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Chromatica.Operators;
-using qualaVan.com.Utilities.Extensions;
 
 /// <summary>
 /// None (0) means the LUT is not split.

@@ -1,8 +1,5 @@
 using DeltaDNA;
-using GameSparks.Api;
 using UnityEngine;
-using GameSparks.Api.Messages;
-using GameSparks.RT;
 
 /// <summary>
 /// Different views of the leaderboard

@@ -1,7 +1,4 @@
 using UnityEngine;
-using GameSparks.Core;
-using GameSparks.Api.Requests;
-using GameSparks.Api.Responses;
 
 public class LeaderboardUser 
 {	

@@ -29,7 +29,7 @@ public class LevelAction_Wait : LevelAction
 			{
 				bDoContinue = false;
 			}
-			else if(PlayerWeaponControl.GetInstance().State != PlayerWeaponControl.PlayerWeaponState.INIT)
+			else if(PlayerWeaponControl.GetInstance().State != WeaponControlState.Idle)
 			{
 				bDoContinue = false;
 			}

@@ -63,7 +63,7 @@ public class MapElements : MonoBehaviour
             m_chapters[i].SetActive(false);
 
             // Map index i refers to chapter i + 1.
-            ChapterData chapterData = GameData.GetInstance().GetChapter(i + 1);// campaign chapters are 1 based
+            GameDataChapter chapterData = GameData.GetInstance().GetChapter(i + 1);// campaign chapters are 1 based
 
             if (chapterData.IsAvailable())
             {

@@ -1,4 +1,3 @@
-using DataBag;
 using UnityEngine;
 
 /// <summary>

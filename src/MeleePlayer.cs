@@ -624,7 +624,7 @@ public class MeleePlayer : MeleeAnimator
 			this.OnMeleeHitMissed();
 		}
 		bool flag = false;
-		bool levelUnlocked = GameDataUnlocking.GetLevelUnlocked(CoreValues.Get().Tutorials.DynamicMeleeSpawnLevelCap, out flag);
+		bool levelUnlocked = GameDataUnlocking.GetLevelUnlocked(CoreValues.Get().Tutorials.DynamicMeleeSpawnLevelCap, ref flag);
 		if (!levelUnlocked)
 		{
 			// Misses count toward the tutorial only while the level in

@@ -13,4 +13,9 @@ public enum NetworkAvailableFlag
 	Google				= 0x8,
 	SavedAuthToken		= 0x10,
 	UsernamePassword	= 0x20,
+
+	/// <summary>
+	/// Mask that a login needs: only the GameSparks flag says the back end can be reached.
+	/// </summary>
+	Connectivity		= GameSparks,
 }

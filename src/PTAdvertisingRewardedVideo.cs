@@ -57,7 +57,7 @@ public static class PTAdvertisingRewardedVideo
 	}
 
 	/// Display a rewarded video advert.
-	public static void DisplayVideoAdvert(VideoAdResultDelegate  adFinishedDel, VideoAdClosedDelegate adClosedDel, string strLocation = null)
+	public static void DisplayVideoAdvert(VideoAdResultDelegate  adFinishedDel = null, VideoAdClosedDelegate adClosedDel = null, string strLocation = null)
 	{
 		// Each display replaces the previous delegates and resets both flags, so a reward or close
 		// from an earlier video cannot combine with this one.

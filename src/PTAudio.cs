@@ -429,7 +429,7 @@ public class PTAudio : MonoBehaviour
     }
 
     // For playing sounds with control over which audio source
-    public void PlayOnAudioSource(AudioSource ASToUse, string strID, float fVol, float volumeOverride = k_fVolumeOverrideDefault)
+    public void PlayOnAudioSource(AudioSource ASToUse, string strID, float fVol = 1.0f, float volumeOverride = k_fVolumeOverrideDefault)
     {
         if(null == ASToUse) return;
 
@@ -509,7 +509,7 @@ public class PTAudio : MonoBehaviour
         }
     }
     
-    public void Play2D(string strID, float fVol)
+    public void Play2D(string strID, float fVol = 1.0f)
     {
         Play(strID, Vector3.zero, fVol, false);
     }

@@ -32,7 +32,8 @@ public class PTAutocroppedImage : MonoBehaviour
 	{
 		Full,
 		TopHalf,
-		BottomHalf
+		BottomHalf,
+		Disabled = Full,	// no atlas: the whole texture
 	};
 
 	public enum VerticalAlign

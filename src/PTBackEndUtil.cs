@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using GameSparks.Core;
 
 /// <summary>
 /// Typed readers over server dictionaries that return the caller's default when the key is absent.

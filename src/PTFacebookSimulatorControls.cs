@@ -1,7 +1,6 @@
 using UnityEngine;
 using Facebook.MiniJSON;
 
-using Facebook.Unity.Mobile.IOS;
 using Facebook.Unity;
 
 /// <summary>

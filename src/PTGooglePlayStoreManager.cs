@@ -1,4 +1,3 @@
-using com.ootii.Messages;
 using Prime31;
 using UnityEngine;
 using System;

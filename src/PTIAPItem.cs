@@ -654,7 +654,7 @@ using UnityEngine;
         Save(kvs);
     }
 
-    public void AwardIAPContent(bool isRestore)
+    public void AwardIAPContent(bool isRestore = false)
     {
         // For a non-consumable that is already owned, a repeat award or restore does nothing, and
         // PurchasedOrRestored is not called.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameSparks.Core;
 using System.Collections;
 using System.Collections.Generic;
 using System;
@@ -88,7 +87,7 @@ public class PTIAPs
 			return;
 		}
 			
-		if( PTStoreManager.GetInstance().GetProductDataState() == PTStoreManager.EProductDataState.Idle || 
+		if( PTStoreManager.GetInstance().GetProductDataState() == PTStoreManager.EProductDataState.Null || 
 			PTStoreManager.GetInstance().GetProductDataState() == PTStoreManager.EProductDataState.Unavailable )
 		{
 			if( RealTime.time >= (m_lastStoreQueryRealtime + c_storeQueryCooldown ) )

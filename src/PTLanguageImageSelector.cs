@@ -21,7 +21,7 @@ public class PTLanguageImageSelector : MonoBehaviour
 		// value; the check below counts on that being invalid.
 		LocalisedImage image = localisedImages.FirstOrDefault(item => { return item.lang == current_lang; });
 		
-		if (image.lang != PTLanguage.invalid)
+		if (image.lang != PTLanguage.None)
 		{
 			gameObject.GetComponent<Image>().sprite = image.image;
 		}

@@ -1,7 +1,5 @@
-using Boo.Lang;
 using UnityEngine;
 using UnityEngine.Rendering;
-using qualaVan.com.Utilities.Extensions;
 
 public enum PTLightingHelperMode
 {

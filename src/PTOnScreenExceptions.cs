@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameSparks.Api.Messages;
-using GameSparks.Api.Requests;
-using GameSparks.RT;
 
 public class PTOnScreenExceptions : MonoBehaviour {
 	

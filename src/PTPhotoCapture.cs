@@ -109,7 +109,7 @@ public class PTPhotoCapture : MonoBehaviour
 		// current size.
 		if (m_captureCamera.targetTexture == null)
 		{
-			if (PerformanceManager.GetPerformanceLevel() >= PerformanceManager.PerformanceLevel.High)
+			if (PerformanceManager.GetPerformanceLevel() >= EPerformanceLevel.High)
 			{
 				m_renderTexture = new RenderTexture(m_width, m_height, 32, RenderTextureFormat.DefaultHDR);
 				m_renderTexture.antiAliasing = 1;

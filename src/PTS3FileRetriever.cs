@@ -414,6 +414,9 @@ public class PTS3FileRetriever : MonoBehaviour
  *  
  * ---------------------------------------------------------------------------------------*/
 
+/// <summary>
+/// Message arguments carrying the response of a finished S3 download.
+/// </summary>
 public class S3ResponseReceivedMessageArgs
 {
 	/// <summary>
@@ -421,6 +424,9 @@ public class S3ResponseReceivedMessageArgs
 	/// </summary>
 	public WWW Response;
 			
+	/// <summary>
+	/// Leaves Response null until a caller assigns it.
+	/// </summary>
 	public S3ResponseReceivedMessageArgs()
 	{
 	}

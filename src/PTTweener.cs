@@ -4,7 +4,7 @@ using UnityEngine;
 /// Simple tween driving m_fValue from 0 to 1 or back in real time, switching itself off when it
 /// reaches either end.
 /// </summary>
-public abstract class PTTweener : MonoBehaviour
+public abstract class PTTweener : PTUITweener
 {
     public float duration = 0.5f;
 
@@ -56,7 +56,7 @@ public abstract class PTTweener : MonoBehaviour
     /// <summary>
     /// A zero or negative duration jumps straight to the end value instead of dividing by zero.
     /// </summary>
-    public virtual void Play(bool bForward)
+    public override void Play(bool bForward)
     {
         if (bForward)
         {
@@ -87,14 +87,14 @@ public abstract class PTTweener : MonoBehaviour
         InternalUpdate(0.0f);
     }
 
-    public virtual void Skip()
+    public override void Skip()
     {
         m_fValue = 1.0f;
         m_fRate = 0.0f;
         InternalUpdate(0.0f);
     }
 
-    public virtual void Reset()
+    public override void Reset()
     {
         m_fValue = 0.0f;
         m_fRate = 0.0f;
@@ -105,7 +105,7 @@ public abstract class PTTweener : MonoBehaviour
     /// Check for tweening
     /// </summary>
     /// <returns></returns>
-    public virtual bool IsTweening()
+    public override bool IsTweening()
     {
         return (m_fRate != 0);
     }
@@ -114,7 +114,7 @@ public abstract class PTTweener : MonoBehaviour
     /// Get Rate Value
     /// </summary>
     /// <returns></returns>
-    public float GetRate()
+    public override float GetRate()
     {
         return m_fRate;
     }
@@ -128,7 +128,7 @@ public abstract class PTTweener : MonoBehaviour
     /// Get Tween Value
     /// </summary>
     /// <returns></returns>
-    public float GetTweenValue()
+    public override float GetTweenValue()
     {
         return m_fValue;
     }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Tween base with delay, looping, ping-pong, timed triggers and optional syncing to another
 /// tweener's progress.
 /// </summary>
-public abstract class PTTweenerExtended : MonoBehaviour
+public abstract class PTTweenerExtended : PTUITweener
 {
     public enum LoopType
     {
@@ -188,7 +188,7 @@ public abstract class PTTweenerExtended : MonoBehaviour
             m_triggers_combined.Add(sfx);
     }
 
-    public virtual void Play(bool bForward = true)
+    public override void Play(bool bForward = true)
     {
         if (!m_isInitialised) Init();
 
@@ -232,7 +232,7 @@ public abstract class PTTweenerExtended : MonoBehaviour
         InternalUpdate(0.0f);
     }
 
-    public virtual void Skip()
+    public override void Skip()
     {
         if (!m_isInitialised) Init();
 
@@ -247,7 +247,7 @@ public abstract class PTTweenerExtended : MonoBehaviour
         InternalUpdate(0.0f);
     }
 
-    public virtual void Reset()
+    public override void Reset()
     {
         if (!m_isInitialised) Init();
 
@@ -296,7 +296,7 @@ public abstract class PTTweenerExtended : MonoBehaviour
     /// <summary>
     /// Whether this PTTweener is currently applying a visual change
     /// </summary>
-    public bool IsTweening()
+    public override bool IsTweening()
     {
         return m_synchedWithOther ? syncWith.IsTweening() : (m_fRate != 0 && !m_delaying);
     }
@@ -304,7 +304,7 @@ public abstract class PTTweenerExtended : MonoBehaviour
     /// <summary>
     /// Positive if playing forward, Negative if playing backwards.
     /// </summary>
-    public float GetRate()
+    public override float GetRate()
     {
         if (m_synchedWithOther)
             return syncWith.GetRate();
@@ -315,7 +315,7 @@ public abstract class PTTweenerExtended : MonoBehaviour
     /// <summary>
     /// A float varying from 0.0 to 1.0 representing the progress of this tween.
     /// </summary>
-    public float GetTweenValue()
+    public override float GetTweenValue()
     {
         return m_synchedWithOther ? syncWith.GetTweenValue() : m_fValue;
     }

@@ -9,7 +9,7 @@ public abstract class PTTweenerWithCurve : PTTweenerExtended
     [SerializeField]
     AnimationCurve m_animCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
-    public float GetTweenValue()
+    public override float GetTweenValue()
     {
         // Uses the raw value of the synced tweener so its own curve is not applied on top of this
         // one.

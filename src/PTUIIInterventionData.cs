@@ -1,5 +1,4 @@
 using UnityEngine;
-using FullInspector;
 using Object = UnityEngine.Object;
 
 public interface PTUIIInterventionData

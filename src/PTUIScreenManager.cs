@@ -17,6 +17,17 @@ public class PTUIScreenManager : MonoBehaviour
 	public const string SHOP_SCREEN_ID = "Shop";
 	public const string SHOP_DETAILS_SCREEN_ID = "ShopPackDetails";
 
+	/// <summary>
+	/// Usage flags of the screen groups: the front end loads Content, a mission loads Menus, and
+	/// Overlay groups carry both bits so they stay loaded in either.
+	/// </summary>
+	public static class UIScreenLayers
+	{
+		public const int Content = 1;
+		public const int Menus = 2;
+		public const int Overlay = Content | Menus;
+	}
+
 	private PTUIScreen m_CurrentScreen = null;
 	private PTUIScreen m_UpcomingScreen = null;
 	private PTUIScreen m_OutgoingScreen = null;
@@ -463,7 +474,7 @@ public class PTUIScreenManager : MonoBehaviour
 		}
 	}
 
-	public static void ActivateScreen(string strScreen, PTUIScreenActivate eActivateType, bool allowReEntry = false, bool goingBack = false)
+	public static void ActivateScreen(string strScreen, PTUIScreenActivate eActivateType = PTUIScreenActivate.Normal, bool allowReEntry = false, bool goingBack = false)
 	{
 		CreateInstanceIfRequired();
 		string oldScreen = string.Empty;
@@ -486,7 +497,7 @@ public class PTUIScreenManager : MonoBehaviour
 	// while also helping to insulate the logic of getting the previous screen 
 	// in the case the caller isn't sure which screen the back button should navigate to
 	// just to be able to use the screen history system.
-	public static void GoBackToPreviousScreen(PTUIScreenActivate eActivateType, bool allowReEntry = false)
+	public static void GoBackToPreviousScreen(PTUIScreenActivate eActivateType = PTUIScreenActivate.Normal, bool allowReEntry = false)
 	{
         if (s_Instance.m_CurrentScreen != null)
         {

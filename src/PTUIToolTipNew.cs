@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PocketTitans;
 
 /// <summary>
 /// Base class that spawns a tooltip under this button and configures it. Subclasses supply the text

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PocketTitans;
 
 public class PTUIToolTipNew_Reward : PTUIToolTipNew
 {

@@ -9,7 +9,7 @@ public class PTValueTweener
 	private bool m_loop;
 	private bool m_bounce;
 
-	public	PTValueTweener (float rate, bool loop, bool bounce) {
+	public	PTValueTweener (float rate, bool loop = false, bool bounce = false) {
 		m_rate = rate;
 		m_loop = loop;
 		m_bounce = bounce;

@@ -177,8 +177,8 @@ public class PeriodicChallengeData
 
         // Only multiplayer challenges are ranked by leaderboard; all others use medals.
         m_ChallengeRewards.Context = m_ChallengeDef.GetSpecialType() == PeriodicChallengeSpecialType.Multiplayer ?
-                PeriodicChallengeContext.Leaderboard :
-                PeriodicChallengeContext.Medals;
+                PeriodicChallengeContext.Multiplayer :
+                PeriodicChallengeContext.Singleplayer;
     }
 
     private void ParseDef( GSData defData )

@@ -746,7 +746,7 @@ public class Player : AttackableObject
                 TriggerDynamicCarapaceTutorial( atk.SourceUnitID );
             }
 
-			if( atk.HitFlash != EHitFlashType.None )
+			if( atk.HitFlash != AttackHitFlash.NONE )
 			{
 				Game.GetInstance().GetHUD().TriggerHitFlash( atk );
 			}

@@ -1,248 +1,256 @@
 using UnityEngine;
 using System;
-using System.Linq;
 
-
-/// <summary>
-/// Provide functionailty to track a specific target that points
-/// to some location or object in the world, and fires a specified number
-/// of rounds at it, independant of the player's targeting.
-/// </summary>
-public class PlayerAttackBurstTarget
+public class PlayerCannon : MonoBehaviour 
 {
-    private AttackableObjectReference m_objRef;
-    private int m_numBursts;
+	public ParticleSystem[] m_MuzzleFlashEffects;
+	public MuzzleFlash m_MuzzleFlash;
+	public GameObject m_EndOfBarrel;
+	public GameObject m_ProjectilePrefab;
+	public float m_CooldownDuration;
+	public GunBarrelRecoil m_Recoil;
+	public GunBarrelHeatGlow m_HeatGlow;
+	public ShellEjector m_ShellEjector;
+	public AudioClip m_FireSound;
+	public AudioClip m_DryFireSound;
+	public AudioClip m_AimingSound;
 
-    private string m_refID;
+	public bool m_Autofire = true;
+	public float m_AutofireWaitTime = 0.7f;
+	
+	private bool m_bActive;
 
-    public PlayerAttackBurstTarget(AttackableObjectReference objRef, int numBursts)
+	protected Vector3 m_vTargetPos;
+	protected Vector3 m_vNewPos;
+	protected PlayerCooldown m_CoolDown = new PlayerCooldown();
+	
+	private Quaternion m_qPrevWorldRot;
+	private const float c_fTrackingSpeed = 8.0f;
+	private const float c_fRecenterSpeed = 3.5f;
+
+	private float m_aimStartTime = float.MaxValue;
+
+	public void OnAttach(WeaponWargearAttachData attachData)
+	{
+		GameObject knightRoot = attachData.KnightRoot;
+		if(attachData.KnightInstance == KnightInstance.Player)
+		{
+			Player player = knightRoot.GetComponent<Player>();
+			if( player != null )
+			{
+				// Registers this component as the player's primary cannon so the player code can
+				// reach it.
+				player.m_PrimaryCannon = this;
+			}
+
+			// Initialize this weapon's muzzle flashes so they are active.
+			if(m_MuzzleFlash != null)
+			{
+				m_MuzzleFlash.Init();
+			}
+		}
+		// NPCs get cannons that are NPCWeapons, and the players will never set this
+		else if((attachData.KnightInstance == KnightInstance.Opponent) && (FrontEnd.GetInstance() == null))
+		{
+			NPCWeapon weapon = GetComponent<NPCWeapon>();
+			NPCKnight knight = knightRoot.GetComponent<NPCKnight>();
+			if((knight != null) && (weapon != null))
+			{
+				knight.SetNPCWeapon(weapon, EBHWeaponType.Primary, m_Recoil, m_HeatGlow, m_ShellEjector, null);
+				this.enabled = false;
+			}
+		}
+	}
+	
+	public virtual bool AllowSingleTouch
+	{
+		get
+		{
+			return false;
+		}
+	}
+
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	void Start()
+	{
+		InventoryItem equippedMainCannon = GameData.GetInstance().GetActiveKnightState().GetEquippedItem(ItemSlot.Weapon_Cannon);
+
+		// Init variables for the Cannon. 
+		int maxCharges = 3;			// How many charges can we store
+		// Fallback values used when no cannon is equipped.
+		float coolDown = 9.0f;		// Time between bullet fired (Time that takes one charge to by totally empty)
+
+		if(equippedMainCannon != null)
+		{
+			maxCharges = (int)equippedMainCannon.GetStats().m_fWeaponCapacity;
+			// The reload stat is divided by 1000 to give seconds, e.g. 9000 gives 9 seconds per
+			// charge.
+			coolDown = (equippedMainCannon.GetStats().m_fReloadRate / 1000.0f);
+		}
+
+		Init(maxCharges, coolDown);
+	}
+
+	protected virtual void Init(int capacity, float timePerShotReloaded)
     {
-        m_objRef = objRef;
-        m_numBursts = numBursts;
-
-        // For debugging purpose.
-        if ((m_objRef != null) && (m_objRef.IsValid()) && (null != m_objRef.Attackable))
-        {
-            // Only set when the reference resolves at construction, so RefID can stay null for an
-            // invalid or empty reference.
-            m_refID = m_objRef.Attackable.name;
-        }
+		m_CoolDown.Init(capacity, timePerShotReloaded);
+		m_CoolDown.m_RechargeAudio = "Player_PrimaryAmmoUp";
+		m_CoolDown.m_Parent = transform;
     }
 
-    public AttackableObjectReference AttackRef
-    {
-        get
-        {
-            return m_objRef;
-        }
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	void LateUpdate()
+	{
+		LateUpdate_Internal(Time.deltaTime);
+	}
+	
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	void Update()
+	{
+        float fTimeElapsed = Time.deltaTime;
+		
+		if( m_bActive == true )
+		{
+			Quaternion rot = Quaternion.identity;
+			
+			Vector3 vDirection = m_vTargetPos - transform.position;
+			// LookRotation needs a nonzero direction; the target must not be at the cannon's
+			// position.
+			rot = Quaternion.LookRotation(vDirection);
+
+			// The factor is clamped so a long frame snaps to the target instead of overshooting.
+			float lerp = Mathf.Clamp(fTimeElapsed * c_fTrackingSpeed, 0.0f, 1.0f);
+			transform.rotation = Quaternion.Slerp(transform.rotation, rot, lerp);
+		}
+		else
+		{
+			Quaternion rot = Quaternion.identity;
+
+			float lerp = Mathf.Clamp(fTimeElapsed * c_fRecenterSpeed, 0.0f, 1.0f);
+			// When not aiming, the local rotation eases back to identity at a slower rate.
+			transform.localRotation = Quaternion.Slerp(transform.localRotation, rot, lerp);
+		}
+
+		Update_Internal(fTimeElapsed);
+	}
+	
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	protected virtual void Update_Internal( float fTimeStep )
+	{
+	}
+	
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	protected virtual void LateUpdate_Internal( float fTimeStep )
+	{
+		// Process cooldown timer and set our charges, determine if we still heat
+		m_CoolDown.Process(fTimeStep);		
+	}
+
+	
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////	
+	public virtual void BeginAiming()
+	{
+		// Starts the autofire wait; FireShot resets it to MaxValue so autofire waits for the next
+		// BeginAiming.
+		m_aimStartTime = Time.time;
+		PTAudio.GetInstance().Play(m_AimingSound, transform.position, 1.0f, 200.0f, false);
+		Haptics.Instance.Prewarm_ImpactGenerators();
     }
 
-    public int NumBursts
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	public bool ShouldAutofire()
     {
-        get
-        {
-            return m_numBursts;
-        }
-        set
-        {
-            m_numBursts = value;
-        }
+		if(!m_Autofire)
+			return false;
+
+		// True once the wait has passed since BeginAiming.
+		return Time.time >= m_aimStartTime + m_AutofireWaitTime;
     }
 
-    public string RefID {  get { return m_refID; } }
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	public void UpdateAiming(bool bActive, Vector3 vTarget)
+	{	
+		m_bActive = bActive;
+		m_vTargetPos = vTarget; 
+	}
+	
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	public virtual void UpdateFiring(bool bFire)
+	{
+		if( bFire == true )
+		{
+			// The aim point is captured at fire time, so the shot goes where the cannon was aimed.
+			m_vNewPos = m_vTargetPos;
+			FireShot();
+		}
+	}
+	
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	protected virtual void FireShot()
+	{
+		// The pool must return an object carrying a Projectile component.
+		GameObject projectile = PTPoolManager.AllocFromPool(m_ProjectilePrefab, PTPoolManager.EObjectType.Projectile);
+		Player oPlayer = Game.GetInstance().GetPlayer();
+        projectile.GetComponent<Projectile>().Launch(m_EndOfBarrel.transform.position, m_vNewPos, Vector3.zero, oPlayer, Vector3.zero, FactionType.DarkAngel, 0, false, 1.0f);
+		
+		PTAudio.GetInstance().Play(m_FireSound, transform.position, 1.0f, 200.0f, false);
+		
+		// Play the muzzle flashes FX
+		for(int i = 0; i < m_MuzzleFlashEffects.Length; i++)
+		{
+			m_MuzzleFlashEffects[i].Play();
+		}
 
-    /// <summary>
-    /// Assumes AttackRef and its Attackable are non-null; no check is made here.
-    /// </summary>
-    public Vector3 GetPosition()
-    {
-        return m_objRef.Attackable.GetPosition();
-    }
-}
+		// Weapon Projector Effect		
+		if(m_Recoil != null)
+		{
+			m_Recoil.Trigger();
+		}
 
+		if(m_HeatGlow != null)
+		{
+			m_HeatGlow.Trigger();
+		}
 
+		if(m_ShellEjector != null)
+		{
+			m_ShellEjector.Trigger();
+		}
 
-/// <summary>
-/// The PlayerCooldown class implements a 'cooldown' mechanism and allows
-/// for discharging and recharging over time.  It can be used to limit
-/// player WeaponDefs or can be customized for other PowerUps which may be
-/// time-limited.
-/// 
-/// It is not intended to  be used standalone.
-/// 
-/// </summary>
-/// <see cref="PlayerWeaponDef"/> <see cref="PlayerPowerUpManager"/>
-public class PlayerCooldown
-{
-    float m_fDuration;
-    int m_iMaxCharges;
-    float m_fRate;
-    float m_fTimer;
-    int m_iCurrentCharges;
-    int m_iChargeIncrement;
-    bool m_isRecharging;
-    float m_fPrimaryThreshold;
-    float m_fSecondaryThreshold;
+		// The shot fires even with no charges left; the count just stays at zero.
+		m_CoolDown.ConsumeCharge();
+        m_aimStartTime = float.MaxValue;
 
-    bool m_isOverheated;
+		Haptics.Instance.TriggerImpact(Haptics.ImpactTypes.Medium);
 
-    Action m_CooldownReadyCallback;
+		Analytics.GetCastedInstance().GetStatsTracker().Count(AnalyticsStatsTracker.ECount.CannonUses);
+	}
 
-    public string m_RechargeAudio = null;
-    public Transform m_Parent = null;
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	public virtual void DryFire()
+	{
+		PTAudio.GetInstance().Play("Player_PrimaryFail", transform.position, false);
+	}
+	
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	public PlayerCooldown GetCooldown()
+	{
+		return m_CoolDown;
+	}
+	 
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	public virtual void CancelFiring()
+	{
+	}
 
-    public PlayerCooldown()
-    {
-    }
-
-    public Action Callback
-    {
-        get
-        {
-            return m_CooldownReadyCallback;
-        }
-        set
-        {
-            m_CooldownReadyCallback = value;
-        }
-    }
-
-    public bool IsRecharging
-    {
-        get
-        {
-            return m_isRecharging;
-        }
-    }
-
-    public bool IsOverheated
-    {
-        get
-        {
-            return m_isOverheated;
-        }
-    }
-
-    public float PrimaryThreshold { get { return m_fPrimaryThreshold; } }
-    public float SecondaryThreshold { get { return m_fSecondaryThreshold; } }
-
-
-    /// <summary>
-    /// fCooldownTime is the seconds to regain one increment of charges; zero makes the rate
-    /// infinite. Charges start full and the timer at zero.
-    /// </summary>
-    public void Init(int iMaxCharges, float fCooldownTime, int iChargeIncr = 1, float primaryThreshold = 0.0f, float secondaryThreshold = 0.0f)
-    {
-        m_iMaxCharges = iMaxCharges;
-        m_iCurrentCharges = iMaxCharges;
-        m_fTimer = 0.0f;
-
-        // Stored as a rate so Process can scale the timer by elapsed time, e.g. 9 seconds gives
-        // 1/9 per second.
-        m_fRate = (1.0f / fCooldownTime);
-
-        m_iChargeIncrement = iChargeIncr;
-        m_isRecharging = false;
-
-        m_fPrimaryThreshold = primaryThreshold;
-        m_fSecondaryThreshold = secondaryThreshold;
-    }
-
-    public void SetCooldownTime(float newTime)
-    {
-        m_fRate = (1.0f / newTime);
-    }
-
-    public void Process(float fTimeStep, bool isRecharging = true, bool isOverheated = false)
-    {
-        // Nothing happens while full, so the timer keeps its last value until a charge is spent.
-        if (isRecharging && m_iCurrentCharges < m_iMaxCharges)
-        {
-            // A zero timer means the cycle has not started; the first call only arms it to 1 and
-            // takes no time off.
-            if (m_fTimer > 0)
-            {
-                m_fTimer -= fTimeStep * m_fRate;
-                if (m_fTimer <= 0)
-                {
-                    // Rearm for the next charge; leftover overshoot below zero is dropped, not
-                    // carried over.
-                    m_fTimer = 1.0f;
-                    // With an increment above one the count is capped, e.g. max 3, current 2,
-                    // increment 2 gives 3.
-                    m_iCurrentCharges = Mathf.Min(m_iMaxCharges, m_iCurrentCharges + m_iChargeIncrement);
-                    if ((m_RechargeAudio != null) && m_Parent != null)
-                    {
-                        PTAudio.GetInstance().Play(m_RechargeAudio, m_Parent.position, false);
-                    }
-                }
-
-                // Runs only on frames where the timer was already counting, so it fires once when
-                // the last charge lands.
-                if ((m_iCurrentCharges == m_iMaxCharges) && (m_CooldownReadyCallback != null))
-                {
-                    m_CooldownReadyCallback();
-                }
-            }
-            else
-            {
-                m_fTimer = 1.0f;
-            }
-        }
-
-        // Stored after recharging so the flags reflect this call even when no charge was added.
-        m_isRecharging = isRecharging;
-        m_isOverheated = isOverheated;
-    }
-
-    public int GetNumCharges()
-    {
-        return m_iCurrentCharges;
-    }
-
-    public int GetMaxCharges()
-    {
-        return m_iMaxCharges;
-    }
-
-    public float GetTimerValue()
-    {
-        return m_fTimer;
-    }
-
-    public void ConsumeCharge()
-    {
-        if (m_iCurrentCharges > 0)
-        {
-            --m_iCurrentCharges;
-        }
-    }
-
-    /// <summary>
-    /// Asking for more than are held empties the store instead of failing.
-    /// </summary>
-    public void ConsumeCharges(int iCount)
-    {
-        if (m_iCurrentCharges >= iCount)
-        {
-            m_iCurrentCharges -= iCount;
-        }
-        else
-        {
-            m_iCurrentCharges = 0;
-        }
-    }
-
-
-    /// <summary>
-    /// Guarantees one shot is available without touching the timer or raising the count above one.
-    /// </summary>
-    public void SetAtLeastOneCharge()
-    {
-        if (m_iCurrentCharges <= 0)
-        {
-            m_iCurrentCharges = 1;
-        }
-    }
-
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	public virtual void SetCrosshairState(bool isActive, Vector2 screenPos, float colorLerp, float overheatFactor=0.0f, float zoomTimer=-1.0f)
+	{
+		Game.GetInstance().GetHUD().SetCrosshairState(HUD.ECrosshairType.BattleCannon, isActive, screenPos, colorLerp, overheatFactor, zoomTimer, false);
+	}
+	
+	/////////////////////////////////////////////////////////////////////////////////////////////////////////////////
+	public virtual void OnEnterPause()
+	{
+	}
 }

@@ -835,7 +835,7 @@ public class PlayerCarapaceWeapon : MonoBehaviour
             mult        = 1f; // red
         }
 
-        Game.GetInstance().GetHUD().SetCrosshairState(HUD.ECrosshairType.LockOn, true, targetPos, mult, 0.0f, zoomTimer, false );
+        Game.GetInstance().GetHUD().SetCrosshairState(HUD.ECrosshairType.LockOn, true, (Vector2)targetPos, mult, 0.0f, zoomTimer, false );
     }
 
     //-------------------------------------------------------------------------

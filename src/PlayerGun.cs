@@ -2,15 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public enum GunAudioState
-{
-	Idle,
-	WarmUp,
-	Loop,
-	Tail,
-	Overheat
-}
-
 public class PlayerGun : MonoBehaviour
 {
     public float m_OverheatThreshold = 0.5f;

@@ -277,7 +277,7 @@ public class PlayerMovement
 	/// </summary>
 	private void UpdateWaitingForStopShootingToMove()
 	{
-		if (m_bWaitingToStopShootingToResumeSpeed && PlayerWeaponControl.GetInstance().State == PlayerWeaponControl.EFireState.NotFiring)
+		if (m_bWaitingToStopShootingToResumeSpeed && PlayerWeaponControl.GetInstance().State == WeaponControlState.Idle)
 		{
 			RequestSpeed(EPlayerMovementSpeed.Unpause);
 			m_bWaitingToStopShootingToResumeSpeed = false;

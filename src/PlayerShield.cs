@@ -71,7 +71,7 @@ public class PlayerShield : AttackableObject
 		float num2 = 9f;
 		if (equippedItem != null)
 		{
-			InventoryItemStats stats = equippedItem.GetStats();
+			ItemStats stats = equippedItem.GetStats();
 			num = (int)stats.m_fWeaponCapacity;
 			// Reload rate is divided by 1000 before being passed to the cooldown.
 			num2 = stats.m_fReloadRate / 1000f;

@@ -90,7 +90,7 @@ public class QuestTypeKillWithSpecificWeapon : QuestTypeBase
 				// other sources are skipped.
 				AttackInfo attackInfo = param2 as AttackInfo;
 				if (attackInfo != null &&
-					attackInfo.Source == EAttackSource.Player)
+					attackInfo.Source == AttackSource.Player)
 				{
 					// At most one slot can match a given attack, so the ORs never count a kill
 					// twice.

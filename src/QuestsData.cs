@@ -3,7 +3,6 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 using PT;
-using GX;
 
 public class QuestsData : PTXmlResource
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Server;
 
 //------------------------------------------------------------------------
 public class RecommendedFacebook : PTRecommendedActivityBase

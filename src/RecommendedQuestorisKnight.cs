@@ -86,7 +86,7 @@ public class RecommendedQuestorisKnight : PTRecommendedActivityBase
             return false;
         }
 
-        UnlockedDefinitions unlockDefs = GameData.GetInstance().GetUnlockDefs();
+        UnlockDefs unlockDefs = GameData.GetInstance().GetUnlockDefs();
 
         // The card hides once this unlock definition is owned.
         if ( unlockDefs.IsDefUnlocked( "premiumlivery_47" ) )

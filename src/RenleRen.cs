@@ -453,7 +453,7 @@ public class RenleRen
 	}
 
 	//============
-	public int GetInt(string strKey, int iDefault)
+	public int GetInt(string strKey, int iDefault = 0)
 	{
 		PTValue ptValue = null;
 		if (m_Data.TryGetValue(strKey, out ptValue))
@@ -504,7 +504,7 @@ public class RenleRen
 	}
 
 	//============
-	public bool GetBool(string strKey, bool bDefault)
+	public bool GetBool(string strKey, bool bDefault = false)
 	{
 		PTValue ptValue = null;
 		if (m_Data.TryGetValue(strKey, out ptValue))

@@ -22,7 +22,7 @@ public class RewardInstance
 
 	public int RandomSeed { get { return m_randomSeed; } }
 
-    public RewardInstance(string setId, int idx, int scalingLevel, int randomSeed)
+    public RewardInstance(string setId, int idx, int scalingLevel, int randomSeed = 0)
     {
 		m_def = null;
         m_rewardSetId = setId;

@@ -1084,7 +1084,7 @@ public class ScoreData
         m_currentData.m_loot.Add( item );
     }
     //=====================================
-    public static string FormatTimeString( float time, bool showHundredths, int monoSpace = 0, bool allowNegativeTime = false )
+    public static string FormatTimeString( float time, bool showHundredths = true, int monoSpace = 0, bool allowNegativeTime = false )
     {
         // The shared builder is cleared on every call. The returned string is a separate copy, but
         // calls must not overlap.

@@ -59,7 +59,7 @@ public class ShellEjector : MonoBehaviour
 	public void SetContinuousEjection(bool enabled)
 	{
 		// Below medium performance the call is ignored, leaving emission as it was.
-		if (PerformanceManager.GetPerformanceLevel() < PerformanceLevel.Medium) return;
+		if (PerformanceManager.GetPerformanceLevel() < EPerformanceLevel.Medium) return;
 
 		if (m_particles)
 		{

@@ -369,7 +369,7 @@ public class SupplyDrop : MonoBehaviour
   public static bool IsSupplyDropAvailable()
   {
     // Relies on the LimitStatus order: AtCap and every value after it block the supply drop.
-    if (GameData.GetInstance().GetInventory().GetLimitStatus() >= LimitStatus.AtCap)
+    if (GameData.GetInstance().GetInventory().GetLimitStatus() >= Inventory.LimitStatus.AtCap)
     {
       return false;
     }

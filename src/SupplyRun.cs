@@ -1,5 +1,4 @@
 using Facebook.MiniJSON;
-using PlayerTelleLin.Utilities;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

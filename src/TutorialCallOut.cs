@@ -1,5 +1,4 @@
 using System;
-using PlayerTelleLin.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using PTGame.Core;
 
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using PTGame.Core;
 
 
 public class UIActions_Missions : MonoBehaviour

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using PTGame.Core;
 
 
 // Controls UI for a button that can display an ad.

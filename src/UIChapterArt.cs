@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using PTGame.Core;
 
 
 [Serializable]
@@ -15,7 +14,7 @@ public class ChapterArtResource
     public PTAutocroppedImage.AtlasModes AtlasMode = PTAutocroppedImage.AtlasModes.Disabled;
     public PTAutocroppedImage.VerticalAlign ImageAlignV_PeriodicChallenge = PTAutocroppedImage.VerticalAlign.Top;
     public PTAutocroppedImage.VerticalAlign ImageAlignV_CampaignMapBanner = PTAutocroppedImage.VerticalAlign.Bottom;
-    public PTAutocroppedImage.VerticalAlign ImageAlignV_CampaignMapFull = PTAutocroppedImage.VerticalAlign.Middle;
+    public PTAutocroppedImage.VerticalAlign ImageAlignV_CampaignMapFull = PTAutocroppedImage.VerticalAlign.Center;
 }
 
 public class UIChapterArt : ScriptableObject

@@ -275,7 +275,7 @@ public class UICurrencyBar : MonoBehaviour
     /// <summary>
     /// The valour medal lock is left unchanged here.
     /// </summary>
-    public void LockDisplay(bool softCurrency, bool hardCurrency, bool xpBar)
+    public void LockDisplay(bool softCurrency, bool hardCurrency, bool xpBar = false)
     {
         m_lockedState.softCurrencyLocked = softCurrency;
         m_lockedState.hardCurrencyLocked = hardCurrency;

@@ -90,11 +90,11 @@ public class UICurrencySpew : MonoBehaviour
 			// the other coins.
 			if( instantaneous )
 			{
-				playSound 		= lastTemplate ? UICurrencySpewInstance.SpawnSound.WindAndEnd : UICurrencySpewInstance.SpawnSound.None;
+				playSound 		= lastTemplate ? UICurrencySpewInstance.SpawnSound.Heavy3D : UICurrencySpewInstance.SpawnSound.None;
 			}
 			else
 			{
-				playSound		= lastTemplate ? UICurrencySpewInstance.SpawnSound.WindAndEnd: UICurrencySpewInstance.SpawnSound.WindOnly;
+				playSound		= lastTemplate ? UICurrencySpewInstance.SpawnSound.Heavy3D: UICurrencySpewInstance.SpawnSound.Regular2D;
 				// Pitch rises with each coin. For example, the 12th coin, i=11, plays at about
 				// 1.37.
 				soundPitch		= (1.0f + (float)i / 30.0f);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PTGame.Core;
 
 
 class UIDebugEventFlash : MonoBehaviour

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
-using GameSparks.Api.Messages;
-using DarkTonic.MasterAudio;
 using System.Globalization;
 using System.IO;
 using TMPro;

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine.UI;
 using UnityEngine;
-using Home.HomeItems;
-using Home.Traction;
 
 /// <summary>
 /// Controls the dialog that is shown when the player is introduced to the collectables minigame

@@ -52,7 +52,7 @@ public class UIPeriodicChallengeButtonToolTip : PTUIToolTip
 
         // The serialized message type also picks which feature flag is checked: Multiplayer checks
         // FEATURE_MULTIPLAYER, anything else FEATURE_PERIODIC_CHALLENGE.
-        bool isFeatureUnlocked = GameData.GetInstance().IsFeatureUnlocked(m_unavailableForProgressType == PCTooltipUnavailableForProgressMsg.Multiplayer ? GameData.FeatureAccess.FEATURE_MULTIPLAYER : GameData.FeatureAccess.FEATURE_PERIODIC_CHALLENGE);
+        bool isFeatureUnlocked = GameData.GetInstance().IsFeatureUnlocked(m_unavailableForProgressType == PCTooltipUnavailableForProgressMsg.Multiplayer ? GameData.FeatureAccess.Multiplayer : GameData.FeatureAccess.DailyChallenge);
 
         // Order matters: the first matching branch wins, so progress gating hides every connection
         // or account problem, and being logged out hides any blocked activation status.

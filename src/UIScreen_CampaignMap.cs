@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using StateMachine;
 
 public class UIScreen_CampaignMap : UIScreenBase_Map
 {
@@ -108,7 +107,7 @@ public class UIScreen_CampaignMap : UIScreenBase_Map
 	public int NumberOfUnlockedChapters { get { return s_unlockedChapters; } }
 
 	// used when a screen pre-selects the mission
-	public static void SelectMissionBeforeEnter(string missionID, bool pinMapOnThisChapter, bool disableOtherMissions)
+	public static void SelectMissionBeforeEnter(string missionID, bool pinMapOnThisChapter, bool disableOtherMissions = false)
 	{
 		int missionIndex = GameData.GetInstance().GetLevelIndexByID(missionID);
 		UIActions_Missions.GetInstance().SetCurrentMission(missionIndex);
@@ -749,7 +748,7 @@ public class UIScreen_CampaignMap : UIScreenBase_Map
 						m_chapterPanels[i].gameObject.SetActive(true);
 					}
 
-					Texture2D tex = UIChapterArt.GetInstance().GetChapterArtResource_ForCampaign(isPatrolChapter ? 0 : i+1);
+					ChapterArtResource tex = UIChapterArt.GetInstance().GetChapterArtResource_ForCampaign(isPatrolChapter ? 0 : i+1);
 					m_chapterPanels[i].SetupImagery(tex);
 
 					// unlocked things (missions + patrols)

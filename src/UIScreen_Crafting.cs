@@ -357,7 +357,7 @@ public class UIScreen_Crafting : UIFrontEndScreen {
             // The drag hint shows until the tutorial pipeline holds two items, and not on tvOS or
             // its emulation.
             if( pipelineIndex != -1 && craftingData.GetNumFilledCraftingSlots( pipelineIndex ) < 2  ) {
-                if( !TORVOTEC.ControlsManager.OnOrEmulatingTVOS() ) {
+                if( !PT.ControlsManager.OnOrEmulatingTVOS() ) {
 
                     m_tutorialDragAnimation.SetActive( true );
                 }

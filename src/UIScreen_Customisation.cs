@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PTUIFramework.UIDialog;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -528,7 +527,7 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		}
 		else
 		{
-			if (this.m_LockedSelection.m_state == UnlockState.LongProgressLocked)
+			if (this.m_LockedSelection.m_state == UnlockState.ProgressLocked)
 			{
 				UnlockDef unlockDef = GameData.GetInstance().GetUnlockDefs().GetUnlockDef(this.m_LockedSelection.m_id);
 				string longProgressLockedText = unlockDef.GetLongProgressLockedText(this.m_LockedSelection.m_dispName);
@@ -626,7 +625,7 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		{
 			this.m_LockedSelection = new CustomisationLockedSelection(unlockState, id, dispName);
 		}
-		else if (unlockState == UnlockState.LongProgressLocked)
+		else if (unlockState == UnlockState.ProgressLocked)
 		{
 			this.m_LockedSelection = new CustomisationLockedSelection(unlockState, id, dispName);
 		}
@@ -858,7 +857,7 @@ public class UIScreen_Customisation : UIFrontEndScreen
 		if (selection != null)
 		{
 			global::KnightModel.MeshType knightMesh = customisationKnightState.KnightMesh;
-			if (selection.m_type == WargearLiveryData.Type.CUSTOMISABLE)
+			if (selection.m_type == WargearLiveryType.Customizable)
 			{
 				this.m_gdwg.ApplyStoredCustomisableLivery();
 				customisationKnightState.ApplyCustomisableLivery(true);

@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,12 +7,9 @@ using UnityEngine.UI;
 
 using TMPro;
 
-using GameSparks.Api.Requests;
-using GameSparks.Api.Responses;
 
 using UnityEngine.SceneManagement;
 
-using GameSparks.Core;
 
 using DeltaDNA;
 

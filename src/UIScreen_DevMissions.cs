@@ -48,7 +48,7 @@ public class UIScreen_DevMissions : UIScreen
 		// Determine all the levels which are enabled
 		for(int i = 0; i < iNumLevels; ++i)
 		{
-			LevelDef levelDef = gameData.GetLevel(i);
+			GameDataLevel levelDef = gameData.GetLevel(i);
 			if(levelDef.GetEnabled())
 			{
 				// Clones go under the template's parent with the template's scale and a zero local

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using GameSparks.Core;
 
 /// <summary>
 /// Screen for picking a multiplayer opponent from a fixed set of views, showing the player's stats
@@ -177,7 +176,7 @@ public class UIScreen_Multiplayer_SelectOpponent : UIFrontEndScreen
 
 				if (mustretry)
 				{
-					GameData.GetInstance().GetMultiplayerData().FetchOpponentList(CALLBACK_OnOpponentListReceived, forceRequest: true);
+					GameData.GetInstance().GetMultiplayerData().FetchOpponentList(CALLBACK_OnOpponentListReceived, clearExistingList: true);
 				}
 			}
 		}
@@ -464,7 +463,7 @@ public class UIScreen_Multiplayer_SelectOpponent : UIFrontEndScreen
 		// after the swap.
 		if (screenState == PTUIScreenState.ExitPending ||
 			screenState == PTUIScreenState.FadingOut ||
-			(screenState == PTUIScreenState.Off && PTUIScreenManager.GetInstance().GetNextScreen().GetName() != GetName()))
+			(screenState == PTUIScreenState.Inactive && PTUIScreenManager.GetInstance().GetNextScreen().GetName() != GetName()))
 		{
 			FrontEnd.GetInstance().DisableAllNPCKnightGameObjects();
 		}
@@ -580,7 +579,7 @@ public class UIScreen_Multiplayer_SelectOpponent : UIFrontEndScreen
 
 			GameData.GetInstance().GetMultiplayerData().FetchOpponentList(
 				CALLBACK_OnOpponentListReceived,
-				forceRequest: true);
+				clearExistingList: true);
 
 			// Refresh availability of rescanning with the video ad.
 			RefreshRescanBtnAvailable();

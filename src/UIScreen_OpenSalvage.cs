@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameSparks.Api.Requests;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -198,7 +198,7 @@ public class UIScreen_PatrolResultsScreen : UIScreen
         float salvagedAmount = 0.0f;
 
         salvagedAmount = m_results.m_softCurrencySalvagedBaseAmount;
-        if (m_achievedPatrolRank <= PatrolRank.RANK_3_STARS)
+        if (m_achievedPatrolRank <= PatrolRank.Rank3)
         {
             salvagedAmount *= m_results.m_softCurrencySalvagedRankMultiplier;
         }
@@ -213,7 +213,7 @@ public class UIScreen_PatrolResultsScreen : UIScreen
         }
 
 
-        if(m_achievedPatrolRank > PatrolRank.RANK_3_STARS)
+        if(m_achievedPatrolRank > PatrolRank.Rank3)
         {
             PatrolMultiplierRewardAnimData data = new PatrolMultiplierRewardAnimData();
 

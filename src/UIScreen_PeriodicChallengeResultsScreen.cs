@@ -150,7 +150,7 @@ public class UIScreen_PeriodicChallengeResultsScreen : UIScreen_PeriodicChalleng
     if(rankTier == c_invalidRank)
     {
       m_rank.text = GameText.Get("STR_DAILY_RANK_PROCESSING");
-      m_rankImg.sprite = UIIcons.GetInstance().GetChallengeRankIcon((int)UIIcons.ChallengeRank.Untier);
+      m_rankImg.sprite = UIIcons.GetInstance().GetChallengeRankIcon((int)EUIChallengeRank.Untier);
     }
     else if(rankTier < 1 || rankTier > UIIcons.GetInstance().m_ChallengeRanks.Count)//Invalid or no rank
     {

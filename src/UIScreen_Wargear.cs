@@ -221,7 +221,7 @@ public class UIScreen_Wargear : UIFrontEndScreen, IInventoryItemListParent
 		m_inventoryItemList.EnableDragAndDrop(true);
 
 		m_inventoryItemWindow.gameObject.SetActive(false);
-		m_inventoryItemList.SetMode(deployMode ? InventoryItemListMode.Deployment : InventoryItemListMode.Wargear);
+		m_inventoryItemList.SetMode(deployMode ? InventoryItemListMode.WargearWithRequirements : InventoryItemListMode.WargearNoRequirements);
 
 		m_selected = null;
 

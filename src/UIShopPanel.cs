@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
-using GameSparks.RT;
-using GameSparks.Core;
 using UnityEngine.UI;
-using GameSparks.Api.Messages;
 
 /// <summary>
 /// Shows one store item with name, price, discount badge, sale banner objects and an optional

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameSparks.Core;
 
 /// <summary>
 /// Supply-crate pack panel; price texts index PremiumPacks, so that list needs at least as many

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
-using GameSparks.RT;
-using GameSparks.Core;
 using UnityEngine.UI;
-using GameSparks.Api.Messages;
 
 /// <summary>
 /// Banner for a themed sale showing its best discount and a countdown; the theme reference selects

@@ -237,7 +237,7 @@ public class UnlockDef
 		}
 		if( m_achievementID != string.Empty )
 		{
-			FGUK.Achievement achievement = AchievementManager.GetInstance().GetAchievement(m_achievementID);
+			Achievement achievement = AchievementManager.GetInstance().GetAchievement(m_achievementID);
 			// An achievement the manager does not return does not lock.
 			if( achievement != null && !achievement.IsUnlocked )
 			{
@@ -281,7 +281,7 @@ public class UnlockDef
 		}
 		if( m_achievementID != string.Empty )
 		{
-			FGUK.Achievement achievement = AchievementManager.GetInstance().GetAchievement(m_achievementID);
+			Achievement achievement = AchievementManager.GetInstance().GetAchievement(m_achievementID);
 			if( achievement != null && !achievement.IsUnlocked )
 			{
 				return string.Format(GameText.Get("STR_REQUIRESACHIEVEMENTRED"), GameText.Get( achievement.Name ) );
@@ -317,7 +317,7 @@ public class UnlockDef
 		}
 		if( m_achievementID != string.Empty )
 		{
-			FGUK.Achievement achievement = AchievementManager.GetInstance().GetAchievement(m_achievementID);
+			Achievement achievement = AchievementManager.GetInstance().GetAchievement(m_achievementID);
 			if( achievement != null && !achievement.IsUnlocked )
 			{
 				return string.Format(GameText.Get("STR_REQUIRESSACHIEVEMENLONG"), itemName, GameText.Get( achievement.Name ) );

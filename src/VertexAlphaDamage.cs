@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class VertexAlphaDamage {
 
-	public static void Apply(MeshFilter m, Vector3 vWorldPos, float fRadius, float fStrength)
+	public static void Apply(MeshFilter m, Vector3 vWorldPos, float fRadius = 1f, float fStrength = 1f)
 	{
 	}
 }

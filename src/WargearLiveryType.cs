@@ -9,6 +9,7 @@ public enum WargearLiveryType {
 	/// <summary>
 	/// Rules for ItemSet differ from Customizable, even though it looks the same.
 	/// </summary>
-	ItemSet					// Looks like an ordinary customizable livery, but rules differ because
+	ItemSet,				// Looks like an ordinary customizable livery, but rules differ because
 							// it's an item set thing.
+	OOC						// Drawn as authored: no colouring, only the diffuse and specular maps (WargearTexturer).
 };

@@ -1,6 +1,5 @@
 using GooglePlayGames.Android;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.Events;
 using UnityEngine;
 
 namespace GooglePlayGames

@@ -1,0 +1,6 @@
+public enum AchievementRank
+{
+	Bronze,
+	Silver,
+	Gold
+}

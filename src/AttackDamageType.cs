@@ -1,0 +1,6 @@
+public enum AttackDamageType
+{
+	Piercing,
+	Single,
+	AOE
+}

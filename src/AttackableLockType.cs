@@ -1,0 +1,9 @@
+public enum AttackableLockType
+{
+	Default,
+	GroundTroop,
+	GroundFastMover,
+	LargeUnit,
+	Flying,
+	Projectile
+}

@@ -1,0 +1,9 @@
+public enum CharacterEffectOrientation
+{
+	X,
+	Y,
+	Z,
+	NegativeX,
+	NegativeY,
+	NegativeZ
+}

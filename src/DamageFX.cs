@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows the damage effect elements under an attackable as its health drops, and hides them again
+/// when it heals or respawns.
+/// </summary>
+public class DamageFX : MonoBehaviour
+{
+	private AttackableObject m_Owner;
+	private DamageFXElement[] m_Elements = new DamageFXElement[0];
+
+	public void Init(AttackableObject owner, AttackableObjectMaterials materials)
+	{
+		m_Owner = owner;
+		m_Elements = GetComponentsInChildren<DamageFXElement>(true);
+		Refresh();
+	}
+
+	/// <summary>
+	/// The attack may be null, as for melee damage; only the owner's health is read.
+	/// </summary>
+	public void OnAttacked(AttackInfo atk)
+	{
+		Refresh();
+	}
+
+	private void Refresh()
+	{
+		float fHealth = (m_Owner.GetInitialHP() > 0.0f) ? (m_Owner.GetHP() / m_Owner.GetInitialHP()) : 0.0f;
+		foreach (DamageFXElement element in m_Elements)
+		{
+			element.gameObject.SetActive(fHealth < element.HealthThreshold);
+		}
+	}
+}

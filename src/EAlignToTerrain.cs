@@ -1,0 +1,6 @@
+public enum EAlignToTerrain
+{
+	None,
+	FourPointTank,
+	FourPointWheeled
+}

@@ -1,0 +1,7 @@
+public enum EBHWeaponType
+{
+	Primary,
+	Secondary,
+	Tertiary,
+	Quaternary
+}

@@ -1,0 +1,5 @@
+public enum ECharacterAnimMode
+{
+	Mecanim_Shooting,
+	Legacy_Melee
+}

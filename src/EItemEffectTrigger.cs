@@ -1,0 +1,7 @@
+public enum EItemEffectTrigger
+{
+	AlwaysOn,
+	OnHit,
+	OnKill,
+	OnBlock
+}

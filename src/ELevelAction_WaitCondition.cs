@@ -1,0 +1,5 @@
+public enum ELevelAction_WaitCondition
+{
+	Time,
+	KeyEvent
+}

@@ -1,0 +1,9 @@
+public enum EMeleeOutcomeType
+{
+	ExtremelyEarly,
+	Early,
+	SlightlyEarly,
+	Hit,
+	Critical,
+	Late
+}

@@ -1,0 +1,8 @@
+public enum EMeleeTrackEvent
+{
+	Impact,
+	Audio,
+	StopLoopingAudio,
+	PlayerFX,
+	EnemyFX
+}

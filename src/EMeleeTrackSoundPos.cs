@@ -1,0 +1,8 @@
+public enum EMeleeTrackSoundPos
+{
+	PlayerWeapon,
+	PlayerBody,
+	EnemyWeapon,
+	EnemyBody,
+	EnemyCustom
+}

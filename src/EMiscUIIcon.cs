@@ -1,0 +1,7 @@
+/// <summary>
+/// Icons in UIIcons.m_Misc, by index.
+/// </summary>
+public enum EMiscUIIcon
+{
+	VIPToken
+}

@@ -1,0 +1,6 @@
+public enum EMissionDialogPosition
+{
+	Left,
+	Right,
+	Bottom
+}

@@ -1,0 +1,7 @@
+public enum EMissionDialogPositionTimeToLive
+{
+	None,
+	Short,
+	Medium,
+	Long
+}

@@ -1,0 +1,7 @@
+public enum EObjectiveAttackableEvent
+{
+	AttackableSpawned,
+	AttackableAttacked,
+	AttackableKilled,
+	AttackableDespawned
+}

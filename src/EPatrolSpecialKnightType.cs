@@ -1,0 +1,7 @@
+public enum EPatrolSpecialKnightType
+{
+	None,
+	RenegadeKnight,
+	Demon,
+	CustomPlayer
+}

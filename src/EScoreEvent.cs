@@ -1,0 +1,10 @@
+public enum EScoreEvent
+{
+	Kill,
+	SwiftDeath,
+	KillStreak,
+	KillBeforeSpawnUnits,
+	Melee,
+	Execution,
+	DropCombo
+}

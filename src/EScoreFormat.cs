@@ -1,0 +1,6 @@
+public enum EScoreFormat
+{
+	XP,
+	SoftCurr,
+	ValourMedal
+}

@@ -1,0 +1,7 @@
+public enum EShieldHitResult
+{
+	PassedThrough,
+	PartBlocked,
+	Blocked,
+	Impacted
+}

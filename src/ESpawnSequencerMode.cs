@@ -1,0 +1,5 @@
+public enum ESpawnSequencerMode
+{
+	StandardSequence,
+	ShuffleUntilKeyEvent
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Bits of a spawner's flags int.
+/// </summary>
+public enum ESpawnerFlag
+{
+	DestroyNPCKnight = 0x1
+}

@@ -1,0 +1,7 @@
+public enum ESpawnerState
+{
+	Start,
+	Ready,
+	Spawning,
+	Done
+}

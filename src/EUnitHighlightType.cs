@@ -1,0 +1,7 @@
+/// <summary>
+/// The value indexes UnitHighlightManager's highlight defs.
+/// </summary>
+public enum EUnitHighlightType
+{
+	BuffEnemy
+}

@@ -1,0 +1,6 @@
+public enum EWPCondition
+{
+	None,
+	HealthOver,
+	HealthUnder
+}

@@ -1,0 +1,8 @@
+public enum FSAction
+{
+	Anim,
+	SFX,
+	FX,
+	Destroy,
+	CharacterFX
+}

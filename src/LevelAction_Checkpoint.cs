@@ -1,0 +1,17 @@
+/// <summary>
+/// Marks the level checkpoint that a restart resumes from.
+/// </summary>
+[System.Serializable]
+public class LevelAction_Checkpoint : LevelAction
+{
+	protected override bool Process(float fTimeStep)
+	{
+		Game.GetInstance().GetLevelManager().CheckpointReached();
+		return true;
+	}
+
+	public override string GetEditorName()
+	{
+		return "Checkpoint";
+	}
+}

@@ -1,0 +1,14 @@
+/// <summary>
+/// Constants of the VIP system.
+/// </summary>
+public static class VIP_SystemConstants
+{
+	/// <summary>
+	/// VIP levels by their index in CoreValues.VIPBens; 0 is not VIP.
+	/// </summary>
+	public enum eVIPLevels
+	{
+		None = 0,
+		Initiate = 1
+	}
+}

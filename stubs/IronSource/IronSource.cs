@@ -1,0 +1,66 @@
+// Stand-in for the ironSource ads SDK: no ad is ever available; a show or load reports its failure through IronSourceEvents.
+using UnityEngine;
+
+public class IronSource
+{
+	private static IronSource s_agent = new IronSource();
+
+	public static IronSource Agent
+	{
+		get { return s_agent; }
+	}
+
+	public void init(string appKey, params string[] adUnits)
+	{
+		Debug.Log("IronSource: init " + string.Join(", ", adUnits) + " (no ads are served)");
+	}
+
+	public void setUserId(string userId)
+	{
+	}
+
+	public void validateIntegration()
+	{
+	}
+
+	public void onApplicationPause(bool isPaused)
+	{
+	}
+
+	public bool isInterstitialReady()
+	{
+		return false;
+	}
+
+	public void loadInterstitial()
+	{
+		IronSourceEvents.OnInterstitialAdLoadFailed(NoFill());
+	}
+
+	public void showInterstitial()
+	{
+		IronSourceEvents.OnInterstitialAdShowFailed(NoFill());
+	}
+
+	/// <summary>
+	/// The game only shows a video it was told is available, and none ever is.
+	/// </summary>
+	public void showRewardedVideo(string placementName = null)
+	{
+	}
+
+	public void showOfferwall()
+	{
+		IronSourceEvents.OnOfferwallShowFailed(NoFill());
+	}
+
+	public void getOfferwallCredits()
+	{
+		IronSourceEvents.OnGetOfferwallCreditsFailed(NoFill());
+	}
+
+	private static IronSourceError NoFill()
+	{
+		return new IronSourceError("No ad available");
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for Prime31's record of a Google Play purchase; the billing stand-in never makes one.
+namespace Prime31
+{
+	public class GooglePurchase
+	{
+		public string productId { get; set; }
+
+		public string originalJson { get; set; }
+
+		public string signature { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+// Stands in for the Unity engine: UnityEngine.ContextMenu (editor only).
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	public sealed class ContextMenu : Attribute
+	{
+		public ContextMenu(string itemName) { }
+	}
+}

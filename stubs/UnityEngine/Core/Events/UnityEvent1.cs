@@ -1,0 +1,20 @@
+// Stands in for the Unity engine: UnityEngine.Events.UnityEvent<T0>, an event with one argument.
+using System;
+
+namespace UnityEngine.Events
+{
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
+		public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
+
+		public void Invoke(T0 arg0)
+		{
+			foreach (Delegate call in Listeners())
+			{
+				((UnityAction<T0>)call)(arg0);
+			}
+		}
+	}
+}

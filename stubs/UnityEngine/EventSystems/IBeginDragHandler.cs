@@ -1,0 +1,8 @@
+// Stands in for the Unity engine: UnityEngine.EventSystems.IBeginDragHandler.
+namespace UnityEngine.EventSystems
+{
+	public interface IBeginDragHandler : IEventSystemHandler
+	{
+		void OnBeginDrag(PointerEventData eventData);
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for the Unity engine: UnityEngine.EventSystems.IEventSystemHandler, the mark of a UI event receiver.
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler
+	{
+	}
+}

@@ -1,0 +1,8 @@
+// Stands in for the Unity engine: AnimationBlendMode.
+namespace UnityEngine
+{
+	public enum AnimationBlendMode
+	{
+		Blend = 0
+	}
+}

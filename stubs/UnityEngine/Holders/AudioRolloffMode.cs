@@ -1,0 +1,8 @@
+// Stands in for the Unity engine: AudioRolloffMode.
+namespace UnityEngine
+{
+	public enum AudioRolloffMode
+	{
+		Logarithmic = 0
+	}
+}

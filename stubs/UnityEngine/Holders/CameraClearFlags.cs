@@ -1,0 +1,11 @@
+// Stands in for the Unity engine: CameraClearFlags.
+namespace UnityEngine
+{
+	public enum CameraClearFlags
+	{
+		Skybox = 1,
+		Color = 2,
+		SolidColor = 2,
+		Depth = 3
+	}
+}

@@ -1,0 +1,8 @@
+// Stands in for the Unity engine: ForceMode.
+namespace UnityEngine
+{
+	public enum ForceMode
+	{
+		Impulse = 1
+	}
+}

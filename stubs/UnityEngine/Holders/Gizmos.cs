@@ -1,0 +1,12 @@
+// Stands in for the Unity engine: Gizmos, the editor's scene drawings; nothing is drawn here.
+namespace UnityEngine
+{
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for the Unity engine: LightProbeGroup, a placed set of light probes.
+namespace UnityEngine
+{
+	public class LightProbeGroup : Behaviour
+	{
+	}
+}

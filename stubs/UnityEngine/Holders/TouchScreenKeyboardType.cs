@@ -1,0 +1,9 @@
+// Stands in for the Unity engine: TouchScreenKeyboardType.
+namespace UnityEngine
+{
+	public enum TouchScreenKeyboardType
+	{
+		Default = 0,
+		ASCIICapable = 1
+	}
+}

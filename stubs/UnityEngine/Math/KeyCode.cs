@@ -1,0 +1,15 @@
+// Stands in for the Unity engine: KeyCode, the keys that the game reads (Unity's values).
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		Escape = 27,
+		Space = 32,
+		E = 101,
+		P = 112,
+		R = 114,
+		RightShift = 303,
+		LeftShift = 304,
+		JoystickButton14 = 344
+	}
+}

@@ -1,0 +1,271 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The gameplay classes of issue 8: attackable units, key events, objectives, level actions, the
+/// camera manager and patrols.
+/// </summary>
+[Collection("Engine")]
+public class GameplayTests
+{
+	/// <summary>
+	/// A level action that notes when it runs.
+	/// </summary>
+	private class NoteAction : LevelAction
+	{
+		private List<string> m_Notes;
+		private string m_Note;
+
+		public NoteAction(List<string> notes, string note)
+		{
+			m_Notes = notes;
+			m_Note = note;
+		}
+
+		protected override bool Process(float fTimeStep)
+		{
+			m_Notes.Add(m_Note);
+			return true;
+		}
+	}
+
+	private static void ResetLevel()
+	{
+		EngineLoop.Reset();
+		AttackableObjectManager.Reset();
+		ObjectiveManager.GetInstance().Reset(false);
+	}
+
+	private static KeyEventListener AddListener(string listenerID, KeyEvent keyEvent)
+	{
+		KeyEventListener listener = new GameObject("Listener").AddComponent<KeyEventListener>();
+		listener.m_ListenerID = listenerID;
+		KeyEventManager.GetInstance().RegisterListener(listener);
+		listener.m_KeyEventList.GetKeyEvents().Add(keyEvent);
+		return listener;
+	}
+
+	private static KeyEvent_UnitDestroyed UnitDestroyedEvent(string eventID, string unitID)
+	{
+		KeyEvent_UnitDestroyed keyEvent = new KeyEvent_UnitDestroyed();
+		keyEvent.m_RefID = eventID;
+		keyEvent.UnitID = unitID;
+		return keyEvent;
+	}
+
+	private static AttackableObject AddUnit(string unitID)
+	{
+		AttackableObject unit = new GameObject("Unit").AddComponent<AttackableObject>();
+		unit.UnitID = unitID;
+		return unit;
+	}
+
+	private static AttackInfo EnemyShot(float fDamage)
+	{
+		AttackInfo atk = new AttackInfo(AttackType.Normal, AttackSource.Enemy, fDamage);
+		atk.SourceFaction = FactionType.DarkAngel;
+		return atk;
+	}
+
+	[Fact]
+	public void AttackTakesHealthAndKillRaisesTheKeyEventThatCompletesTheObjective()
+	{
+		ResetLevel();
+		AddListener("Level", UnitDestroyedEvent("GateDown", "Gate"));
+		Objective objective = new GameObject("Objective").AddComponent<Objective>();
+		objective.KeyEventListenerID = "Level";
+		objective.CompleteKeyEventID = "GateDown";
+		AttackableObject gate = AddUnit("Gate");
+		EngineLoop.Step();
+
+		gate.OnAttacked(EnemyShot(gate.GetInitialHP() * 0.25f));
+		EngineLoop.Step();
+
+		Assert.Equal(gate.GetInitialHP() * 0.75f, gate.GetHP(), 3);
+		Assert.Equal(EObjectiveState.Active, objective.GetState());
+
+		gate.OnAttacked(EnemyShot(gate.GetInitialHP()));
+		EngineLoop.Step();
+
+		Assert.True(gate.IsDead());
+		Assert.Equal(EObjectiveState.Success, objective.GetState());
+	}
+
+	[Fact]
+	public void ShotFromTheUnitsOwnFactionLeavesItsHealth()
+	{
+		ResetLevel();
+		AttackableObject unit = AddUnit("Boy");
+		AttackInfo friendlyFire = EnemyShot(unit.GetInitialHP());
+		friendlyFire.SourceFaction = unit.Faction;
+
+		unit.OnAttacked(friendlyFire);
+
+		Assert.Equal(unit.GetInitialHP(), unit.GetHP());
+	}
+
+	[Fact]
+	public void KillObjectiveCountsKillsOfItsUnitsOnlyAndFailsTheRestAtLevelEnd()
+	{
+		ResetLevel();
+		Objective kills = new GameObject("Kills").AddComponent<Objective>();
+		kills.UnitID = "Boy";
+		kills.KillCount = 2;
+		Objective protect = new GameObject("Protect").AddComponent<Objective>();
+		protect.UnitID = "Ally";
+		protect.Protect = true;
+		Objective unfinished = new GameObject("Unfinished").AddComponent<Objective>();
+		unfinished.UnitID = "Nob";
+		unfinished.KillCount = 1;
+		EngineLoop.Step();
+
+		AddUnit("Boy").OnAttacked(EnemyShot(100.0f));
+		AddUnit("Grot").OnAttacked(EnemyShot(100.0f));
+		Assert.Equal("1/2", kills.GetProgressString());
+
+		AddUnit("Boy").OnAttacked(EnemyShot(100.0f));
+		ObjectiveManager.GetInstance().OnLevelFinished();
+
+		Assert.Equal(EObjectiveState.Success, kills.GetState());
+		Assert.Equal(EObjectiveState.Success, protect.GetState());
+		Assert.Equal(EObjectiveState.Failure, unfinished.GetState());
+	}
+
+	[Fact]
+	public void ObjectiveWaitsIdleForItsStartEvent()
+	{
+		ResetLevel();
+		AddListener("Level", UnitDestroyedEvent("WaveDown", "Wave"));
+		Objective objective = new GameObject("Objective").AddComponent<Objective>();
+		objective.KeyEventListenerID = "Level";
+		objective.StartKeyEventID = "WaveDown";
+		AttackableObject wave = AddUnit("Wave");
+		EngineLoop.Step();
+
+		Assert.True(objective.IsIdle());
+
+		wave.Kill(AttackType.Normal, AttackSource.Environment);
+		EngineLoop.Step();
+
+		Assert.Equal(EObjectiveState.Active, objective.GetState());
+	}
+
+	[Fact]
+	public void LevelActionListRunsItsActionsInOrderWhenItsKeyEventFires()
+	{
+		ResetLevel();
+		AddListener("Level", UnitDestroyedEvent("BossDown", "Boss"));
+		List<string> notes = new List<string>();
+		LevelActionSequencer sequencer = new GameObject("Sequencer").AddComponent<LevelActionSequencer>();
+		sequencer.m_Trigger = SequencerTrigger.KeyEvent;
+		sequencer.m_KeyEventListenerID = "Level";
+		sequencer.m_KeyEventID = "BossDown";
+		LevelAction_Wait wait = new LevelAction_Wait();
+		wait.Duration = 0.5f;
+		sequencer.GetLevelActions().Add(new NoteAction(notes, "first"));
+		sequencer.GetLevelActions().Add(wait);
+		sequencer.GetLevelActions().Add(new NoteAction(notes, "second"));
+		AttackableObject boss = AddUnit("Boss");
+		EngineLoop.Run(5);
+
+		Assert.Empty(notes);
+
+		boss.Kill(AttackType.Normal, AttackSource.Environment);
+		EngineLoop.RunUntil(() => notes.Count > 0, 5);
+		float fFirstTime = Time.time;
+		Assert.True(EngineLoop.RunUntil(() => sequencer.IsFinished, 60));
+
+		Assert.Equal(new List<string> { "first", "second" }, notes);
+		Assert.True(Time.time - fFirstTime >= 0.5f);
+	}
+
+	[Fact]
+	public void SubscriberToAnEventTheListenerDoesNotHoldTakesItsDefaultAtOnce()
+	{
+		ResetLevel();
+		KeyEventListener listener = AddListener("Level", UnitDestroyedEvent("BossDown", "Boss"));
+		List<string> calls = new List<string>();
+		KeyEventSub_Cue sub = new KeyEventSub_Cue();
+		sub.SetEventID("NoSuchEvent");
+		string refID = string.Empty;
+
+		listener.Subscribe(sub, (object target, string param) => calls.Add("notify"), (object target, string param) => calls.Add("default"), ref refID);
+
+		Assert.Equal(new List<string> { "default" }, calls);
+		Assert.NotEqual(string.Empty, refID);
+	}
+
+	[Fact]
+	public void UnsubscribedCallbackIsNotCalledWhenTheEventFires()
+	{
+		ResetLevel();
+		KeyEventListener listener = AddListener("Level", UnitDestroyedEvent("BossDown", "Boss"));
+		AttackableObject boss = AddUnit("Boss");
+		List<string> calls = new List<string>();
+		KeyEventSub_Cue sub = new KeyEventSub_Cue();
+		sub.SetEventID("BossDown");
+		string kept = "kept";
+		string dropped = "dropped";
+		listener.Subscribe(sub, (object target, string param) => calls.Add("kept"), null, ref kept);
+		listener.Subscribe(sub, (object target, string param) => calls.Add("dropped"), null, ref dropped);
+		EngineLoop.Step();
+
+		listener.MarkUnsubscribe("BossDown", dropped, "Level");
+		boss.Kill(AttackType.Normal, AttackSource.Environment);
+		EngineLoop.Step();
+
+		Assert.Equal(new List<string> { "kept" }, calls);
+	}
+
+	[Fact]
+	public void CameraSwitchChangesTheCurrentGameCameraAndMovesTheMainCamera()
+	{
+		ResetLevel();
+		CameraManager camMgr = new GameObject("Cameras").AddComponent<CameraManager>();
+		camMgr.m_MainCamera = new GameObject("Main").AddComponent<Camera>();
+		CameraBase gameplayCam = AddCamera(camMgr, "GameplayCamera", new Vector3(0.0f, 5.0f, -10.0f));
+		CameraBase deathCam = AddCamera(camMgr, "DeathCamera", new Vector3(20.0f, 30.0f, 0.0f));
+
+		Assert.Same(gameplayCam, camMgr.GetCurrentGameCamera());
+
+		camMgr.SwitchGameCamera("DeathCamera", 0.0f);
+		camMgr.Process(Time.deltaTime);
+
+		Assert.Same(deathCam, camMgr.GetCurrentGameCamera());
+		Assert.Equal(deathCam.transform.position, camMgr.GetMainCamera().transform.position);
+
+		camMgr.SwitchGameCamera("NoSuchCamera", 0.0f);
+
+		Assert.Same(deathCam, camMgr.GetCurrentGameCamera());
+	}
+
+	[Fact]
+	public void CameraSwitchWithABlendTimeEasesFromTheOldView()
+	{
+		ResetLevel();
+		CameraManager camMgr = new GameObject("Cameras").AddComponent<CameraManager>();
+		camMgr.m_MainCamera = new GameObject("Main").AddComponent<Camera>();
+		AddCamera(camMgr, "GameplayCamera", Vector3.zero);
+		CameraBase deathCam = AddCamera(camMgr, "DeathCamera", new Vector3(10.0f, 0.0f, 0.0f));
+		camMgr.Process(0.1f);
+
+		camMgr.SwitchGameCamera("DeathCamera", 1.0f);
+		camMgr.Process(0.5f);
+		float fHalfway = camMgr.GetMainCamera().transform.position.x;
+		camMgr.Process(0.5f);
+
+		Assert.InRange(fHalfway, 1.0f, 9.0f);
+		Assert.Equal(deathCam.transform.position, camMgr.GetMainCamera().transform.position);
+	}
+
+	private static CameraBase AddCamera(CameraManager camMgr, string strName, Vector3 vPos)
+	{
+		GameObject camObj = new GameObject(strName);
+		camObj.transform.SetParent(camMgr.transform, false);
+		camObj.transform.position = vPos;
+		CameraBase cam = camObj.AddComponent<CameraBase>();
+		cam.m_CameraName = strName;
+		return cam;
+	}
+}
