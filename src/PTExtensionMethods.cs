@@ -50,7 +50,7 @@ public static class PTExtensionMethods
 		return new Vector2(vector.x, vector.y);
 	}
 
-	public static retType FindFirstOfType<retType, baseType> (this List<baseType> list) where retType : baseType
+	public static retType FindFirstOfType<retType> (this List<UnityEngine.EventSystems.IEventSystemHandler> list)
 	{
 		// Yields default(retType) when no element matches.
 		return (retType) list.Find (x => x is retType);

@@ -26,7 +26,7 @@ public class ServerRewardManager
 	/// FinishRewardingProcessNextPendingAward.
 	/// </summary>
 	private bool m_busyAwardingRewards = false;
-	private GSRewardsData m_currentPendingRewardBeingCollected = null;
+	private GSRewardsData m_currentPendingRewardBeingCollected = default;
 	
 	// failsafe for reward removal mechanics and application break / quit
     private string m_unconfirmedPendingRewardClaimedUID = string.Empty;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -446,7 +447,7 @@ public class UIActions : MonoBehaviour
 	public void ScrapWorstItems()
 	{
 		Inventory inventory = GameData.GetInstance().GetInventory();
-		System.Collections.Generic.List<InventoryItem> candidates = inventory.GetAllItems().FindAll(item => !item.IsEquipped() && !item.IsCrate());
+		List<InventoryItem> candidates = inventory.GetAllItems().FindAll(item => !item.IsEquipped() && !item.IsCrate());
 		candidates.Sort((a, b) => a.CalcGearScore().CompareTo(b.CalcGearScore()));
 
 		for (int i = 0; i < candidates.Count && !inventory.UpdateAndCheckLimitStatus(Inventory.LimitStatus.Hard); i++)

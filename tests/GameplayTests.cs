@@ -30,11 +30,16 @@ public class GameplayTests
 		}
 	}
 
+	/// <summary>
+	/// A clean engine with the level's audio and unit highlight managers, which a kill reports to.
+	/// </summary>
 	private static void ResetLevel()
 	{
 		EngineLoop.Reset();
 		AttackableObjectManager.Reset();
 		ObjectiveManager.GetInstance().Reset(false);
+		new GameObject("Audio").AddComponent<PTAudio>();
+		new GameObject("Highlights").AddComponent<UnitHighlightManager>();
 	}
 
 	private static KeyEventListener AddListener(string listenerID, KeyEvent keyEvent)

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -9,8 +11,19 @@ using Xunit;
 /// The joins of issue 4: names that data, callers and declarations now share.
 /// </summary>
 [Collection("Engine")]
-public class JoinsTests
+public class JoinsTests : IDisposable
 {
+	public JoinsTests()
+	{
+		EngineLoop.Reset();
+		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "joins-tests-" + Guid.NewGuid().ToString("N")));
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+	}
+
 	[Fact]
 	public void InterventionTriggerNamedInDataChecksThePlayersLevel()
 	{
@@ -20,6 +33,7 @@ public class JoinsTests
 			"<TriggerType>PlayerLessThanRequiredLevel</TriggerType><Data>{0}</Data>" +
 			"</InterventionTrigger></Triggers></TriggerConditions></Intervention>";
 
+		StartNewGame();
 		Intervention belowLevel = ReadIntervention(string.Format(xml, int.MaxValue));
 		Intervention levelZero = ReadIntervention(string.Format(xml, 0));
 		belowLevel.SetUpCheckAndActionFunctions();
@@ -32,7 +46,6 @@ public class JoinsTests
 	[Fact]
 	public void FrontEndUsageLoadsContentAndOverlayGroupsButNoMissionMenus()
 	{
-		EngineLoop.Reset();
 		List<string> loaded = new List<string>();
 		SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
 
@@ -49,7 +62,6 @@ public class JoinsTests
 	[Fact]
 	public void UpgradeProgressBarGlidesFromEmptyToFull()
 	{
-		EngineLoop.Reset();
 		GameObject go = new GameObject("UpgradeProgressBar");
 		Image image = go.AddComponent<Image>();
 		PTTweenFillImage bar = go.AddComponent<PTTweenFillImage>();
@@ -74,6 +86,22 @@ public class JoinsTests
 		Assert.Equal(3, saveData.GetInt("Patrol.InitialPatrolSetupCount"));
 		Assert.Equal(0, saveData.GetInt("SaveVersion"));
 		Assert.False(saveData.GetBool("HaveBeenInFrontEnd"));
+	}
+
+	/// <summary>
+	/// A fresh game on a one-mission campaign with no patrols, which the local server file cache provides.
+	/// </summary>
+	static void StartNewGame()
+	{
+		ServerFileLocalCacheManager.Create();
+		ServerFileLocalCacheManager.P_cInstance.SaveFileToLocalCache("GameData", new MemoryStream(Encoding.UTF8.GetBytes(
+			"<GameData><Chapter ID='CH0' Available='1'><Level ID='FD01'/></Chapter><Chapter ID='PATROLS' Available='1' Patrol='1'/>" +
+			"<Level ID='FD01' Enabled='1'><Challenge ID='Story' Type='Story'/></Level></GameData>")));
+		if (GameData.IsInitialised())
+		{
+			GameData.GetInstance().ResetToDefaults();
+		}
+		GameData.GetInstance();
 	}
 
 	static Intervention ReadIntervention(string xml)

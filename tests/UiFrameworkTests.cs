@@ -159,6 +159,7 @@ public class UiFrameworkTests : IDisposable
 
 		PTUIDialogManager.QueueDialog(PTUIDialogManager.GetListedDialog("UIDialog_First"));
 		PTUIDialogManager.QueueDialog(second, PTUIDialogManager.BackgroundMode.Solid, 0.5f);
+		EngineLoop.Run(30);
 		Assert.True(first.IsOpen());
 		Assert.False(second.IsOpen());
 		Assert.True(PTUIDialogManager.IsDialogQueued());

@@ -1,19 +1,27 @@
 // Stands in for the Unity engine: UnityEngine.Resources, reading the Resources folder beside the build output.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
 	/// <summary>
 	/// Loads assets from the Resources folder beside the running assembly (AppContext.BaseDirectory/Resources). A
-	/// .xml/.txt/.json/.bytes/.csv file becomes a TextAsset; anything else (prefabs, textures, ScriptableObjects,
-	/// sounds) has no file here and loads as null, as a missing asset does. The path matches without regard to case.
+	/// .xml/.txt/.json/.bytes/.csv file becomes a TextAsset. A ScriptableObject comes from a .asset file holding JSON,
+	/// {"class": "&lt;class name&gt;", "fields": {"&lt;serialized field&gt;": value, ...}}: the instance gets those fields
+	/// (strings, numbers, bools, enums by name, arrays and lists of those and of [Serializable] classes as JSON
+	/// objects), then Awake and OnEnable, as Unity deserializes an asset before waking it. Anything else (prefabs,
+	/// textures, sounds) has no file here and loads as null, as a missing asset does. The path matches without regard
+	/// to case; each asset loads once and is handed out again.
 	/// </summary>
 	public class Resources
 	{
 		static readonly string[] s_textExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
-		static readonly Dictionary<string, TextAsset> s_cache = new Dictionary<string, TextAsset>(StringComparer.OrdinalIgnoreCase);
+		const BindingFlags k_declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
 		static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
@@ -21,23 +29,30 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			if (path == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+			if (path == null)
 			{
 				return null;
 			}
-			TextAsset asset;
-			if (s_cache.TryGetValue(path, out asset))
+			Object asset;
+			if (!s_cache.TryGetValue(path, out asset))
 			{
-				return asset;
+				string file = FindFile(path);
+				if (file != null)
+				{
+					asset = new TextAsset(file, true);
+				}
+				else
+				{
+					file = FindEntry(Root, path + ".asset", false);
+					asset = file != null ? LoadScriptableObject(file) : null;
+				}
+				if (asset == null)
+				{
+					return null;
+				}
+				s_cache[path] = asset;
 			}
-			string file = FindFile(path);
-			if (file == null)
-			{
-				return null;
-			}
-			asset = new TextAsset(file, true);
-			s_cache[path] = asset;
-			return asset;
+			return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
 		}
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -62,7 +77,7 @@ namespace UnityEngine
 
 		public static void UnloadAsset(Object assetToUnload)
 		{
-			foreach (KeyValuePair<string, TextAsset> pair in s_cache)
+			foreach (KeyValuePair<string, Object> pair in s_cache)
 			{
 				if (ReferenceEquals(pair.Value, assetToUnload))
 				{
@@ -75,6 +90,108 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_cache.Clear();
+		}
+
+		/// <summary>A ScriptableObject from a .asset file (see the class summary).</summary>
+		static ScriptableObject LoadScriptableObject(string file)
+		{
+			using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+			{
+				string className = doc.RootElement.GetProperty("class").GetString();
+				Type type = FindType(className);
+				if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type))
+				{
+					throw new InvalidDataException(file + ": '" + className + "' is no ScriptableObject class.");
+				}
+				ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+				so.name = Path.GetFileNameWithoutExtension(file);
+				JsonElement fields;
+				if (doc.RootElement.TryGetProperty("fields", out fields))
+				{
+					SetFields(so, fields, file);
+				}
+				Lifecycle.Call(so, Lifecycle.FindMethod(type, "Awake", 0));
+				Lifecycle.Call(so, Lifecycle.FindMethod(type, "OnEnable", 0));
+				return so;
+			}
+		}
+
+		static Type FindType(string name)
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type type = assembly.GetType(name, false);
+				if (type != null)
+				{
+					return type;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>Sets each named field, declared in the object's class or a base class, to its JSON value.</summary>
+		static void SetFields(object target, JsonElement fields, string file)
+		{
+			foreach (JsonProperty property in fields.EnumerateObject())
+			{
+				FieldInfo field = null;
+				for (Type t = target.GetType(); t != null && field == null; t = t.BaseType)
+				{
+					field = t.GetField(property.Name, k_declared);
+				}
+				if (field == null)
+				{
+					throw new InvalidDataException(file + ": " + target.GetType().Name + " has no field '" + property.Name + "'.");
+				}
+				field.SetValue(target, ReadValue(property.Value, field.FieldType, file));
+			}
+		}
+
+		static object ReadValue(JsonElement value, Type type, string file)
+		{
+			if (value.ValueKind == JsonValueKind.Null)
+			{
+				return type.IsValueType ? Activator.CreateInstance(type) : null;
+			}
+			if (type == typeof(string))
+			{
+				return value.GetString();
+			}
+			if (type == typeof(bool))
+			{
+				return value.GetBoolean();
+			}
+			if (type.IsEnum)
+			{
+				return Enum.Parse(type, value.GetString());
+			}
+			if (type.IsPrimitive || type == typeof(decimal))
+			{
+				return Convert.ChangeType(value.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
+			}
+			if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+			{
+				Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+				foreach (JsonElement item in value.EnumerateArray())
+				{
+					list.Add(ReadValue(item, elementType, file));
+				}
+				if (!type.IsArray)
+				{
+					return list;
+				}
+				Array array = Array.CreateInstance(elementType, list.Count);
+				list.CopyTo(array, 0);
+				return array;
+			}
+			if (value.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false))
+			{
+				object instance = Activator.CreateInstance(type, true);
+				SetFields(instance, value, file);
+				return instance;
+			}
+			throw new InvalidDataException(file + ": a value of type " + type.Name + " can't be read from " + value.ValueKind + ".");
 		}
 
 		static string FindFile(string path)

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The front end's screens and their parts (issue 9), driven as the game drives them: every front
+/// end screen that ScreenGroups registers, entered by name in the front end that the start's scene
+/// table builds; the daily reward dialog that DailyRewards opens over Home; the wargear item
+/// comparison; and the knight's name entry.
+/// </summary>
+[Collection("Engine")]
+public class FrontEndTests : IDisposable
+{
+	private const string k_groupScene = "UIScreenGroup_FrontEndTest";
+
+	private const string k_gameDataXml =
+		"<GameData>" +
+		"<Chapter ID='CH0' Available='1'><Level ID='FD01'/></Chapter>" +
+		"<Chapter ID='CH1' Available='1'><Level ID='RS01'/></Chapter>" +
+		"<Chapter ID='PATROLS' Available='1' Patrol='1'/>" +
+		"<Level ID='FD01' Enabled='1'><Challenge ID='Story' Type='Story'/></Level>" +
+		"<Level ID='RS01' Enabled='1'><Challenge ID='Story' Type='Story'/></Level>" +
+		"</GameData>";
+
+	/// <summary>
+	/// A reward set a day, each of soft currency.
+	/// </summary>
+	private const string k_rewardSystemXml =
+		"<RewardSystem>" +
+		"<RewardSet ID='Day1'><Currency Type='Soft' Count='100'/></RewardSet>" +
+		"<RewardSet ID='Day2'><Currency Type='Soft' Count='250'/></RewardSet>" +
+		"</RewardSystem>";
+
+	private readonly string m_rewardSystemFile = Path.Combine(AppContext.BaseDirectory, "Resources", "RewardSystem.xml");
+	private bool m_wroteRewardSystem = false;
+
+	public FrontEndTests()
+	{
+		EngineLoop.Reset();
+		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "frontend-tests-" + Guid.NewGuid().ToString("N")));
+	}
+
+	public void Dispose()
+	{
+		PTUIScreenManager.UnloadScreenGroups(0);
+		EngineLoop.Reset();
+		if (m_wroteRewardSystem)
+		{
+			File.Delete(m_rewardSystemFile);
+		}
+	}
+
+	private static GameData StartNewGame()
+	{
+		ServerFileLocalCacheManager.Create();
+		ServerFileLocalCacheManager.P_cInstance.SaveFileToLocalCache("GameData", new MemoryStream(Encoding.UTF8.GetBytes(k_gameDataXml)));
+		if (GameData.IsInitialised())
+		{
+			GameData.GetInstance().ResetToDefaults();
+		}
+		return GameData.GetInstance();
+	}
+
+	private static T AddChild<T>(Transform parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go.AddComponent<T>();
+	}
+
+	private static T LoadSceneWith<T>() where T : Component
+	{
+		SceneManager.RegisterScene(k_groupScene, typeof(T));
+		EngineLoop.LoadFirstScene(k_groupScene);
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	private static void SetField(object target, Type owner, string field, object value)
+	{
+		owner.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	private static T GetField<T>(object target, string field)
+	{
+		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	/// <summary>
+	/// The screen names that ScreenGroups registers for the front end: every group but the
+	/// in-game ones (on the Menus layer only).
+	/// </summary>
+	private static List<string> GetRegisteredFrontEndScreens()
+	{
+		PTUIScreenManager.CreateInstanceIfRequired();
+		List<string> screens = new List<string>();
+		FieldInfo groupsField = typeof(PTUIScreenManager).GetField("s_ScreenGroups", BindingFlags.Static | BindingFlags.NonPublic);
+		foreach (object group in (System.Collections.IEnumerable)groupsField.GetValue(null))
+		{
+			string[] names = (string[])group.GetType().GetField("astrScreens").GetValue(group);
+			int usage = (int)group.GetType().GetField("iUsageFlags").GetValue(group);
+			if (names != null && usage != PTUIScreenManager.UIScreenLayers.Menus)
+			{
+				screens.AddRange(names);
+			}
+		}
+		return screens;
+	}
+
+	[Fact]
+	public void EveryFrontEndScreenEntersByNameFilledFromThePlayersData()
+	{
+		GameData game = StartNewGame();
+		game.GetPlayerData().SetDoneNameEntry();
+		game.GetPlayerData().SetKnightName("Sir Gareth");
+		List<string> errors = new List<string>();
+		Application.logMessageReceived += (message, stackTrace, type) =>
+		{
+			if (type == LogType.Exception || type == LogType.Error)
+			{
+				errors.Add(message);
+			}
+		};
+
+		Scenes.Register();
+		EngineLoop.LoadFirstScene(Global.SCENE_FRONT_END);
+		PTUIScreenManager manager = PTUIScreenManager.GetInstance();
+		Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300));
+		Assert.Equal("Home", manager.GetCurrentScreen().GetName());
+
+		List<string> screens = GetRegisteredFrontEndScreens();
+		Assert.Contains("Wargear", screens);
+		foreach (string screenName in screens)
+		{
+			PTUIScreenManager.ActivateScreen(screenName);
+			bool entered = EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetName() == screenName
+				&& manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300);
+			Assert.True(entered, screenName + " did not become the active screen");
+			Assert.True(errors.Count == 0, screenName + ": " + string.Join("; ", errors));
+
+			if (screenName == "ViewKnight")
+			{
+				KnightProfileBasicInfo info = manager.GetCurrentScreen().GetComponentInChildren<KnightProfileBasicInfo>();
+				Assert.Equal("Sir Gareth", GetField<DrateLinMeshPro>(info, "m_knightName").text);
+				Assert.Equal(game.GetPlayerData().GetCurrentLevel().ToString(), GetField<DrateLinMeshPro>(info, "m_level").text);
+			}
+		}
+	}
+
+	[Fact]
+	public void DailyRewardsDialogShowsTodaysRewardOnHome()
+	{
+		if (!File.Exists(m_rewardSystemFile))
+		{
+			File.WriteAllText(m_rewardSystemFile, k_rewardSystemXml);
+			m_wroteRewardSystem = true;
+		}
+		GameData game = StartNewGame();
+		// Yesterday's reward was taken; the next query is due.
+		game.GetPlayerData().DR_SetLastRewardIndex_Reg(1);
+
+		UIDialog_DailyRewards dialog = null;
+		SceneManager.RegisterScene(k_groupScene, () =>
+		{
+			GameObject root = new GameObject(k_groupScene);
+			root.AddComponent<PTUIScreenGroup>();
+			AddChild<PTUIScreen>(root.transform, "Home").ScreenName = "Home";
+			dialog = AddChild<UIDialog_DailyRewards>(root.transform, "UIDialog_DailyRewards");
+			dialog.gameObject.SetActive(false);
+
+			DailyRewards dailyRewards = new GameObject("DailyRewards").AddComponent<DailyRewards>();
+			List<PTDailyRewardsList.DailyRewardInfo> days = new List<PTDailyRewardsList.DailyRewardInfo>
+			{
+				new PTDailyRewardsList.DailyRewardInfo() { RewardID = "Day1" },
+				new PTDailyRewardsList.DailyRewardInfo() { RewardID = "Day2" },
+			};
+			SetField(dailyRewards, typeof(PTDailyRewardsManager), "m_starterWeekRewardsList", new PTDailyRewardsList(days));
+		});
+		EngineLoop.LoadFirstScene(k_groupScene);
+		PTUIScreenManager.ActivateScreen("Home", PTUIScreenActivate.SkipFadeIn);
+		Assert.True(EngineLoop.RunUntil(() => PTUIScreenManager.GetInstance().GetCurrentScreen()?.GetState() == PTUIScreenState.Active, 30));
+
+		DailyRewards.GetInstance().OnHitTriggerPoint();
+		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() == dialog, 30));
+
+		Assert.True(dialog.IsPopulated);
+		Assert.Equal("2", GetField<DrateLinMeshPro>(dialog, "m_dayText").text);
+		UIRewardView todaysReward = GetField<UIRewardView>(dialog, "m_todaysReward");
+		Assert.True(todaysReward.gameObject.activeSelf);
+		Assert.True(todaysReward.m_currencyGroup.activeSelf);
+		Assert.Contains("250", todaysReward.m_currencyText.text);
+		Assert.True(GetField<PTUIScreenButton>(dialog, "m_claimButton").interactable);
+	}
+
+	[Fact]
+	public void ItemComparisonGivesTheStatDifferences()
+	{
+		StartNewGame();
+		ItemComparison comparison = LoadSceneWith<ItemComparison>();
+		InventoryItem selected = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 3);
+		selected.SetSubType(ItemSubType.Helm);
+		selected.GetStats().m_fStrength = 15;
+		selected.GetStats().m_fToughness = 4;
+		InventoryItem equipped = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 3);
+		equipped.SetSubType(ItemSubType.Helm);
+		equipped.GetStats().m_fStrength = 10;
+		equipped.GetStats().m_fToughness = 7;
+
+		comparison.Compare(selected, equipped);
+
+		// Type, gear score and quality, then the stats either item has.
+		string[] differences = comparison.m_differences.text.Split('\n');
+		Assert.Equal(5, differences.Length);
+		Assert.Equal(new[] { "", "", "" }, new[] { differences[0], differences[1], differences[2] });
+		Assert.EndsWith("+5</color>", differences[3]);
+		Assert.EndsWith("-3</color>", differences[4]);
+		Assert.NotEqual(differences[3].Substring(0, differences[3].IndexOf('>')), differences[4].Substring(0, differences[4].IndexOf('>')));
+	}
+
+	[Fact]
+	public void NameEntryRefusesABlankNameAndKeepsAGoodOne()
+	{
+		GameDataPlayer player = StartNewGame().GetPlayerData();
+		KnightNameInput nameInput = LoadSceneWith<KnightNameInput>();
+		string defaultName = player.GetKnightName();
+
+		Assert.False(nameInput.SubmitName("   "));
+		Assert.Equal(defaultName, player.GetKnightName());
+		Assert.True(GetField<GameObject>(nameInput, "m_blankNameMessage").activeSelf);
+
+		Assert.True(nameInput.SubmitName("  Sir Gareth "));
+		Assert.Equal("Sir Gareth", player.GetKnightName());
+		Assert.Equal("Sir Gareth", GetField<DrateLinMeshPro>(nameInput, "m_nameText").text);
+		Assert.False(GetField<GameObject>(nameInput, "m_blankNameMessage").activeSelf);
+	}
+}
