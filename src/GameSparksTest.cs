@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using GameSparks.Core;
-using UnityEngine.SocialPlatforms;
 using System.Collections.Generic;
 using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;

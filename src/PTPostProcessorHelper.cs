@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEditor;
 using System.IO;
 using System;
 

@@ -12,10 +12,11 @@ namespace UnityEngine
 	/// Loads assets from the Resources folder beside the running assembly (AppContext.BaseDirectory/Resources). A
 	/// .xml/.txt/.json/.bytes/.csv file becomes a TextAsset. A ScriptableObject comes from a .asset file holding JSON,
 	/// {"class": "&lt;class name&gt;", "fields": {"&lt;serialized field&gt;": value, ...}}: the instance gets those fields
-	/// (strings, numbers, bools, enums by name, arrays and lists of those and of [Serializable] classes as JSON
-	/// objects), then Awake and OnEnable, as Unity deserializes an asset before waking it. Anything else (prefabs,
-	/// textures, sounds) has no file here and loads as null, as a missing asset does. The path matches without regard
-	/// to case; each asset loads once and is handed out again.
+	/// (strings, numbers, bools, enums by name, arrays and lists of those, structs such as a colour and
+	/// [Serializable] classes as JSON objects of their fields; {} for an engine object, e.g. a material, gives a
+	/// blank one, as missing art), then Awake and OnEnable, as Unity deserializes an asset before waking it.
+	/// Anything else (prefabs, textures, sounds) has no file here and loads as null, as a missing asset does. The
+	/// path matches without regard to case; each asset loads once and is handed out again.
 	/// </summary>
 	public class Resources
 	{
@@ -185,13 +186,34 @@ namespace UnityEngine
 				list.CopyTo(array, 0);
 				return array;
 			}
-			if (value.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false))
+			if (value.ValueKind == JsonValueKind.Object && typeof(Object).IsAssignableFrom(type))
+			{
+				return BlankObject(type, file);
+			}
+			if (value.ValueKind == JsonValueKind.Object && (type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false)))
 			{
 				object instance = Activator.CreateInstance(type, true);
 				SetFields(instance, value, file);
 				return instance;
 			}
 			throw new InvalidDataException(file + ": a value of type " + type.Name + " can't be read from " + value.ValueKind + ".");
+		}
+
+		/// <summary>
+		/// A blank engine object of this type (missing art, e.g. a material with no shader): made with no arguments,
+		/// or with nulls for a constructor that takes no object of its own type.
+		/// </summary>
+		static Object BlankObject(Type type, string file)
+		{
+			foreach (ConstructorInfo ctor in type.GetConstructors())
+			{
+				ParameterInfo[] parameters = ctor.GetParameters();
+				if (Array.TrueForAll(parameters, p => !p.ParameterType.IsValueType && !p.ParameterType.IsAssignableFrom(type)))
+				{
+					return (Object)ctor.Invoke(new object[parameters.Length]);
+				}
+			}
+			throw new InvalidDataException(file + ": no blank " + type.Name + " can be made.");
 		}
 
 		static string FindFile(string path)
