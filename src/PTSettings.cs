@@ -9,9 +9,10 @@ public class PTSettings : ScriptableObject
 	private static PTSettings s_instance = null;
 
 	/// <summary>
-	/// Version shown to players and compared with the server's, "major.minor.bugfix".
+	/// Version shown to players and compared with the server's, "major.minor.bugfix". Saves carry it in
+	/// their header, and PTDataEncryption takes only majors 5 to 9 as this game's.
 	/// </summary>
-	public string ReleaseVersion = "1.0.0";
+	public string ReleaseVersion = "5.0.0";
 
 	/// <summary>
 	/// The store build number.

@@ -21,7 +21,7 @@ public class ServerFileLocalCacheManager
 		"CoreValues",
 		"QuestsData",
 		"InterventionData",
-		"InappPurchases",
+		"InAppPurchases",
 		"ScoreDefs",
 		"UnlockDefs",
 		"CodexData",

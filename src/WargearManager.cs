@@ -33,7 +33,7 @@ public class WargearManager : MonoBehaviour
     {
         // Slot enum value 0 is not a real slot, so slot index i maps to ItemSlot i + 1 throughout
         // this class; e.g. 11 enum values give 10 slot states.
-        int slotCount = Enum.GetValues(typeof(ItemSlot)).Length - 1;
+        int slotCount = (int)ItemSlot.Weapon_Melee;
         m_slotState = new WargearSlotState[slotCount];
 
         WargearDatabase db = WargearDatabase.GetInstance();
@@ -64,7 +64,7 @@ public class WargearManager : MonoBehaviour
     {
         WargearDatabase db = WargearDatabase.GetInstance();
 
-        int slotCount = Enum.GetValues(typeof(ItemSlot)).Length - 1;
+        int slotCount = (int)ItemSlot.Weapon_Melee;
 
         if (m_texturer == null)
         {

@@ -1,6 +1,4 @@
 // Stand-in for the ironSource ads SDK: no ad is ever available; a show or load reports its failure through IronSourceEvents.
-using UnityEngine;
-
 public class IronSource
 {
 	private static IronSource s_agent = new IronSource();
@@ -12,7 +10,6 @@ public class IronSource
 
 	public void init(string appKey, params string[] adUnits)
 	{
-		Debug.Log("IronSource: init " + string.Join(", ", adUnits) + " (no ads are served)");
 	}
 
 	public void setUserId(string userId)

@@ -9,8 +9,9 @@ namespace UnityEngine
 	/// What Unity's scene loader would give from the scene file (the art and the wiring), here as blank
 	/// placeholders. For each serialized field (public and not [NonSerialized], or [SerializeField]) declared in a
 	/// component's own classes (not in the engine's) that is null: a GameObject field gets a blank active child named
-	/// after the field; a field of a concrete Component type (not the bare Component/Behaviour/MonoBehaviour) a child with that component; a [Serializable] class
-	/// a default instance whose fields are filled the same way; an array an empty array, a List an empty list, a
+	/// after the field; a field of a concrete Component type (not the bare Component/Behaviour/MonoBehaviour) a child with that component; a
+	/// ScriptableObject type (an asset the scene names) a blank instance; a [Serializable] class a default instance (the
+	/// last two with their fields filled the same way); an array an empty array, a List an empty list, a
 	/// string "". Placeholders are scene objects and are filled in turn, down to a depth of 3.
 	/// </summary>
 	internal static class SceneFieldFiller
@@ -94,6 +95,13 @@ namespace UnityEngine
 					return null;
 				}
 				return NewChild(name, owner).AddComponent(type);
+			}
+			if (nesting < k_maxNesting && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+			{
+				ScriptableObject asset = ScriptableObject.CreateInstance(type);
+				asset.name = name;
+				FillFields(asset, owner, nesting + 1);
+				return asset;
 			}
 			if (nesting < k_maxNesting && IsSerializableClass(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
