@@ -75,17 +75,19 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Completes the prologue's story challenge as a finished mission does, saves, then drops the game's data and
-	/// loads it back from the save.
+	/// Scores the prologue's story challenge as a finished mission does and saves; the game writes its save file on
+	/// its next frame. Then drops the game's data and loads it back from that file.
 	/// </summary>
 	private static void SavePrologueDone()
 	{
 		GameData game = GameData.GetInstance();
 		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
-		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
 		game.SaveGameNow();
+		new GameObject("PTGameUpdate").AddComponent<PTGameUpdate>();
+		EngineLoop.Step();
+		EngineLoop.Reset();
 		game.ResetToDefaults();
 		game.LoadGame();
-		Console.WriteLine("[host] saved a game with the prologue done: " + game.IsPrologueDone());
+		Console.WriteLine("[host] saved a game with the prologue done, loaded back: " + game.IsPrologueDone());
 	}
 }
