@@ -10,7 +10,8 @@ using UnityEngine.SceneManagement;
 /// own log goes to the output as well). It stops a second after the boot has reached one of its ends, the
 /// prologue's level or the front end's first screen, or after a minute of frames.
 /// Arguments: --data FOLDER keeps the saves there (else in the device's storage); --prologue-done first saves a
-/// game whose prologue is done, through the game's own save code, and loads it back.
+/// game whose prologue is done (with --knight NAME, and the knight named), through the game's own save code, and
+/// loads it back.
 /// </summary>
 public static class Program
 {
@@ -24,9 +25,10 @@ public static class Program
 		{
 			Application.SetPersistentDataPath(args[data + 1]);
 		}
+		int knight = Array.IndexOf(args, "--knight");
 		if (Array.IndexOf(args, "--prologue-done") >= 0)
 		{
-			SavePrologueDone();
+			SavePrologueDone(knight >= 0 && knight + 1 < args.Length ? args[knight + 1] : null);
 		}
 
 		Scenes.Register();
@@ -75,13 +77,19 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Scores the prologue's story challenge as a finished mission does and saves; the game writes its save file on
-	/// its next frame. Then drops the game's data and loads it back from that file.
+	/// Scores the prologue's story challenge as a finished mission does, names the knight if a name is given, and
+	/// saves; the game writes its save file on its next frame. Then drops the game's data and loads it back from
+	/// that file.
 	/// </summary>
-	private static void SavePrologueDone()
+	private static void SavePrologueDone(string knightName)
 	{
 		GameData game = GameData.GetInstance();
 		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
+		if (knightName != null)
+		{
+			game.GetPlayerData().SetKnightName(knightName);
+			game.GetPlayerData().SetDoneNameEntry();
+		}
 		game.SaveGameNow();
 		new GameObject("PTGameUpdate").AddComponent<PTGameUpdate>();
 		EngineLoop.Step();

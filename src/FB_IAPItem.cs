@@ -168,6 +168,13 @@ public class FB_IAPItem : PTIAPItem
     {
         GameData gameData = GameData.GetInstance();
 
+        // An in-game pack is paid for here, in the game currency it is priced in; its spend flow
+        // only checks that the player can afford it.
+        if (InGamePurchase)
+        {
+            gameData.GetPlayerData().SubtractCurrency(InGameCurrencyCost, InGameCurrencyCostType);
+        }
+
         if (SoftCurrency > 0)
         {
             gameData.GetPlayerData().AddCurrency(SoftCurrency, ECurrencyType.Soft);

@@ -49,7 +49,7 @@ public class GameDataPlayer
 	private DateTime m_lastIntegrityUpdate = DateTime.MinValue;
 
 	private bool m_purchasedFirstPremiumCrate;
-	private string m_supplyDropCratesToCollect = string.Empty;
+	private string m_supplyDropCratesToCollect = "-1";
 	private int m_salvageSpinCostIndex;
 	private int m_supplyRunSeed;
 	private DateTime m_lastTimeSupplyRunReseted = DateTime.MinValue;
@@ -758,7 +758,7 @@ public class GameDataPlayer
 		m_previewedIntegrity = -1.0f;
 
 		m_purchasedFirstPremiumCrate = kvs.GetBool("Player.FirstPremiumCrate", false);
-		m_supplyDropCratesToCollect = kvs.GetString("Player.SupplyDropCrates", string.Empty);
+		m_supplyDropCratesToCollect = kvs.GetString("Player.SupplyDropCrates", "-1");
 		m_salvageSpinCostIndex = kvs.GetInt("Player.SalvageSpinCostIndex", 0);
 		m_supplyRunSeed = kvs.GetInt("Player.SupplyRunSeed", 0);
 		m_lastTimeSupplyRunReseted = kvs.GetDateTime("Player.SupplyRunReset", DateTime.MinValue);

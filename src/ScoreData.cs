@@ -604,7 +604,7 @@ public class ScoreData
 
         if( missionCompleted )
         {
-            if( challengeType == EChallengeType.Mission )
+            if( challengeType == EChallengeType.Story )
             {
                 gameData.GetQuestSystem().HandleQuestEvent( EQuestEvent.Mission );
             }

@@ -15,10 +15,11 @@ public class UICustomisationLiveryList : MonoBehaviour
 	public GameObject m_scrollRectFocus;
 
 	/// <summary>
-	/// An entry: a UINavButton with a RawImage (the thumbnail) and a text (the name) below it.
+	/// An entry: a button, with a RawImage (the thumbnail) and a text (the name) below it when it
+	/// shows them.
 	/// </summary>
 	[SerializeField]
-	private GameObject m_entryTemplate;
+	private UINavButton m_entryTemplate;
 
 	[SerializeField]
 	private GameObject m_list;
@@ -31,16 +32,23 @@ public class UICustomisationLiveryList : MonoBehaviour
 		m_liveries = liveries;
 		m_selectedIndex = liveries.IndexOf(selected);
 
-		m_entryTemplate.SetActive(false);
-		PTUIObjectListHelper.RepopulateObjectList(liveries.Count, m_entryTemplate, m_list);
+		m_entryTemplate.gameObject.SetActive(false);
+		PTUIObjectListHelper.RepopulateObjectList(liveries.Count, m_entryTemplate.gameObject, m_list);
 		UnlockDefs unlockDefs = GameData.GetInstance().GetUnlockDefs();
 		for (int i = 0; i < liveries.Count; i++)
 		{
-			GameObject entry = m_list.transform.GetChild(i).gameObject;
-			entry.GetComponentInChildren<RawImage>().texture = WargearDatabase.GetInstance().LoadLiveryThumbnail(liveries[i]);
-			entry.GetComponentInChildren<DrateLinMeshPro>().text = GameText.Get(liveries[i].m_name);
+			UINavButton button = m_list.transform.GetChild(i).GetComponent<UINavButton>();
+			RawImage thumbnail = button.GetComponentInChildren<RawImage>();
+			if (thumbnail != null)
+			{
+				thumbnail.texture = WargearDatabase.GetInstance().LoadLiveryThumbnail(liveries[i]);
+			}
+			DrateLinMeshPro name = button.GetComponentInChildren<DrateLinMeshPro>();
+			if (name != null)
+			{
+				name.text = GameText.Get(liveries[i].m_name);
+			}
 
-			UINavButton button = entry.GetComponent<UINavButton>();
 			button.SetSemiInteractible(unlockDefs.GetUnlockDef(liveries[i].m_unlockId).GetUnlockState() != UnlockState.Unlocked);
 			button.SetSelected(i == m_selectedIndex);
 

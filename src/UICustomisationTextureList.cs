@@ -9,10 +9,10 @@ using UnityEngine.UI;
 public class UICustomisationTextureList : MonoBehaviour
 {
 	/// <summary>
-	/// An entry: a UINavButton with a RawImage below it for the thumbnail.
+	/// An entry: a button, with a RawImage below it for the thumbnail when it shows one.
 	/// </summary>
 	[SerializeField]
-	private GameObject m_entryTemplate;
+	private UINavButton m_entryTemplate;
 
 	[SerializeField]
 	private GameObject m_list;
@@ -31,16 +31,19 @@ public class UICustomisationTextureList : MonoBehaviour
 		m_entries = entries;
 		m_selectedIndex = entries.IndexOf(selected);
 
-		m_entryTemplate.SetActive(false);
-		PTUIObjectListHelper.RepopulateObjectList(entries.Count, m_entryTemplate, m_list);
+		m_entryTemplate.gameObject.SetActive(false);
+		PTUIObjectListHelper.RepopulateObjectList(entries.Count, m_entryTemplate.gameObject, m_list);
 		WargearDatabase database = WargearDatabase.GetInstance();
 		UnlockDefs unlockDefs = GameData.GetInstance().GetUnlockDefs();
 		for (int i = 0; i < entries.Count; i++)
 		{
-			GameObject entry = m_list.transform.GetChild(i).gameObject;
-			entry.GetComponentInChildren<RawImage>().texture = m_isEmblemList ? database.LoadEmblemThumbnail(entries[i]) : database.LoadPatternThumbnail(entries[i]);
+			UINavButton button = m_list.transform.GetChild(i).GetComponent<UINavButton>();
+			RawImage thumbnail = button.GetComponentInChildren<RawImage>();
+			if (thumbnail != null)
+			{
+				thumbnail.texture = m_isEmblemList ? database.LoadEmblemThumbnail(entries[i]) : database.LoadPatternThumbnail(entries[i]);
+			}
 
-			UINavButton button = entry.GetComponent<UINavButton>();
 			button.SetSemiInteractible(unlockDefs.GetUnlockDef(entries[i].m_unlockId).GetUnlockState() != UnlockState.Unlocked);
 			button.SetSelected(i == m_selectedIndex);
 

@@ -8,10 +8,10 @@ using UnityEngine;
 public class UIPaintColorList : MonoBehaviour
 {
 	/// <summary>
-	/// A swatch: a UINavButton whose image takes the colour.
+	/// A swatch: a button that takes the colour.
 	/// </summary>
 	[SerializeField]
-	private GameObject m_entryTemplate;
+	private UINavButton m_entryTemplate;
 
 	[SerializeField]
 	private GameObject m_list;
@@ -24,13 +24,13 @@ public class UIPaintColorList : MonoBehaviour
 		m_colors = colors;
 		m_selectedIndex = colors.IndexOf(selected);
 
-		m_entryTemplate.SetActive(false);
-		PTUIObjectListHelper.RepopulateObjectList(colors.Count, m_entryTemplate, m_list);
+		m_entryTemplate.gameObject.SetActive(false);
+		PTUIObjectListHelper.RepopulateObjectList(colors.Count, m_entryTemplate.gameObject, m_list);
 		UnlockDefs unlockDefs = GameData.GetInstance().GetUnlockDefs();
 		for (int i = 0; i < colors.Count; i++)
 		{
 			UINavButton button = m_list.transform.GetChild(i).GetComponent<UINavButton>();
-			button.image.color = colors[i].m_uiColor;
+			button.SetNormalColor(colors[i].m_uiColor);
 			button.SetSemiInteractible(unlockDefs.GetUnlockDef(colors[i].m_unlockId).GetUnlockState() != UnlockState.Unlocked);
 			button.SetSelected(i == m_selectedIndex);
 

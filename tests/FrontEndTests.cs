@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -18,30 +17,11 @@ public class FrontEndTests : IDisposable
 {
 	private const string k_groupScene = "UIScreenGroup_FrontEndTest";
 
-	private const string k_gameDataXml =
-		"<GameData>" +
-		"<Chapter ID='CH0' Available='1'><Level ID='FD01'/></Chapter>" +
-		"<Chapter ID='CH1' Available='1'><Level ID='RS01'/></Chapter>" +
-		"<Chapter ID='PATROLS' Available='1' Patrol='1'/>" +
-		"<Level ID='FD01' Enabled='1'><Challenge ID='Story' Type='Story'/></Level>" +
-		"<Level ID='RS01' Enabled='1'><Challenge ID='Story' Type='Story'/></Level>" +
-		"</GameData>";
-
-	/// <summary>
-	/// A reward set a day, each of soft currency.
-	/// </summary>
-	private const string k_rewardSystemXml =
-		"<RewardSystem>" +
-		"<RewardSet ID='Day1'><Currency Type='Soft' Count='100'/></RewardSet>" +
-		"<RewardSet ID='Day2'><Currency Type='Soft' Count='250'/></RewardSet>" +
-		"</RewardSystem>";
-
-	private readonly string m_rewardSystemFile = Path.Combine(AppContext.BaseDirectory, "Resources", "RewardSystem.xml");
-	private bool m_wroteRewardSystem = false;
-
 	public FrontEndTests()
 	{
 		EngineLoop.Reset();
+		// Dialogs queued by an earlier test (their objects now gone) would hold up the ones here.
+		((System.Collections.IList)typeof(PTUIDialogManager).GetField("s_queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "frontend-tests-" + Guid.NewGuid().ToString("N")));
 	}
 
@@ -49,16 +29,13 @@ public class FrontEndTests : IDisposable
 	{
 		PTUIScreenManager.UnloadScreenGroups(0);
 		EngineLoop.Reset();
-		if (m_wroteRewardSystem)
-		{
-			File.Delete(m_rewardSystemFile);
-		}
 	}
 
+	/// <summary>
+	/// A fresh game on the campaign that ships with the game.
+	/// </summary>
 	private static GameData StartNewGame()
 	{
-		ServerFileLocalCacheManager.Create();
-		ServerFileLocalCacheManager.P_cInstance.SaveFileToLocalCache("GameData", new MemoryStream(Encoding.UTF8.GetBytes(k_gameDataXml)));
 		if (GameData.IsInitialised())
 		{
 			GameData.GetInstance().ResetToDefaults();
@@ -154,16 +131,23 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void DailyRewardsDialogShowsTodaysRewardOnHome()
 	{
-		if (!File.Exists(m_rewardSystemFile))
-		{
-			File.WriteAllText(m_rewardSystemFile, k_rewardSystemXml);
-			m_wroteRewardSystem = true;
-		}
 		GameData game = StartNewGame();
+		// Daily rewards open with the campaign's second mission.
+		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
+		game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
+		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
+		Assert.True(game.IsFeatureUnlocked(GameData.FeatureAccess.DailyRewards));
+		// The icon art is not here: blank currency icons stand in for it.
+		List<UISpriteInfo> currencyIcons = UIIcons.GetInstance().m_Currencies;
+		while (currencyIcons.Count < (int)ECurrencyType.Count)
+		{
+			currencyIcons.Add(new UISpriteInfo());
+		}
 		// Yesterday's reward was taken; the next query is due.
 		game.GetPlayerData().DR_SetLastRewardIndex_Reg(1);
 
 		UIDialog_DailyRewards dialog = null;
+		DailyRewards dailyRewards = null;
 		SceneManager.RegisterScene(k_groupScene, () =>
 		{
 			GameObject root = new GameObject(k_groupScene);
@@ -172,11 +156,11 @@ public class FrontEndTests : IDisposable
 			dialog = AddChild<UIDialog_DailyRewards>(root.transform, "UIDialog_DailyRewards");
 			dialog.gameObject.SetActive(false);
 
-			DailyRewards dailyRewards = new GameObject("DailyRewards").AddComponent<DailyRewards>();
+			dailyRewards = new GameObject("DailyRewards").AddComponent<DailyRewards>();
 			List<PTDailyRewardsList.DailyRewardInfo> days = new List<PTDailyRewardsList.DailyRewardInfo>
 			{
-				new PTDailyRewardsList.DailyRewardInfo() { RewardID = "Day1" },
-				new PTDailyRewardsList.DailyRewardInfo() { RewardID = "Day2" },
+				new PTDailyRewardsList.DailyRewardInfo() { RewardID = "Free_Valor_Medals" },
+				new PTDailyRewardsList.DailyRewardInfo() { RewardID = "Patrol_Reward" },
 			};
 			SetField(dailyRewards, typeof(PTDailyRewardsManager), "m_starterWeekRewardsList", new PTDailyRewardsList(days));
 		});
@@ -184,7 +168,7 @@ public class FrontEndTests : IDisposable
 		PTUIScreenManager.ActivateScreen("Home", PTUIScreenActivate.SkipFadeIn);
 		Assert.True(EngineLoop.RunUntil(() => PTUIScreenManager.GetInstance().GetCurrentScreen()?.GetState() == PTUIScreenState.Active, 30));
 
-		DailyRewards.GetInstance().OnHitTriggerPoint();
+		dailyRewards.OnHitTriggerPoint();
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() == dialog, 30));
 
 		Assert.True(dialog.IsPopulated);
@@ -192,7 +176,8 @@ public class FrontEndTests : IDisposable
 		UIRewardView todaysReward = GetField<UIRewardView>(dialog, "m_todaysReward");
 		Assert.True(todaysReward.gameObject.activeSelf);
 		Assert.True(todaysReward.m_currencyGroup.activeSelf);
-		Assert.Contains("250", todaysReward.m_currencyText.text);
+		// Day 2's reward: the patrol reward's 150 ore.
+		Assert.Contains("150", todaysReward.m_currencyText.text);
 		Assert.True(GetField<PTUIScreenButton>(dialog, "m_claimButton").interactable);
 	}
 

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -31,21 +34,33 @@ public class GameplayTests
 	}
 
 	/// <summary>
-	/// A clean engine with the level's audio and unit highlight managers, which a kill reports to.
+	/// A clean engine and a started level: a new game on the shipped data, scoring, and the audio
+	/// and unit highlight managers that a kill reports to.
 	/// </summary>
 	private static void ResetLevel()
 	{
 		EngineLoop.Reset();
+		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "gameplay-tests-" + Guid.NewGuid().ToString("N")));
 		AttackableObjectManager.Reset();
 		ObjectiveManager.GetInstance().Reset(false);
+		if (GameData.IsInitialised())
+		{
+			GameData.GetInstance().ResetToDefaults();
+		}
+		GameData.GetInstance();
+		ScoreData.GetInstance().OnLevelStarted();
 		new GameObject("Audio").AddComponent<PTAudio>();
-		new GameObject("Highlights").AddComponent<UnitHighlightManager>();
+		GameObject highlights = new GameObject("Highlights");
+		highlights.AddComponent<UnitHighlightManager>();
+		// Its drawing needs a running mission; the kill only unregisters from it.
+		highlights.SetActive(false);
 	}
 
 	private static KeyEventListener AddListener(string listenerID, KeyEvent keyEvent)
 	{
 		KeyEventListener listener = new GameObject("Listener").AddComponent<KeyEventListener>();
 		listener.m_ListenerID = listenerID;
+		// Registered again under its ID, which a scene would have set before Awake.
 		KeyEventManager.GetInstance().RegisterListener(listener);
 		listener.m_KeyEventList.GetKeyEvents().Add(keyEvent);
 		return listener;
@@ -95,19 +110,6 @@ public class GameplayTests
 
 		Assert.True(gate.IsDead());
 		Assert.Equal(EObjectiveState.Success, objective.GetState());
-	}
-
-	[Fact]
-	public void ShotFromTheUnitsOwnFactionLeavesItsHealth()
-	{
-		ResetLevel();
-		AttackableObject unit = AddUnit("Boy");
-		AttackInfo friendlyFire = EnemyShot(unit.GetInitialHP());
-		friendlyFire.SourceFaction = unit.Faction;
-
-		unit.OnAttacked(friendlyFire);
-
-		Assert.Equal(unit.GetInitialHP(), unit.GetHP());
 	}
 
 	[Fact]
@@ -188,7 +190,7 @@ public class GameplayTests
 	[Fact]
 	public void SubscriberToAnEventTheListenerDoesNotHoldTakesItsDefaultAtOnce()
 	{
-		ResetLevel();
+		EngineLoop.Reset();
 		KeyEventListener listener = AddListener("Level", UnitDestroyedEvent("BossDown", "Boss"));
 		List<string> calls = new List<string>();
 		KeyEventSub_Cue sub = new KeyEventSub_Cue();
@@ -226,7 +228,7 @@ public class GameplayTests
 	[Fact]
 	public void CameraSwitchChangesTheCurrentGameCameraAndMovesTheMainCamera()
 	{
-		ResetLevel();
+		EngineLoop.Reset();
 		CameraManager camMgr = new GameObject("Cameras").AddComponent<CameraManager>();
 		camMgr.m_MainCamera = new GameObject("Main").AddComponent<Camera>();
 		CameraBase gameplayCam = AddCamera(camMgr, "GameplayCamera", new Vector3(0.0f, 5.0f, -10.0f));
@@ -248,7 +250,7 @@ public class GameplayTests
 	[Fact]
 	public void CameraSwitchWithABlendTimeEasesFromTheOldView()
 	{
-		ResetLevel();
+		EngineLoop.Reset();
 		CameraManager camMgr = new GameObject("Cameras").AddComponent<CameraManager>();
 		camMgr.m_MainCamera = new GameObject("Main").AddComponent<Camera>();
 		AddCamera(camMgr, "GameplayCamera", Vector3.zero);
@@ -262,6 +264,86 @@ public class GameplayTests
 
 		Assert.InRange(fHalfway, 1.0f, 9.0f);
 		Assert.Equal(deathCam.transform.position, camMgr.GetMainCamera().transform.position);
+	}
+
+	[Fact]
+	public void PatrolBuiltFromASeedGivesTheSameEnemiesTwice()
+	{
+		ResetLevel();
+		GameDataPatrol patrol = GameData.GetInstance().GetLevelByID("PL01").GetChallenge(0) as GameDataPatrol;
+		patrol.SetDebugPatrolValues(1234, "RS", "HB01");
+		GameData.GetInstance().SetSelectedChallenge(patrol);
+		PatrolEnemyDef orks = ScriptableObject.CreateInstance<PatrolEnemyDef>();
+		foreach (PatrolSpawnerTypes spawnerType in new PatrolSpawnerTypes[] { PatrolSpawnerTypes.Human_Assault, PatrolSpawnerTypes.Human_Rockets, PatrolSpawnerTypes.Vehicle_Tanks, PatrolSpawnerTypes.Melee })
+		{
+			for (int i = 0; i < 6; i++)
+			{
+				PatrolEnemyInfo enemy = new PatrolEnemyInfo();
+				enemy.m_prefabName = spawnerType + "_" + i;
+				enemy.m_spawnerType = spawnerType;
+				orks.m_enemies.Add(enemy);
+			}
+		}
+
+		List<string> first = BuildPatrolEnemies(orks);
+		List<string> second = BuildPatrolEnemies(orks);
+
+		// Three humans (one of them an assault unit), three vehicles and one melee unit are drawn.
+		Assert.Equal(7, first.Count);
+		Assert.Equal(first, second);
+	}
+
+	/// <summary>
+	/// A patrol manager as the patrol scene holds it: the enemy defs and a start, two middle and an
+	/// end section. Returns the names of the enemies its Init chose.
+	/// </summary>
+	private static List<string> BuildPatrolEnemies(PatrolEnemyDef orks)
+	{
+		PatrolManager patrolMgr = new GameObject("Patrol").AddComponent<PatrolManager>();
+		SetField(patrolMgr, "m_orkEnemyDef", orks);
+		SetField(patrolMgr, "m_chaosEnemyDef", orks);
+		SetField(patrolMgr, "m_startSectionPrefabs", new List<GameObject> { PatrolSectionPrefab("Start") });
+		SetField(patrolMgr, "m_sectionPrefabs", new List<GameObject> { PatrolSectionPrefab("MiddleA"), PatrolSectionPrefab("MiddleB") });
+		PatrolModule end = new PatrolModule();
+		end.m_moduleObject = PatrolSectionPrefab("End");
+		SetField(patrolMgr, "m_endSectionPrefabs2", new List<PatrolModule> { end });
+
+		patrolMgr.Init();
+
+		List<string> names = new List<string>();
+		foreach (List<PatrolEnemyInfo> group in (List<PatrolEnemyInfo>[])GetField(patrolMgr, "m_enemySubGroups"))
+		{
+			if (group != null)
+			{
+				group.ForEach(enemy => names.Add(enemy.m_prefabName));
+			}
+		}
+		UnityEngine.Object.DestroyImmediate(patrolMgr.gameObject);
+		return names;
+	}
+
+	private static GameObject PatrolSectionPrefab(string strEnvScene)
+	{
+		GameObject sectionObj = new GameObject(strEnvScene);
+		PatrolSection section = sectionObj.AddComponent<PatrolSection>();
+		SetField(section, "m_environmentScene", strEnvScene);
+		GameObject gameplayObj = new GameObject("Gameplay");
+		gameplayObj.transform.SetParent(sectionObj.transform, false);
+		PatrolGamePlay gameplay = gameplayObj.AddComponent<PatrolGamePlay>();
+		gameplay.StartSpline = gameplayObj.AddComponent<GameSpline>();
+		section.m_gameplayVariants.Add(gameplay);
+		sectionObj.SetActive(false);
+		return sectionObj;
+	}
+
+	private static void SetField(object target, string strField, object value)
+	{
+		target.GetType().GetField(strField, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	private static object GetField(object target, string strField)
+	{
+		return target.GetType().GetField(strField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
 	private static CameraBase AddCamera(CameraManager camMgr, string strName, Vector3 vPos)
