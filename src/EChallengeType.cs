@@ -5,8 +5,6 @@ public enum EChallengeType
 {
 	Story,
 	Challenge,
-	Normal,
-	Mission,
 	Patrol,
 	Periodic
 }

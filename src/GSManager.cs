@@ -774,7 +774,7 @@ public class GSManager : MonoBehaviour
                 List<GameDataChallenge> challenges = level.GetChallenges();
                 foreach (GameDataChallenge gdc in challenges)
                 {
-                    if (gdc.GetChallengeType() == EChallengeType.Normal || gdc.GetChallengeType() == EChallengeType.Challenge)
+                    if (gdc.GetChallengeType() == EChallengeType.Story || gdc.GetChallengeType() == EChallengeType.Challenge)
                     {
                         if (gdc.GetSpecialMissionType() == SpecialMissionType.None && gdc.GetBestStars() > 0)
                         {

@@ -99,7 +99,7 @@ public class FrontEndTests : IDisposable
 		{
 			if (type == LogType.Exception || type == LogType.Error)
 			{
-				errors.Add(message);
+				errors.Add(message + "\n" + stackTrace);
 			}
 		};
 

@@ -135,15 +135,6 @@ public class JobsMissionTests : IDisposable
 		Assert.Contains(crate, game.GetInventory().GetAllCrates());
 		Assert.Equal(results.m_numCrates, game.GetInventory().GetAllCrates().Count);
 		Assert.True(GameDataUnlocking.GetLevelUnlocked("RS02"));
-
-		Scenes.Register();
-		SceneManager.LoadScene("UIScreenGroup_InGameUI", LoadSceneMode.Additive);
-		EngineLoop.Step();
-		PTUIScreenManager.ActivateScreen("ResultsScreen", PTUIScreenActivate.Normal);
-		PTUIScreenManager manager = PTUIScreenManager.GetInstance();
-		bool shown = EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetName() == "ResultsScreen" && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300);
-		UIScreen_ResultsScreen screen = (UIScreen_ResultsScreen)manager.FindScreenByName("ResultsScreen");
-		Console.WriteLine("shown " + shown + " title " + screen.m_title.text + " base " + screen.m_baseScoreTweener.m_ScoreValue.text + " xp " + screen.m_missionXPTweener.m_ScoreValue.text);
 	}
 
 	[Fact]
@@ -229,7 +220,6 @@ public class JobsMissionTests : IDisposable
 	public void KillQuestCountsOnlyKillsOfItsFactionUntilItsTarget()
 	{
 		GameData game = StartNewGame("FD01", "RS01");
-		StartMission(game, "RS02");
 		QuestTypeBase quest = game.GetQuestSystem().GetQuestDef("Q_KILL_ORKS").Instantiate(EQuestSlot.Daily);
 		AttackInfo shot = new AttackInfo(AttackType.Normal, AttackSource.Player, 1.0f);
 

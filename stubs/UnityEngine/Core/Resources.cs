@@ -15,16 +15,30 @@ namespace UnityEngine
 	/// (strings, numbers, bools, enums by name, arrays and lists of those, structs such as a colour and
 	/// [Serializable] classes as JSON objects of their fields; {} for an engine object, e.g. a material, gives a
 	/// blank one, as missing art), then Awake and OnEnable, as Unity deserializes an asset before waking it.
-	/// Anything else (prefabs, textures, sounds) has no file here and loads as null, as a missing asset does. The
-	/// path matches without regard to case; each asset loads once and is handed out again.
+	/// A prefab comes from the code that the start registered for its path (<see cref="RegisterPrefab"/>). Anything
+	/// else (textures, sounds) has no file here and loads as null, as a missing asset does. The path matches without
+	/// regard to case; each asset loads once and is handed out again.
 	/// </summary>
 	public class Resources
 	{
 		static readonly string[] s_textExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
 		const BindingFlags k_declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, Func<GameObject>> s_prefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
 
 		static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
+
+		/// <summary>
+		/// Registers the code that builds the prefab at this resource path (prefab files are not here), as the start
+		/// registers scenes: <paramref name="build"/> creates the prefab's root with <c>new GameObject(..)</c>,
+		/// AddComponent and children, and returns it. On its first load the prefab is built once and kept as an
+		/// asset: out of every scene, never found, woken, updated or destroyed; each unassigned serialized field
+		/// gets a blank placeholder as in a loaded scene. Instantiate makes the live copies.
+		/// </summary>
+		public static void RegisterPrefab(string path, Func<GameObject> build)
+		{
+			s_prefabs[path] = build;
+		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
@@ -37,8 +51,13 @@ namespace UnityEngine
 			Object asset;
 			if (!s_cache.TryGetValue(path, out asset))
 			{
-				string file = FindFile(path);
-				if (file != null)
+				Func<GameObject> build;
+				string file = null;
+				if (s_prefabs.TryGetValue(path, out build))
+				{
+					asset = BuildPrefab(build);
+				}
+				else if ((file = FindFile(path)) != null)
 				{
 					asset = new TextAsset(file, true);
 				}
@@ -52,6 +71,10 @@ namespace UnityEngine
 					return null;
 				}
 				s_cache[path] = asset;
+			}
+			if (asset is GameObject && typeof(Component).IsAssignableFrom(systemTypeInstance))
+			{
+				return ((GameObject)asset).GetComponent(systemTypeInstance);
 			}
 			return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
 		}
@@ -91,6 +114,32 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_cache.Clear();
+			s_prefabs.Clear();
+		}
+
+		/// <summary>
+		/// Builds a prefab with its lifecycle held back, fills its unassigned serialized fields, then takes its objects
+		/// out of the engine's lists; its scripts stay held, so they never wake.
+		/// </summary>
+		static GameObject BuildPrefab(Func<GameObject> build)
+		{
+			int firstObject = EngineLoop.s_gameObjects.Count;
+			int firstBehaviour = EngineLoop.s_behaviours.Count;
+			Lifecycle.BeginHold();
+			int firstHeld = Lifecycle.s_held.Count;
+			try
+			{
+				GameObject prefab = build();
+				SceneFieldFiller.Fill(Lifecycle.s_held, firstHeld);
+				return prefab;
+			}
+			finally
+			{
+				Lifecycle.s_held.RemoveRange(firstHeld, Lifecycle.s_held.Count - firstHeld);
+				EngineLoop.s_gameObjects.RemoveRange(firstObject, EngineLoop.s_gameObjects.Count - firstObject);
+				EngineLoop.s_behaviours.RemoveRange(firstBehaviour, EngineLoop.s_behaviours.Count - firstBehaviour);
+				Lifecycle.EndHold();
+			}
 		}
 
 		/// <summary>A ScriptableObject from a .asset file (see the class summary).</summary>
