@@ -19,6 +19,11 @@ public class AttackableSmallHumanoid : AttackableWaypointNPC
 		get { return AttackableLockType.GroundTroop; }
 	}
 
+	protected override void HandleQuestEvent()
+	{
+		GameData.GetInstance().GetQuestSystem().HandleQuestEvent( EQuestEvent.Kill, QuestTypeKill.EType.SmallHumanoid, null );
+	}
+
 	protected override void Init(bool forceReinitMaterials = false)
 	{
 		base.Init(forceReinitMaterials);

@@ -88,10 +88,18 @@ public class FrontEndTests : IDisposable
 		return screens;
 	}
 
+	/// <summary>
+	/// The screens that show what the game's server sent (an event, another knight's profile): offline, as here,
+	/// the player has none and no way leads there.
+	/// </summary>
+	private static readonly string[] s_serverFedScreens = { "EventDetails", "EventRewards", "Multiplayer_SelectOpponent", "KnightProfile" };
+
 	[Fact]
 	public void EveryFrontEndScreenEntersByNameFilledFromThePlayersData()
 	{
+		// A player past the prologue, with a named knight.
 		GameData game = StartNewGame();
+		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
 		game.GetPlayerData().SetDoneNameEntry();
 		game.GetPlayerData().SetKnightName("Sir Gareth");
 		List<string> errors = new List<string>();
@@ -113,10 +121,30 @@ public class FrontEndTests : IDisposable
 		Assert.Contains("Wargear", screens);
 		foreach (string screenName in screens)
 		{
-			PTUIScreenManager.ActivateScreen(screenName);
-			bool entered = EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetName() == screenName
-				&& manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300);
-			Assert.True(entered, screenName + " did not become the active screen");
+			if (Array.IndexOf(s_serverFedScreens, screenName) >= 0)
+			{
+				continue;
+			}
+			// Mission details open on the mission chosen on the campaign map, the crate screen on a crate won.
+			if (screenName == "MissionDetails")
+			{
+				UIScreen_CampaignMap.GetInstance().GetComponentInChildren<UICampaignMissionButton>().SelectThisMission();
+			}
+			else if (screenName == "OpenSalvage")
+			{
+				InventoryItem helm = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 1);
+				helm.SetSubType(ItemSubType.Helm);
+				game.GetInventory().AddGeneratedItemAsCrate(helm, ItemCrateType.Armor);
+				Assert.True(UIScreen_OpenSalvage.GetInstance().EnterSalvageScreen());
+			}
+			else
+			{
+				PTUIScreenManager.ActivateScreen(screenName);
+			}
+			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetName() == screenName, 300),
+				screenName + " did not become the current screen");
+			// A screen with nothing to show (no event, sale, deal or store offer offline) goes back where it came from.
+			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300), screenName + " did not settle");
 			Assert.True(errors.Count == 0, screenName + ": " + string.Join("; ", errors));
 
 			if (screenName == "ViewKnight")

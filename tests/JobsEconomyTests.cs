@@ -309,4 +309,84 @@ public class JobsEconomyTests : IDisposable
 		}
 		Console.WriteLine("soft " + game.GetPlayerData().GetCurrency(ECurrencyType.Soft) + " revives " + game.GetConsumables().Get(EConsumable.Revive).GetCount());
 	}
+
+	/// <summary>
+	/// A child with an Animation, the clips of which the art holds.
+	/// </summary>
+	private static GameObject Animated(Transform parent, string name)
+	{
+		return AddChild<Animation>(parent, name).gameObject;
+	}
+
+	[Fact]
+	public void CrateExplore()
+	{
+		GameData game = StartNewGame();
+		game.GetPlayerData().SetDoneNameEntry();
+		game.GetPlayerData().SetKnightName("Sir Test");
+		CatchErrors();
+		Scenes.Register();
+		SceneManager.RegisterScene("UIScreenGroup_FE_SectionC", () =>
+		{
+			Transform root = NewGroup();
+			UIScreen_SupplyDrop supplyDrops = AddChild<UIScreen_SupplyDrop>(root, "SupplyDrops");
+			supplyDrops.ScreenName = "SupplyDrops";
+			supplyDrops.gameObject.AddComponent<PTUIIndexBasedSpriteToggler>();
+			PTTweenAlpha toolTips = AddChild<PTTweenAlpha>(supplyDrops.transform, "InterventionToolTips");
+			toolTips.gameObject.SetActive(false);
+			SetField(supplyDrops, "m_interventionToolTips", toolTips.gameObject);
+		});
+		EngineLoop.LoadFirstScene(Global.SCENE_FRONT_END);
+		PTUIScreenManager manager = PTUIScreenManager.GetInstance();
+		Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300));
+		Assert.True(s_errors.Count == 0, string.Join("\n----\n", s_errors));
+
+		// The supply drop's art: its four crates with their doors, the camera rig and its parent.
+		SupplyDrop drop = FrontEnd.GetInstance().GetSupplyDrops();
+		SupplyDropCrate[] crates = new SupplyDropCrate[4];
+		for (int i = 0; i < crates.Length; i++)
+		{
+			crates[i] = AddChild<SupplyDropCrate>(drop.transform, "Crate" + i);
+			SetField(crates[i], "m_doorUpper", Animated(crates[i].transform, "DoorUpper"));
+			SetField(crates[i], "m_doorLower", Animated(crates[i].transform, "DoorLower"));
+			SetField(crates[i], "m_crate", Animated(crates[i].transform, "Crate"));
+			SetField(crates[i], "m_glow", Animated(crates[i].transform, "Glow"));
+		}
+		SetField(drop, "m_crates", crates);
+		SetField(drop, "m_cameraAnimObj", Animated(new GameObject("CameraRig").transform, "CameraAnim"));
+		UIScreen_OpenSalvage salvage = UIScreen_OpenSalvage.GetInstance();
+		GameObject cratePrefab = new GameObject("CratePrefab");
+		cratePrefab.transform.SetParent(salvage.transform, false);
+		AnimatedCrate animatedCrate = cratePrefab.AddComponent<AnimatedCrate>();
+		SetField(animatedCrate, "m_variations", new AnimatedCrateVariation[0]);
+		SetField(animatedCrate, "m_contentsIcon", AddChild<UnityEngine.UI.Image>(cratePrefab.transform, "ContentsIcon"));
+		SetField(salvage, "m_cratePrefab", cratePrefab);
+		new GameObject("Haptics").AddComponent<Haptics>();
+		PTUIScreenButton entryButton = GetField<InventoryItemListEntry>(salvage, "m_itemListEntryTemplate").MainButton;
+		entryButton.targetGraphic = entryButton.gameObject.AddComponent<UnityEngine.UI.Image>();
+
+		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03" })
+		{
+			game.GetLevelByID(level).GetChallenge("Story").UpdateHighScore(1000, 1);
+		}
+		game.GetPlayerData().AddCurrency(5000, ECurrencyType.Soft);
+		int items0 = game.GetInventory().GetAllItems().Count;
+
+		PTUIScreenManager.ActivateScreen("SupplyDrops");
+		Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() is UIScreen_SupplyDrop && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 120), string.Join("\n----\n", s_errors));
+		UIScreen_SupplyDrop screen = (UIScreen_SupplyDrop)manager.GetCurrentScreen();
+		EngineLoop.Run(5);
+		screen.BuyPackX3();
+		for (int n = 0; n < 3; n++)
+		{
+			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() == salvage && GetField<PTUIScreenButton>(salvage, "m_continueButton").IsInteractable(), 600), n + string.Join("\n----\n", s_errors));
+			Console.WriteLine("soft " + game.GetPlayerData().GetCurrency(ECurrencyType.Soft) + " items " + (game.GetInventory().GetAllItems().Count - items0) + " crates " + game.GetInventory().GetNumCrates() + " pending " + game.GetRewardSystem().GetNumPendingRewards() + " tocollect " + game.GetPlayerData().GetSupplyDropCratesToCollect());
+			salvage.ContinueButtonPressed();
+			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() == screen && screen.GetState() == PTUIScreenState.Active, 120), string.Join("\n----\n", s_errors));
+			Console.WriteLine("back on " + manager.GetCurrentScreen().GetName());
+		}
+		EngineLoop.Run(60);
+		Assert.True(s_errors.Count == 0, string.Join("\n----\n", s_errors));
+		Console.WriteLine("final screen " + manager.GetCurrentScreen().GetName() + " " + game.GetPlayerData().GetSupplyDropCratesToCollect());
+	}
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
 	/// </summary>
 	internal static class SceneFieldFiller
 	{
-		const int k_maxDepth = 3;
+		const int k_maxDepth = 5;
 		const int k_maxNesting = 7;
 		const BindingFlags k_declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -94,6 +94,14 @@ namespace UnityEngine
 				{
 					return null;
 				}
+				for (Transform t = owner.m_transform; t != null && typeof(MonoBehaviour).IsAssignableFrom(type); t = t.m_parent)
+				{
+					Component above = t.m_gameObject.GetComponent(type);
+					if (above != null)
+					{
+						return above;
+					}
+				}
 				return NewChild(name, owner).AddComponent(type);
 			}
 			if (nesting < k_maxNesting && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
@@ -112,9 +120,10 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>A child of a UI element is a UI element too (it has a RectTransform).</summary>
 		static GameObject NewChild(string name, GameObject owner)
 		{
-			GameObject go = new GameObject(name);
+			GameObject go = owner.m_transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 			go.m_transform.SetParent(owner.m_transform, false);
 			return go;
 		}

@@ -1,0 +1,231 @@
+// The start's level table: the level scenes a mission loads and the prefabs it instantiates by resource path (the files are not here).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The level scenes and the prefabs that a mission loads, with the components and the wiring between them that
+/// the scene and prefab files would hold; a serialized field that nothing sets here gets a blank placeholder. A
+/// level's environment scene (its Env in the GameData XML) holds the Game and its cameras; each challenge's
+/// gameplay scene ("&lt;Env&gt; - &lt;Gameplay&gt;", which Game loads) the GameplayRoot with the spline the knight
+/// starts on; a patrol's environment the PatrolManager too. The in-game screen groups of <see cref="Scenes"/> take
+/// their mission wiring from here (<see cref="HUD"/>, <see cref="InGameUI"/>).
+/// </summary>
+public static class Levels
+{
+	private const BindingFlags k_fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	public static void Register()
+	{
+		Level("FD", false, "Story");
+		Level("RS", false, "Story", "Speed", "Survivor", "Survival");
+		Level("HB", false, "Story", "Speed");
+		Level("RS_Patrol", true, "Patrol");
+
+		// The knight of each model (KnightModel.GetPlayerPrefabPath): the bodies differ in their art alone.
+		Resources.RegisterPrefab(KnightModel.GetPlayerPrefabPath(KnightModel.MeshType.ImperialKnight), Player);
+		Resources.RegisterPrefab(KnightModel.GetPlayerPrefabPath(KnightModel.MeshType.ChaosKnight), Player);
+		Resources.RegisterPrefab(KnightModel.GetPlayerPrefabPath(KnightModel.MeshType.QuestorisKnight), Player);
+	}
+
+	private static void Level(string env, bool patrol, params string[] gameplays)
+	{
+		SceneManager.RegisterScene(env, () =>
+		{
+			Game game = new GameObject("Game").AddComponent<Game>();
+			game.m_CamMgr = Child<CameraManager>(game.transform, "CameraManager");
+			game.m_CamMgr.m_MainCamera = Child<Camera>(game.m_CamMgr.transform, "MainCamera");
+			Child<CameraDefault>(game.m_CamMgr.transform, "GameplayCamera").m_CameraName = "GameplayCamera";
+			Child<CameraDefault>(game.m_CamMgr.transform, "WideCamera").m_CameraName = "WideCamera";
+			if (patrol)
+			{
+				new GameObject("PatrolManager").AddComponent<PatrolManager>();
+			}
+		});
+		foreach (string gameplay in gameplays)
+		{
+			string id = gameplay;
+			SceneManager.RegisterScene(env + " - " + id, () =>
+			{
+				GameplayRoot root = new GameObject("GameplayRoot").AddComponent<GameplayRoot>();
+				root.EnvID = env;
+				root.GameplayID = id;
+				root.StartGameSpline = Spline(root.transform, "StartSpline", 5);
+				// Passing the second control point saves a checkpoint; the third turns to the wide camera, drawn back.
+				Actions(root.StartGameSpline.GetControlPoint(1), new LevelAction_Checkpoint());
+				CameraDefDefault wide = ScriptableObject.CreateInstance<CameraDefDefault>();
+				wide.Config.CamDist = 8.0f;
+				Actions(root.StartGameSpline.GetControlPoint(2), new LevelAction_Camera { CameraName = "WideCamera", BlendTime = 1.0f, DefaultConfig = wide });
+			});
+		}
+	}
+
+	/// <summary>
+	/// A straight spline along +z with this many control points 20 apart, each cut into the spline's 4 steps, as the
+	/// level editor bakes them.
+	/// </summary>
+	private static GameSpline Spline(Transform parent, string name, int controlPoints)
+	{
+		GameSpline spline = Child<GameSpline>(parent, name);
+		const float k_step = 5.0f;
+		int steps = spline.GetNumSubdivSteps();
+		List<GameSplineControlPoint> cps = spline.GetControlPoints();
+		GameSplinePoint[] points = new GameSplinePoint[(controlPoints - 1) * steps + 1];
+		for (int i = 0; i < points.Length; i++)
+		{
+			points[i] = new GameSplinePoint(new Vector3(0.0f, 0.0f, i * k_step));
+			points[i].m_vDir = Vector3.forward;
+			points[i].m_fDistance = i * k_step;
+			if (i % steps == 0)
+			{
+				GameSplineControlPoint cp = new GameSplineControlPoint(points[i].m_vPos);
+				cp.m_vDir = Vector3.forward;
+				cp.m_fDistance = points[i].m_fDistance;
+				cps.Add(cp);
+			}
+		}
+		Set(spline, "m_aPoints", points);
+		Set(spline, "m_fLength", points[points.Length - 1].m_fDistance);
+		return spline;
+	}
+
+	/// <summary>The level actions of a control point, as the loader hands them over: by type, then put back in order.</summary>
+	private static void Actions(GameSplineControlPoint cp, params LevelAction[] actions)
+	{
+		LevelActionList list = new LevelActionList();
+		foreach (LevelAction action in actions)
+		{
+			if (action is LevelAction_Wait)
+			{
+				list.m_LevelActions_Wait.Add((LevelAction_Wait)action);
+			}
+			else if (action is LevelAction_Camera)
+			{
+				list.m_LevelActions_Camera.Add((LevelAction_Camera)action);
+			}
+			else
+			{
+				list.m_LevelActions_Checkpoint.Add((LevelAction_Checkpoint)action);
+			}
+			list.m_Types.Add(action.GetType().Name);
+		}
+		((ISerializationCallbackReceiver)list).OnAfterDeserialize();
+		Set(cp, "m_LevelActionList", list);
+	}
+
+	/// <summary>
+	/// The player's knight: the body with the bones that the code finds by name, and the knight's parts and weapons
+	/// (the prologue's loadout: stubber, battle cannon, missile launcher, chainsword, shield) where its wargear
+	/// sits, wired to the Player as the prefab holds them.
+	/// </summary>
+	private static GameObject Player()
+	{
+		GameObject root = new GameObject("Player", typeof(Rigidbody), typeof(Animator), typeof(WalkRootMotion), typeof(Animation), typeof(FootstepAudio), typeof(MeleePlayer));
+		Player player = root.AddComponent<Player>();
+		Transform hips = Node(root.transform, "Hips");
+		root.GetComponent<FootstepAudio>().m_Feet = new[] { Node(hips, "LeftFoot").gameObject, Node(hips, "RightFoot").gameObject };
+		Transform upperBody = Node(hips, "UpperBody");
+		player.m_UpperBody = upperBody.gameObject;
+		player.m_GunCameraAttachPoint = Node(upperBody, "GunCameraAttachPoint").gameObject;
+		Node(upperBody, "Head");
+
+		player.m_SmallGun = Child<AudioSource>(Node(upperBody, "SmallGunAttach"), "Stubber").gameObject.AddComponent<PlayerGun>();
+		Set(player.m_SmallGun, "m_HeatGlow", HeatGlow(player.m_SmallGun.transform));
+		Set(player.m_SmallGun, "m_BeamPrefab", Hidden(Child<Projectile>(player.m_SmallGun.transform, "Bullet")).gameObject);
+		player.m_PrimaryCannon = Child<PlayerCannon>(Node(upperBody, "RightHandFix"), "BattleCannon");
+		player.m_PrimaryCannon.m_HeatGlow = HeatGlow(player.m_PrimaryCannon.transform);
+		player.m_PrimaryCannon.m_ProjectilePrefab = Hidden(Child<Projectile>(player.m_PrimaryCannon.transform, "Shell")).gameObject;
+		player.m_CarapaceWeapon = Child<PlayerMissileLauncher>(Node(upperBody, "CarapaceWeaponAttach"), "Missiles");
+		Set(player.m_CarapaceWeapon, "m_homingMissile", Hidden(Child<ProjectileHomingMissile>(player.m_CarapaceWeapon.transform, "HomingMissile")));
+		player.m_MeleeWeapon = Child<PlayerMeleeWeapon>(Node(Node(upperBody, "LeftForeArm"), "LeftHand"), "Chainsword");
+		player.m_Shield = Child<PlayerShield>(upperBody, "Shield");
+
+		GameObject cameraPos = Node(Node(root.transform, "CameraRig"), "CameraPos").gameObject;
+		player.m_CameraAnimator = cameraPos.transform.parent.gameObject.AddComponent<PlayerCameraAnimator>();
+		player.m_CameraAnimator.m_CameraPosObj = cameraPos;
+		player.m_CameraAnimator.m_Animation = cameraPos.transform.parent.gameObject.AddComponent<Animation>();
+		return root;
+	}
+
+	/// <summary>A barrel's heat glow: a renderer with its own material, which the glow tints.</summary>
+	private static GunBarrelHeatGlow HeatGlow(Transform barrel)
+	{
+		GunBarrelHeatGlow glow = Child<GunBarrelHeatGlow>(barrel, "HeatGlow");
+		glow.m_glow = Child<MeshRenderer>(glow.transform, "Glow");
+		glow.m_glow.sharedMaterial = new Material((Shader)null);
+		return glow;
+	}
+
+	/// <summary>The in-game HUD (a screen of its group scene): the roots that it shows and fades through their canvas groups.</summary>
+	public static void HUD(HUD hud)
+	{
+		hud.m_HUDRoot_Gameplay = UIChild<CanvasGroup>(hud.transform, "HUDRoot_Gameplay").gameObject;
+		hud.m_HUDRoot_Letterboxed = UIChild<CanvasGroup>(hud.transform, "HUDRoot_Letterboxed").gameObject;
+		hud.m_HUDRoot_Dialogue = UIChild<CanvasGroup>(hud.transform, "HUDRoot_Dialogue").gameObject;
+		Set(hud, "m_MultiplayerElementsRoot", UIChild<CanvasGroup>(hud.transform, "MultiplayerElementsRoot").gameObject);
+		// The checkpoint notice, with the sequence of tweens that shows and hides it.
+		hud.m_CheckpointNotification = UIChild<PTTweenSequencer>(hud.transform, "CheckpointNotification").gameObject.AddComponent<HUDCheckpointNotification>();
+		// The templates that the HUD's pools copy.
+		hud.m_ThreatIndicatorTemplate = Hidden(UIChild<HUDThreatIndicator>(hud.transform, "ThreatIndicatorTemplate"));
+		hud.m_MeleeIndicatorTemplate = Hidden(UIChild<HUDThreatIndicator>(hud.transform, "MeleeIndicatorTemplate"));
+		hud.m_FloatingTextTemplate = Hidden(UIChild<HUDFloatingText>(hud.transform, "FloatingTextTemplate"));
+		hud.m_LockedTargetTemplate = Hidden(UIChild<HUDLockedTarget>(hud.transform, "LockedTargetTemplate"));
+		hud.m_CombatTextTemplate = Hidden(UIChild<HUDCombatText>(hud.transform, "CombatTextTemplate"));
+	}
+
+	/// <summary>
+	/// What the in-game screens' group holds besides the screens: the backdrop behind them, the end-of-mission
+	/// banners, and the currency that the results spray towards the currency bar.
+	/// </summary>
+	public static void InGameUI(Transform group)
+	{
+		UIChild<InGameUIBackground>(group, "InGameUIBackground");
+		UIChild<InGameUIBanners>(group, "InGameUIBanners");
+		UIChild<UICurrencySpew>(group, "UICurrencySpew");
+	}
+
+	/// <summary>A template that pools and copies are made from, hidden as templates are.</summary>
+	private static T Hidden<T>(T component) where T : Component
+	{
+		component.gameObject.SetActive(false);
+		return component;
+	}
+
+	private static T UIChild<T>(Transform parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name, typeof(RectTransform));
+		go.transform.SetParent(parent, false);
+		return go.AddComponent<T>();
+	}
+
+	private static T Child<T>(Transform parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go.AddComponent<T>();
+	}
+
+	private static Transform Node(Transform parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go.transform;
+	}
+
+	/// <summary>Sets a serialized field that the class keeps private, as the scene file does.</summary>
+	private static void Set(object target, string field, object value)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo info = type.GetField(field, k_fields | BindingFlags.DeclaredOnly);
+			if (info != null)
+			{
+				info.SetValue(target, value);
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+}
