@@ -1090,6 +1090,7 @@ public class GameData
 
         AchievementManager.GetInstance().ResetAchievements();
         PTInterventionSystem.ResetToInitialState();
+        m_sCollectionsData.Init();
 
         LoadGame(true);
     }

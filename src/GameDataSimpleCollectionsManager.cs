@@ -36,15 +36,14 @@ public class GameDataSimpleCollectionsManager
         get { return m_initialised; }
     }
     /// <summary>
-    /// Only the first instance to call Init becomes the singleton and registers save handlers.
-    /// Later instances return early, stay uninitialised, and their campaign array stays null.
+    /// Each instance initialises once and becomes the singleton; GameData makes a new one when it
+    /// resets to defaults.
     /// </summary>
     public void Init()
     {
-        if (s_instance == null)
-            s_instance = this;
-        else
+        if (m_initialised)
             return;
+        s_instance = this;
 
         m_collectionCampaigns = new SimpleCollectionCampaign[(int)SimpleCampaignType.Count];
         for (int i = 0; i < m_collectionCampaigns.Length; ++i)

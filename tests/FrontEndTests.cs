@@ -165,12 +165,6 @@ public class FrontEndTests : IDisposable
 		game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
 		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
 		Assert.True(game.IsFeatureUnlocked(GameData.FeatureAccess.DailyRewards));
-		// The icon art is not here: blank currency icons stand in for it.
-		List<UISpriteInfo> currencyIcons = UIIcons.GetInstance().m_Currencies;
-		while (currencyIcons.Count < (int)ECurrencyType.Count)
-		{
-			currencyIcons.Add(new UISpriteInfo());
-		}
 		// Yesterday's reward was taken; the next query is due.
 		game.GetPlayerData().DR_SetLastRewardIndex_Reg(1);
 

@@ -6,10 +6,18 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+/// <summary>
+/// Three jobs of the economy, each from the screen handler that starts it down to the player's
+/// data: forging an item on the forge screen and collecting it, buying a supply drop crate and
+/// opening it on the salvage screen, and buying a pack priced in ore from the consumables shop.
+/// The forge and the supply drop run in the front end of the start's scene table, with the art
+/// that their code needs from the scenes (LoadJobArt).
+/// </summary>
 [Collection("Engine")]
 public class JobsEconomyTests : IDisposable
 {
-	private const string k_scene = "UIScreenGroup_JobsEconomyTest";
+	private const string k_shopScene = "UIScreenGroup_JobsEconomyShop";
+	private const string k_artScene = "JobsEconomyArt";
 
 	public JobsEconomyTests()
 	{
@@ -48,42 +56,319 @@ public class JobsEconomyTests : IDisposable
 		return go.AddComponent<T>();
 	}
 
-	private static Transform NewGroup()
+	private static void SetField(object target, string name, object value)
 	{
-		GameObject root = new GameObject(k_scene);
-		root.AddComponent<PTUIScreenGroup>();
-		return root.transform;
-	}
-
-	/// <summary>
-	/// The plain dialog with its texts on the main text block, as the dialogs scene holds it.
-	/// </summary>
-	private static PTUIDefaultDialog AddDefaultDialog(Transform root)
-	{
-		PTUIDefaultDialog dialog = AddChild<PTUIDefaultDialog>(root, "UIDialog_Default");
-		foreach (FieldInfo field in typeof(PTUIDefaultDialog).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		for (Type t = target.GetType(); ; t = t.BaseType)
 		{
-			if (field.FieldType == typeof(DrateLinStringID))
+			FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
 			{
-				DrateLinStringID text = AddChild<TMPro.TextMeshProUGUI>(dialog.transform, field.Name).gameObject.AddComponent<DrateLinStringID>();
-				text.TextBlock = "TextBlock_Main";
-				field.SetValue(dialog, text);
+				field.SetValue(target, value);
+				return;
 			}
 		}
-		dialog.gameObject.SetActive(false);
-		return dialog;
+	}
+
+	private static T GetField<T>(object target, string name)
+	{
+		for (Type t = target.GetType(); ; t = t.BaseType)
+		{
+			FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				return (T)field.GetValue(target);
+			}
+		}
+	}
+
+	private static InventoryItem NewHelm()
+	{
+		InventoryItem helm = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 1);
+		helm.SetSubType(ItemSubType.Helm);
+		return helm;
 	}
 
 	/// <summary>
-	/// The Global scene's object (which runs the store each frame) with its fades and audio.
+	/// A named knight's front end, at Home, from the start's scene table. The supply drops screen
+	/// of the table's section C group is the one the game names "SupplyDrops".
 	/// </summary>
-	private static void AddGlobal()
+	private static PTUIScreenManager LoadFrontEnd(GameData game)
 	{
-		Global global = new GameObject("Global").AddComponent<Global>();
-		global.m_ScreenFades = AddChild<ScreenFades>(global.transform, "ScreenFades");
-		global.m_ScreenFades.m_StandardFadeQuad = AddQuad(global.m_ScreenFades.transform);
-		global.m_ScreenFades.m_FE3DFadeQuad = AddQuad(global.m_ScreenFades.transform);
-		AddChild<PTAudio>(global.transform, "PTAudio");
+		game.GetPlayerData().SetDoneNameEntry();
+		game.GetPlayerData().SetKnightName("Sir Test");
+		Scenes.Register();
+		SceneManager.RegisterScene("UIScreenGroup_FE_SectionC", () =>
+		{
+			GameObject root = new GameObject("UIScreenGroup_FE_SectionC");
+			root.AddComponent<PTUIScreenGroup>();
+			UIScreen_SupplyDrop supplyDrops = AddChild<UIScreen_SupplyDrop>(root.transform, "SupplyDrops");
+			supplyDrops.ScreenName = "SupplyDrops";
+			supplyDrops.gameObject.AddComponent<PTUIIndexBasedSpriteToggler>();
+			GameObject toolTips = AddChild<PTTweenAlpha>(supplyDrops.transform, "InterventionToolTips").gameObject;
+			toolTips.SetActive(false);
+			SetField(supplyDrops, "m_interventionToolTips", toolTips);
+		});
+		EngineLoop.LoadFirstScene(Global.SCENE_FRONT_END);
+		PTUIScreenManager manager = PTUIScreenManager.GetInstance();
+		Assert.True(EngineLoop.RunUntil(() => IsActive(manager, "Home"), 300));
+		LoadJobArt();
+		return manager;
+	}
+
+	private static bool IsActive(PTUIScreenManager manager, string screenName)
+	{
+		PTUIScreen screen = manager.GetCurrentScreen();
+		return screen != null && screen.GetName() == screenName && screen.GetState() == PTUIScreenState.Active;
+	}
+
+	/// <summary>
+	/// The art of the front end's scenes that these jobs' code reads: the haptics and the in-game
+	/// backdrop; the salvage screen's crate; the supply drop's four crates with their doors and
+	/// its camera rig; an image on the item list entries' buttons; the forge pipeline's six slots,
+	/// which come with the forge's group when it loads.
+	/// </summary>
+	private static void LoadJobArt()
+	{
+		UIScreen_OpenSalvage salvage = UIScreen_OpenSalvage.GetInstance();
+		SupplyDrop drop = FrontEnd.GetInstance().GetSupplyDrops();
+		SceneManager.RegisterScene(k_artScene, () =>
+		{
+			new GameObject("Haptics").AddComponent<Haptics>();
+			new GameObject("InGameUIBackground").AddComponent<InGameUIBackground>();
+			SetField(salvage, "m_cratePrefab", AddChild<AnimatedCrate>(salvage.transform, "CratePrefab").gameObject);
+			SupplyDropCrate[] crates = new SupplyDropCrate[4];
+			for (int i = 0; i < crates.Length; i++)
+			{
+				crates[i] = AddChild<SupplyDropCrate>(drop.transform, "Crate" + i);
+				foreach (string part in new[] { "m_doorUpper", "m_doorLower", "m_crate", "m_glow" })
+				{
+					SetField(crates[i], part, AddChild<Animation>(crates[i].transform, part).gameObject);
+				}
+			}
+			SetField(drop, "m_crates", crates);
+			SetField(drop, "m_cameraAnimObj", AddChild<Animation>(AddChild<Transform>(drop.transform, "CameraRig"), "CameraAnim").gameObject);
+		});
+		SceneManager.LoadScene(k_artScene, LoadSceneMode.Additive);
+		EngineLoop.Step();
+		GiveListEntriesImages(salvage);
+
+		SceneManager.sceneLoaded += (scene, mode) =>
+		{
+			if (scene.name != "UIScreenGroup_Crafting")
+			{
+				return;
+			}
+			UIScreen_Crafting crafting = (UIScreen_Crafting)PTUIScreenManager.GetInstance().FindScreenByName("Crafting");
+			GiveListEntriesImages(crafting);
+			Crafting_UnlockedPipeline pipeline = GetField<Crafting_UnlockedPipeline>(crafting, "m_unlockedPipeline");
+			CraftingSlot[] slots = new CraftingSlot[GameDataCraftingPipeline.NumSlots];
+			SceneManager.RegisterScene(k_artScene, () =>
+			{
+				for (int i = 0; i < slots.Length; i++)
+				{
+					slots[i] = AddChild<CraftingSlot>(GetField<GameObject>(pipeline, "m_slotsParent").transform, "Slot" + i);
+					slots[i].gameObject.AddComponent<PTUIScreenButton>();
+					SetField(slots[i], "m_slotIndex", i);
+					SetField(slots[i], "m_parentScreen", crafting);
+				}
+			});
+			SceneManager.LoadScene(k_artScene, LoadSceneMode.Additive);
+			SetField(pipeline, "m_slots", slots);
+		};
+	}
+
+	private static void GiveListEntriesImages(Component screen)
+	{
+		foreach (InventoryItemListEntry entry in screen.GetComponentsInChildren<InventoryItemListEntry>(true))
+		{
+			entry.MainButton.targetGraphic = entry.MainButton.gameObject.AddComponent<UnityEngine.UI.Image>();
+		}
+	}
+
+	private static bool SalvageDone(PTUIScreenManager manager)
+	{
+		UIScreen_OpenSalvage salvage = UIScreen_OpenSalvage.GetInstance();
+		return IsActive(manager, "OpenSalvage") && GetField<PTUIScreenButton>(salvage, "m_continueButton").IsInteractable();
+	}
+
+	/// <summary>
+	/// The rewards the player holds of those a supply drop crate gives: items, ore (150 a time at
+	/// level 1) and revives.
+	/// </summary>
+	private static int CountCrateRewards(GameData game)
+	{
+		return game.GetInventory().GetAllItems().Count + game.GetPlayerData().GetCurrency(ECurrencyType.Soft) / 150
+			+ game.GetConsumables().Get(EConsumable.Revive).GetCount();
+	}
+
+	/// <summary>
+	/// Opens the supply drops screen with the first crate (bought with ore) unlocked.
+	/// </summary>
+	private static UIScreen_SupplyDrop EnterSupplyDrops(GameData game, PTUIScreenManager manager)
+	{
+		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03" })
+		{
+			game.GetLevelByID(level).GetChallenge("Story").UpdateHighScore(1000, 1);
+		}
+		PTUIScreenManager.ActivateScreen("SupplyDrops");
+		Assert.True(EngineLoop.RunUntil(() => IsActive(manager, "SupplyDrops"), 120));
+		EngineLoop.Run(2);
+		return (UIScreen_SupplyDrop)manager.GetCurrentScreen();
+	}
+
+	[Fact]
+	public void ForgedItemIsCollectedIntoTheInventoryWithItsOreAndIngredientsTaken()
+	{
+		GameData game = StartNewGame();
+		PTUIScreenManager manager = LoadFrontEnd(game);
+		GameDataPlayer player = game.GetPlayerData();
+		player.AddCurrency(5000, ECurrencyType.Soft);
+		InventoryItem[] ingredients = { NewHelm(), NewHelm() };
+		game.GetInventory().AddItem(ingredients[0]);
+		game.GetInventory().AddItem(ingredients[1]);
+
+		UIScreen_Crafting.SetEntryMode(CraftingScreenMode.Normal);
+		UIActions.GetInstance().GoToScreen("Crafting");
+		Assert.True(EngineLoop.RunUntil(() => IsActive(manager, "Crafting"), 120));
+		UIScreen_Crafting crafting = UIScreen_Crafting.GetInstance();
+		Crafting_UnlockedPipeline pipeline = GetField<Crafting_UnlockedPipeline>(crafting, "m_unlockedPipeline");
+		crafting.GoToPipeline(0, ItemSubType.Helm);
+		pipeline.PutItemInNextAvailableCraftingSlot(ingredients[0]);
+		pipeline.PutItemInNextAvailableCraftingSlot(ingredients[1]);
+		crafting.RefreshAll();
+		int cost = GetField<CraftingRecipe.Parameters>(pipeline, "m_craftingParameters").m_softCost;
+		pipeline.BeginCrafting(false);
+		EngineLoop.Step();
+
+		Assert.Equal(5000 - cost, player.GetCurrency(ECurrencyType.Soft));
+		Assert.DoesNotContain(ingredients[0], game.GetInventory().GetAllItems());
+		Assert.True(game.GetCraftingData().GetPipelineIsInProgress(0));
+
+		// The player leaves the game for the forging time and comes back.
+		int seconds = game.GetCraftingData().GetPipelineTimeRemainingInSeconds(0);
+		game.SaveGameNow();
+		EngineLoop.Step();
+		PTCloudSaveKeyValueStore save = game.GetSaveData();
+		save.SetDateTime("Crafting.Pipeline0.m_lastUpdate", save.GetDateTime("Crafting.Pipeline0.m_lastUpdate", DateTime.MinValue).AddSeconds(-seconds - 1));
+		save.Save(false);
+		game.LoadGame();
+		EngineLoop.Step();
+		Assert.True(game.GetCraftingData().GetPipelineCompleted(0));
+		int items = game.GetInventory().GetAllItems().Count;
+
+		pipeline.CollectItem(false);
+		Assert.True(EngineLoop.RunUntil(() => SalvageDone(manager), 600));
+		UIScreen_OpenSalvage.GetInstance().ContinueButtonPressed();
+		Assert.True(EngineLoop.RunUntil(() => IsActive(manager, "Crafting"), 120));
+
+		Assert.Equal(items + 1, game.GetInventory().GetAllItems().Count);
+		InventoryItem forged = game.GetInventory().GetAllItems().Find(item => item.GetLevel() > 1 && item.GetSubType() == ItemSubType.Helm);
+		Assert.NotNull(forged);
+		Assert.False(forged.IsCrate());
+		Assert.Equal(0, game.GetCraftingData().GetFirstFreePipeline());
+		Assert.Equal(5000 - cost, player.GetCurrency(ECurrencyType.Soft));
+	}
+
+	[Fact]
+	public void SupplyDropCrateBoughtWithOreOpensIntoThePlayersItemsAndOre()
+	{
+		GameData game = StartNewGame();
+		PTUIScreenManager manager = LoadFrontEnd(game);
+		UIScreen_SupplyDrop screen = EnterSupplyDrops(game, manager);
+		PremiumCrate crate = SupplyDrop.GetAvailableCrates()[0];
+		Assert.Equal(ECurrencyType.Soft, crate.CurrencyType);
+		int rewards = CountCrateRewards(game);
+		game.GetPlayerData().AddCurrency(crate.PremiumPacks[0].Cost, ECurrencyType.Soft);
+
+		screen.BuyPackX1();
+		Assert.True(EngineLoop.RunUntil(() => SalvageDone(manager), 600));
+
+		// The price is gone, and each reward is in the player's data: an item out of its crate,
+		// ore or a revive.
+		Assert.Equal(rewards + crate.NumberRewards, CountCrateRewards(game));
+		Assert.Equal(0, game.GetInventory().GetNumCrates());
+		Assert.Equal(0, game.GetRewardSystem().GetNumPendingRewards());
+		Assert.Equal(0, FrontEnd.GetInstance().GetSupplyDrops().GetCratesToCollect());
+	}
+
+	[Fact]
+	public void ThreeCratePackGivesOneCrateEachTimeThePlayerComesBackToTheDrops()
+	{
+		GameData game = StartNewGame();
+		PTUIScreenManager manager = LoadFrontEnd(game);
+		UIScreen_SupplyDrop screen = EnterSupplyDrops(game, manager);
+		PremiumCrate crate = SupplyDrop.GetAvailableCrates()[0];
+		int rewards = CountCrateRewards(game);
+		game.GetPlayerData().AddCurrency(crate.PremiumPacks[1].Cost, ECurrencyType.Soft);
+
+		screen.BuyPackX3();
+		for (int left = 2; left >= 0; left--)
+		{
+			Assert.True(EngineLoop.RunUntil(() => SalvageDone(manager), 600));
+			Assert.Equal(left, FrontEnd.GetInstance().GetSupplyDrops().GetCratesToCollect());
+			UIScreen_OpenSalvage.GetInstance().ContinueButtonPressed();
+			EngineLoop.Run(2);
+		}
+		Assert.True(EngineLoop.RunUntil(() => IsActive(manager, "SupplyDrops"), 120));
+
+		Assert.Equal(rewards + 3 * crate.NumberRewards, CountCrateRewards(game));
+	}
+
+	[Fact]
+	public void CrateRewardIsGrantedOnceHoweverOftenItIsAwardedAndOpened()
+	{
+		GameData game = StartNewGame();
+		RewardSystem rewards = game.GetRewardSystem();
+		// The supply drop's ore reward.
+		RewardInstance ore = rewards.GetRewardInstance("SupplyDrop_Random", "Tier1", 1, 0, 1);
+		int count = ((RewardInstanceDataCurrency)ore.GetInstanceData()).m_count;
+
+		ore.Award(ItemCrateType.Bonus);
+		ore.Award(ItemCrateType.Bonus);
+		Assert.Equal(1, rewards.GetNumPendingRewards());
+		rewards.OpenPendingReward(ore);
+		rewards.OpenPendingReward(ore);
+
+		Assert.Equal(count, game.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+		Assert.Equal(0, rewards.GetNumPendingRewards());
+	}
+
+	/// <summary>
+	/// A mission's failure screen with the revive shop it opens, the spend and purchase flows'
+	/// dialogs, and Global, which runs the store each frame, with the audio it plays.
+	/// </summary>
+	private static UIScreen_FailureScreen LoadReviveShop()
+	{
+		UIScreen_FailureScreen failureScreen = null;
+		SceneManager.RegisterScene(k_shopScene, () =>
+		{
+			Global global = new GameObject("Global").AddComponent<Global>();
+			global.m_ScreenFades = AddChild<ScreenFades>(global.transform, "ScreenFades");
+			global.m_ScreenFades.m_StandardFadeQuad = AddQuad(global.m_ScreenFades.transform);
+			global.m_ScreenFades.m_FE3DFadeQuad = AddQuad(global.m_ScreenFades.transform);
+			AddChild<PTAudio>(global.transform, "PTAudio");
+
+			Transform root = new GameObject(k_shopScene).AddComponent<PTUIScreenGroup>().transform;
+			failureScreen = AddChild<UIScreen_FailureScreen>(root, "FailureScreen");
+			failureScreen.ScreenName = "FailureScreen";
+			PTUIDefaultDialog dialog = AddChild<PTUIDefaultDialog>(root, "UIDialog_Default");
+			foreach (string text in new[] { "m_title", "m_message", "m_buttonAText", "m_buttonBText", "m_buttonCText" })
+			{
+				DrateLinStringID stringID = AddChild<TMPro.TextMeshProUGUI>(dialog.transform, text).gameObject.AddComponent<DrateLinStringID>();
+				stringID.TextBlock = "TextBlock_Main";
+				SetField(dialog, text, stringID);
+			}
+			dialog.gameObject.SetActive(false);
+			AddChild<PTUIDialogDefinition>(root, "DialogDef_SpendCurrency");
+			AddChild<UIPurchaseHelper>(root, "UIPurchaseHelper");
+			AddChild<UIDialog_InsufficientConsumables>(root, "UIDialog_InsufficientConsumables").gameObject.SetActive(false);
+			GameObject insufficientCurrency = new GameObject("UIDialog_InsufficientCurrency");
+			insufficientCurrency.transform.SetParent(root, false);
+			insufficientCurrency.AddComponent(typeof(GameData).Assembly.GetType("UIDialog_InsufficientCurrency"));
+			insufficientCurrency.SetActive(false);
+		});
+		EngineLoop.LoadFirstScene(k_shopScene);
+		return failureScreen;
 	}
 
 	private static GameObject AddQuad(Transform parent)
@@ -93,48 +378,8 @@ public class JobsEconomyTests : IDisposable
 		return quad.gameObject;
 	}
 
-	private static List<string> s_errors = new List<string>();
-
-	private static void CatchErrors()
-	{
-		s_errors.Clear();
-		Application.logMessageReceived += (message, stackTrace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error)
-			{
-				s_errors.Add(message + "\n" + stackTrace);
-			}
-		};
-	}
-
 	/// <summary>
-	/// The failure screen's revive shop as a mission shows it: the screen, the consumables dialog
-	/// it opens, the spend and purchase flows' dialogs, and Global, which runs the store.
-	/// </summary>
-	private static UIScreen_FailureScreen LoadReviveShop()
-	{
-		UIScreen_FailureScreen failureScreen = null;
-		SceneManager.RegisterScene(k_scene, () =>
-		{
-			AddGlobal();
-			Transform root = NewGroup();
-			failureScreen = AddChild<UIScreen_FailureScreen>(root, "FailureScreen");
-			failureScreen.ScreenName = "FailureScreen";
-			AddDefaultDialog(root);
-			AddChild<PTUIDialogDefinition>(root, "DialogDef_SpendCurrency");
-			AddChild<UIPurchaseHelper>(root, "UIPurchaseHelper");
-			AddChild<UIDialog_InsufficientConsumables>(root, "UIDialog_InsufficientConsumables").gameObject.SetActive(false);
-			GameObject insufficientCurrency = new GameObject("UIDialog_InsufficientCurrency");
-			insufficientCurrency.transform.SetParent(root, false);
-			insufficientCurrency.AddComponent(typeof(GameData).Assembly.GetType("UIDialog_InsufficientCurrency"));
-			insufficientCurrency.SetActive(false);
-		});
-		EngineLoop.LoadFirstScene(k_scene);
-		return failureScreen;
-	}
-
-	/// <summary>
-	/// The dialog's first pack: the cheaper of the two that give the consumable.
+	/// The shop's first pack: the cheaper of the two that give the consumable.
 	/// </summary>
 	private static UIShopPanel GetFirstPack()
 	{
@@ -179,214 +424,5 @@ public class JobsEconomyTests : IDisposable
 		Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().GetType().Name);
 		Assert.Equal(1000, game.GetPlayerData().GetCurrency(ECurrencyType.Soft));
 		Assert.Equal(revives, game.GetConsumables().Get(EConsumable.Revive).GetCount());
-	}
-
-	/// <summary>
-	/// Points every field of the given type on the components under root at value, as the scene
-	/// file wires the screen's parts back to it.
-	/// </summary>
-	private static void WireAll(Component root, Type fieldType, object value)
-	{
-		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-		{
-			for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-			{
-				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (field.FieldType == fieldType && !ReferenceEquals(mb, value))
-					{
-						field.SetValue(mb, value);
-					}
-				}
-			}
-		}
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				field.SetValue(target, value);
-				return;
-			}
-		}
-		throw new ArgumentException(name);
-	}
-
-	private static T GetField<T>(object target, string name)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return (T)field.GetValue(target);
-			}
-		}
-		throw new ArgumentException(name);
-	}
-
-	[Fact]
-	public void CraftExplore()
-	{
-		GameData game = StartNewGame();
-		game.GetPlayerData().SetDoneNameEntry();
-		game.GetPlayerData().SetKnightName("Sir Test");
-		CatchErrors();
-		Scenes.Register();
-		EngineLoop.LoadFirstScene(Global.SCENE_FRONT_END);
-		PTUIScreenManager manager = PTUIScreenManager.GetInstance();
-		Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300));
-		Assert.True(s_errors.Count == 0, string.Join("\n----\n", s_errors));
-
-		GameDataPlayer player = game.GetPlayerData();
-		player.AddCurrency(5000, ECurrencyType.Soft);
-		InventoryItem helmA = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 1);
-		helmA.SetSubType(ItemSubType.Helm);
-		InventoryItem helmB = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 1);
-		helmB.SetSubType(ItemSubType.Helm);
-		game.GetInventory().AddItem(helmA);
-		game.GetInventory().AddItem(helmB);
-
-		PTUIScreenManager.ActivateScreen("Crafting");
-		Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() is UIScreen_Crafting && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 120), string.Join("\n----\n", s_errors));
-		UIScreen_Crafting crafting = (UIScreen_Crafting)manager.GetCurrentScreen();
-		Crafting_UnlockedPipeline pipeline = GetField<Crafting_UnlockedPipeline>(crafting, "m_unlockedPipeline");
-		Assert.True(s_errors.Count == 0, string.Join("\n----\n", s_errors));
-		crafting.GoToPipeline(0, ItemSubType.Helm);
-		pipeline.PutItemInNextAvailableCraftingSlot(helmA);
-		pipeline.PutItemInNextAvailableCraftingSlot(helmB);
-		crafting.RefreshAll();
-		pipeline.BeginCrafting(false);
-		EngineLoop.Run(3);
-		Assert.True(s_errors.Count == 0, string.Join("\n----\n", s_errors));
-		Assert.True(game.GetCraftingData().GetPipelineIsInProgress(0));
-		Assert.True(player.GetCurrency(ECurrencyType.Soft) < 5000);
-	}
-
-	[Fact]
-	public void CraftDataExplore()
-	{
-		GameData game = StartNewGame();
-		InventoryItem helmA = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 1);
-		helmA.SetSubType(ItemSubType.Helm);
-		InventoryItem helmB = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 1);
-		helmB.SetSubType(ItemSubType.Helm);
-		List<InventoryItem> items = new List<InventoryItem> { helmA, helmB };
-		CraftingRecipe recipe = CraftingRecipe.FindBest(items);
-		recipe.ParseIngredients(items);
-		CraftingRecipe.Parameters p = recipe.CalculateParams(ItemSubType.Helm, 0);
-		Console.WriteLine("lvl " + p.m_level + " q " + p.m_quality + " soft " + p.m_softCost + " hard " + p.m_hardCost + " t " + p.m_timeInSeconds + " crit " + p.m_chanceOfCriticalCraft);
-		InventoryItem made = CraftingRecipe.CreateItem(p);
-		Console.WriteLine("made " + made.GetSlot() + " " + made.GetSubType() + " " + made.GetQuality() + " " + made.GetLevel());
-		game.GetCraftingData().SetCurrentlySelectedPipeline(0);
-		Console.WriteLine("unlocked0 " + game.GetCraftingData().IsPipelineUnlocked(0) + " level " + game.GetCraftingData().GetCraftingLevel());
-		for (int i = 0; i < 6; i++) Console.WriteLine("slot " + i + " avail " + game.GetCraftingData().IsSlotAvailable(0, i));
-	}
-
-	[Fact]
-	public void CrateDataExplore()
-	{
-		GameData game = StartNewGame();
-		SupplyDrop drop = new GameObject("SupplyDrop").AddComponent<SupplyDrop>();
-		PremiumCrate crate = SupplyDropsData.Get().PremiumCrates[0];
-		for (int n = 0; n < 5; n++)
-		{
-			drop.AwardRewards(crate, 0, false);
-		}
-		foreach (InventoryItem c in game.GetInventory().GetAllCrates())
-		{
-			InventoryItem item = game.GetInventory().CreateItemFromCrate(c);
-			Console.WriteLine("item " + item.GetSlot() + " " + item.GetSubType() + " " + item.GetQuality() + " L" + item.GetLevel() + " crate " + item.IsCrate());
-		}
-		foreach (RewardInstance r in new List<RewardInstance>(game.GetRewardSystem().GetPendingRewards()))
-		{
-			Console.WriteLine("reward " + r.GetRewardDef().GetType().Name + " " + r.GetInstanceData().GetType().Name);
-			game.GetRewardSystem().OpenPendingReward(r);
-		}
-		Console.WriteLine("soft " + game.GetPlayerData().GetCurrency(ECurrencyType.Soft) + " revives " + game.GetConsumables().Get(EConsumable.Revive).GetCount());
-	}
-
-	/// <summary>
-	/// A child with an Animation, the clips of which the art holds.
-	/// </summary>
-	private static GameObject Animated(Transform parent, string name)
-	{
-		return AddChild<Animation>(parent, name).gameObject;
-	}
-
-	[Fact]
-	public void CrateExplore()
-	{
-		GameData game = StartNewGame();
-		game.GetPlayerData().SetDoneNameEntry();
-		game.GetPlayerData().SetKnightName("Sir Test");
-		CatchErrors();
-		Scenes.Register();
-		SceneManager.RegisterScene("UIScreenGroup_FE_SectionC", () =>
-		{
-			Transform root = NewGroup();
-			UIScreen_SupplyDrop supplyDrops = AddChild<UIScreen_SupplyDrop>(root, "SupplyDrops");
-			supplyDrops.ScreenName = "SupplyDrops";
-			supplyDrops.gameObject.AddComponent<PTUIIndexBasedSpriteToggler>();
-			PTTweenAlpha toolTips = AddChild<PTTweenAlpha>(supplyDrops.transform, "InterventionToolTips");
-			toolTips.gameObject.SetActive(false);
-			SetField(supplyDrops, "m_interventionToolTips", toolTips.gameObject);
-		});
-		EngineLoop.LoadFirstScene(Global.SCENE_FRONT_END);
-		PTUIScreenManager manager = PTUIScreenManager.GetInstance();
-		Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300));
-		Assert.True(s_errors.Count == 0, string.Join("\n----\n", s_errors));
-
-		// The supply drop's art: its four crates with their doors, the camera rig and its parent.
-		SupplyDrop drop = FrontEnd.GetInstance().GetSupplyDrops();
-		SupplyDropCrate[] crates = new SupplyDropCrate[4];
-		for (int i = 0; i < crates.Length; i++)
-		{
-			crates[i] = AddChild<SupplyDropCrate>(drop.transform, "Crate" + i);
-			SetField(crates[i], "m_doorUpper", Animated(crates[i].transform, "DoorUpper"));
-			SetField(crates[i], "m_doorLower", Animated(crates[i].transform, "DoorLower"));
-			SetField(crates[i], "m_crate", Animated(crates[i].transform, "Crate"));
-			SetField(crates[i], "m_glow", Animated(crates[i].transform, "Glow"));
-		}
-		SetField(drop, "m_crates", crates);
-		SetField(drop, "m_cameraAnimObj", Animated(new GameObject("CameraRig").transform, "CameraAnim"));
-		UIScreen_OpenSalvage salvage = UIScreen_OpenSalvage.GetInstance();
-		GameObject cratePrefab = new GameObject("CratePrefab");
-		cratePrefab.transform.SetParent(salvage.transform, false);
-		AnimatedCrate animatedCrate = cratePrefab.AddComponent<AnimatedCrate>();
-		SetField(animatedCrate, "m_variations", new AnimatedCrateVariation[0]);
-		SetField(animatedCrate, "m_contentsIcon", AddChild<UnityEngine.UI.Image>(cratePrefab.transform, "ContentsIcon"));
-		SetField(salvage, "m_cratePrefab", cratePrefab);
-		new GameObject("Haptics").AddComponent<Haptics>();
-		PTUIScreenButton entryButton = GetField<InventoryItemListEntry>(salvage, "m_itemListEntryTemplate").MainButton;
-		entryButton.targetGraphic = entryButton.gameObject.AddComponent<UnityEngine.UI.Image>();
-
-		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03" })
-		{
-			game.GetLevelByID(level).GetChallenge("Story").UpdateHighScore(1000, 1);
-		}
-		game.GetPlayerData().AddCurrency(5000, ECurrencyType.Soft);
-		int items0 = game.GetInventory().GetAllItems().Count;
-
-		PTUIScreenManager.ActivateScreen("SupplyDrops");
-		Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() is UIScreen_SupplyDrop && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 120), string.Join("\n----\n", s_errors));
-		UIScreen_SupplyDrop screen = (UIScreen_SupplyDrop)manager.GetCurrentScreen();
-		EngineLoop.Run(5);
-		screen.BuyPackX3();
-		for (int n = 0; n < 3; n++)
-		{
-			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() == salvage && GetField<PTUIScreenButton>(salvage, "m_continueButton").IsInteractable(), 600), n + string.Join("\n----\n", s_errors));
-			Console.WriteLine("soft " + game.GetPlayerData().GetCurrency(ECurrencyType.Soft) + " items " + (game.GetInventory().GetAllItems().Count - items0) + " crates " + game.GetInventory().GetNumCrates() + " pending " + game.GetRewardSystem().GetNumPendingRewards() + " tocollect " + game.GetPlayerData().GetSupplyDropCratesToCollect());
-			salvage.ContinueButtonPressed();
-			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() == screen && screen.GetState() == PTUIScreenState.Active, 120), string.Join("\n----\n", s_errors));
-			Console.WriteLine("back on " + manager.GetCurrentScreen().GetName());
-		}
-		EngineLoop.Run(60);
-		Assert.True(s_errors.Count == 0, string.Join("\n----\n", s_errors));
-		Console.WriteLine("final screen " + manager.GetCurrentScreen().GetName() + " " + game.GetPlayerData().GetSupplyDropCratesToCollect());
 	}
 }

@@ -9,10 +9,12 @@ namespace UnityEngine
 	/// What Unity's scene loader would give from the scene file (the art and the wiring), here as blank
 	/// placeholders. For each serialized field (public and not [NonSerialized], or [SerializeField]) declared in a
 	/// component's own classes (not in the engine's) that is null: a GameObject field gets a blank active child named
-	/// after the field; a field of a concrete Component type (not the bare Component/Behaviour/MonoBehaviour) a child with that component; a
+	/// after the field (a UI element under a UI element); a field of a script type that the object or one of its
+	/// parents holds gets that component (the back reference a scene holds, e.g. to the parent screen); any other
+	/// concrete Component type (not the bare Component/Behaviour/MonoBehaviour) a child with that component; a
 	/// ScriptableObject type (an asset the scene names) a blank instance; a [Serializable] class a default instance (the
 	/// last two with their fields filled the same way); an array an empty array, a List an empty list, a
-	/// string "". Placeholders are scene objects and are filled in turn, down to a depth of 3.
+	/// string "". Placeholders are scene objects and are filled in turn, down to a depth of 5.
 	/// </summary>
 	internal static class SceneFieldFiller
 	{
