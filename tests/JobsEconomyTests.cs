@@ -19,9 +19,21 @@ public class JobsEconomyTests : IDisposable
 	private const string k_shopScene = "UIScreenGroup_JobsEconomyShop";
 	private const string k_artScene = "JobsEconomyArt";
 
+	/// <summary>
+	/// Errors and exceptions the game logged (an exception in an Update is logged, not thrown).
+	/// </summary>
+	private readonly List<string> m_errors = new List<string>();
+
 	public JobsEconomyTests()
 	{
 		EngineLoop.Reset();
+		Application.logMessageReceived += (message, stackTrace, type) =>
+		{
+			if (type == LogType.Exception || type == LogType.Error)
+			{
+				m_errors.Add(message);
+			}
+		};
 		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "jobs-economy-tests-" + Guid.NewGuid().ToString("N")));
 	}
 
@@ -89,8 +101,8 @@ public class JobsEconomyTests : IDisposable
 	}
 
 	/// <summary>
-	/// A named knight's front end, at Home, from the start's scene table. The supply drops screen
-	/// of the table's section C group is the one the game names "SupplyDrops".
+	/// A named knight's front end, at Home, from the start's scene table; in its section C group
+	/// the screen named "SupplyDrops" is UIScreen_SupplyDrop, whose handlers sell the crates.
 	/// </summary>
 	private static PTUIScreenManager LoadFrontEnd(GameData game)
 	{
@@ -122,10 +134,10 @@ public class JobsEconomyTests : IDisposable
 	}
 
 	/// <summary>
-	/// The art of the front end's scenes that these jobs' code reads: the haptics and the in-game
-	/// backdrop; the salvage screen's crate; the supply drop's four crates with their doors and
-	/// its camera rig; an image on the item list entries' buttons; the forge pipeline's six slots,
-	/// which come with the forge's group when it loads.
+	/// The art of the front end's scenes that these jobs' code reads: the haptics; the salvage
+	/// screen's crate; the supply drop's four crates with their doors and its camera rig; the item
+	/// lists' entries (an image on their buttons, the template among them); the forge pipeline's
+	/// six slots, which come with the forge's group when it loads.
 	/// </summary>
 	private static void LoadJobArt()
 	{
@@ -134,7 +146,6 @@ public class JobsEconomyTests : IDisposable
 		SceneManager.RegisterScene(k_artScene, () =>
 		{
 			new GameObject("Haptics").AddComponent<Haptics>();
-			new GameObject("InGameUIBackground").AddComponent<InGameUIBackground>();
 			SetField(salvage, "m_cratePrefab", AddChild<AnimatedCrate>(salvage.transform, "CratePrefab").gameObject);
 			SupplyDropCrate[] crates = new SupplyDropCrate[4];
 			for (int i = 0; i < crates.Length; i++)
@@ -150,7 +161,7 @@ public class JobsEconomyTests : IDisposable
 		});
 		SceneManager.LoadScene(k_artScene, LoadSceneMode.Additive);
 		EngineLoop.Step();
-		GiveListEntriesImages(salvage);
+		WireItemLists(salvage);
 
 		SceneManager.sceneLoaded += (scene, mode) =>
 		{
@@ -159,7 +170,7 @@ public class JobsEconomyTests : IDisposable
 				return;
 			}
 			UIScreen_Crafting crafting = (UIScreen_Crafting)PTUIScreenManager.GetInstance().FindScreenByName("Crafting");
-			GiveListEntriesImages(crafting);
+			WireItemLists(crafting);
 			Crafting_UnlockedPipeline pipeline = GetField<Crafting_UnlockedPipeline>(crafting, "m_unlockedPipeline");
 			CraftingSlot[] slots = new CraftingSlot[GameDataCraftingPipeline.NumSlots];
 			SceneManager.RegisterScene(k_artScene, () =>
@@ -177,11 +188,18 @@ public class JobsEconomyTests : IDisposable
 		};
 	}
 
-	private static void GiveListEntriesImages(Component screen)
+	/// <summary>
+	/// An item list's entry template is the first of its entries, under the list's parent.
+	/// </summary>
+	private static void WireItemLists(Component screen)
 	{
 		foreach (InventoryItemListEntry entry in screen.GetComponentsInChildren<InventoryItemListEntry>(true))
 		{
 			entry.MainButton.targetGraphic = entry.MainButton.gameObject.AddComponent<UnityEngine.UI.Image>();
+		}
+		foreach (InventoryItemList list in screen.GetComponentsInChildren<InventoryItemList>(true))
+		{
+			GetField<InventoryItemListEntry>(list, "m_itemListEntryTemplate").transform.SetParent(GetField<GameObject>(list, "m_itemListParent").transform, false);
 		}
 	}
 
@@ -233,15 +251,18 @@ public class JobsEconomyTests : IDisposable
 		UIScreen_Crafting crafting = UIScreen_Crafting.GetInstance();
 		Crafting_UnlockedPipeline pipeline = GetField<Crafting_UnlockedPipeline>(crafting, "m_unlockedPipeline");
 		crafting.GoToPipeline(0, ItemSubType.Helm);
-		pipeline.PutItemInNextAvailableCraftingSlot(ingredients[0]);
-		pipeline.PutItemInNextAvailableCraftingSlot(ingredients[1]);
-		crafting.RefreshAll();
+		// Each helm is dragged from the forge's item list into the pipeline.
+		foreach (InventoryItem ingredient in ingredients)
+		{
+			crafting.PutItemIntoCraftingSlot(Array.Find(crafting.GetComponentsInChildren<InventoryItemListEntry>(), entry => entry.GetItem() == ingredient));
+		}
 		int cost = GetField<CraftingRecipe.Parameters>(pipeline, "m_craftingParameters").m_softCost;
 		pipeline.BeginCrafting(false);
 		EngineLoop.Step();
 
 		Assert.Equal(5000 - cost, player.GetCurrency(ECurrencyType.Soft));
 		Assert.DoesNotContain(ingredients[0], game.GetInventory().GetAllItems());
+		Assert.DoesNotContain(ingredients[1], game.GetInventory().GetAllItems());
 		Assert.True(game.GetCraftingData().GetPipelineIsInProgress(0));
 
 		// The player leaves the game for the forging time and comes back.
@@ -254,19 +275,19 @@ public class JobsEconomyTests : IDisposable
 		game.LoadGame();
 		EngineLoop.Step();
 		Assert.True(game.GetCraftingData().GetPipelineCompleted(0));
-		int items = game.GetInventory().GetAllItems().Count;
+		List<InventoryItem> items = new List<InventoryItem>(game.GetInventory().GetAllItems());
 
 		pipeline.CollectItem(false);
 		Assert.True(EngineLoop.RunUntil(() => SalvageDone(manager), 600));
 		UIScreen_OpenSalvage.GetInstance().ContinueButtonPressed();
 		Assert.True(EngineLoop.RunUntil(() => IsActive(manager, "Crafting"), 120));
 
-		Assert.Equal(items + 1, game.GetInventory().GetAllItems().Count);
-		InventoryItem forged = game.GetInventory().GetAllItems().Find(item => item.GetLevel() > 1 && item.GetSubType() == ItemSubType.Helm);
-		Assert.NotNull(forged);
+		InventoryItem forged = Assert.Single(game.GetInventory().GetAllItems().FindAll(item => !items.Contains(item)));
+		Assert.Equal(ItemSubType.Helm, forged.GetSubType());
 		Assert.False(forged.IsCrate());
 		Assert.Equal(0, game.GetCraftingData().GetFirstFreePipeline());
 		Assert.Equal(5000 - cost, player.GetCurrency(ECurrencyType.Soft));
+		Assert.Empty(m_errors);
 	}
 
 	[Fact]
@@ -289,6 +310,7 @@ public class JobsEconomyTests : IDisposable
 		Assert.Equal(0, game.GetInventory().GetNumCrates());
 		Assert.Equal(0, game.GetRewardSystem().GetNumPendingRewards());
 		Assert.Equal(0, FrontEnd.GetInstance().GetSupplyDrops().GetCratesToCollect());
+		Assert.Empty(m_errors);
 	}
 
 	[Fact]
@@ -312,6 +334,7 @@ public class JobsEconomyTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => IsActive(manager, "SupplyDrops"), 120));
 
 		Assert.Equal(rewards + 3 * crate.NumberRewards, CountCrateRewards(game));
+		Assert.Empty(m_errors);
 	}
 
 	[Fact]
@@ -404,6 +427,7 @@ public class JobsEconomyTests : IDisposable
 		Assert.Equal(ECurrencyType.Soft, pack.InGameCurrencyCostType);
 		Assert.Equal(2000 - pack.InGameCurrencyCost, game.GetPlayerData().GetCurrency(ECurrencyType.Soft));
 		Assert.Equal(revives + pack.Revives, game.GetConsumables().Get(EConsumable.Revive).GetCount());
+		Assert.Empty(m_errors);
 	}
 
 	[Fact]
