@@ -1,22 +1,20 @@
 // The start's level table: the level scenes a mission loads and the prefabs it instantiates by resource path (the files are not here).
-using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using static Scenes;
 
 /// <summary>
 /// The level scenes and the prefabs that a mission loads, with the components and the wiring between them that
 /// the scene and prefab files would hold; a serialized field that nothing sets here gets a blank placeholder. A
-/// level's environment scene (its Env in the GameData XML) holds the Game and its cameras; each challenge's
-/// gameplay scene ("&lt;Env&gt; - &lt;Gameplay&gt;", which Game loads) the GameplayRoot with the spline the knight
-/// starts on; a patrol's environment the PatrolManager too. The in-game screen groups of <see cref="Scenes"/> take
-/// their mission wiring from here (<see cref="HUD"/>, <see cref="InGameUI"/>).
+/// level's environment scene (its Env in the GameData XML) holds the Game, its cameras and the unit highlights;
+/// each challenge's gameplay scene ("&lt;Env&gt; - &lt;Gameplay&gt;", which Game loads) the GameplayRoot with the
+/// spline the knight starts on; a patrol's environment the PatrolManager too. The in-game screen groups of
+/// <see cref="Scenes"/> take their mission wiring from here (<see cref="HUD"/>, <see cref="InGameUI"/>); the
+/// objects are made with the helpers of <see cref="Scenes"/>.
 /// </summary>
 public static class Levels
 {
-	private const BindingFlags k_fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
 	public static void Register()
 	{
 		Level("FD", false, "Story");
@@ -39,6 +37,8 @@ public static class Levels
 			game.m_CamMgr.m_MainCamera = Child<Camera>(game.m_CamMgr.transform, "MainCamera");
 			Child<CameraDefault>(game.m_CamMgr.transform, "GameplayCamera").m_CameraName = "GameplayCamera";
 			Child<CameraDefault>(game.m_CamMgr.transform, "WideCamera").m_CameraName = "WideCamera";
+			// The rings drawn under highlighted units, which a unit leaves when it dies.
+			Child<UnitHighlightManager>(game.transform, "UnitHighlightManager");
 			if (patrol)
 			{
 				new GameObject("PatrolManager").AddComponent<PatrolManager>();
@@ -86,8 +86,8 @@ public static class Levels
 				cps.Add(cp);
 			}
 		}
-		Set(spline, "m_aPoints", points);
-		Set(spline, "m_fLength", points[points.Length - 1].m_fDistance);
+		Wire(spline, "m_aPoints", points);
+		Wire(spline, "m_fLength", points[points.Length - 1].m_fDistance);
 		return spline;
 	}
 
@@ -112,7 +112,7 @@ public static class Levels
 			list.m_Types.Add(action.GetType().Name);
 		}
 		((ISerializationCallbackReceiver)list).OnAfterDeserialize();
-		Set(cp, "m_LevelActionList", list);
+		Wire(cp, "m_LevelActionList", list);
 	}
 
 	/// <summary>
@@ -132,13 +132,13 @@ public static class Levels
 		Node(upperBody, "Head");
 
 		player.m_SmallGun = Child<AudioSource>(Node(upperBody, "SmallGunAttach"), "Stubber").gameObject.AddComponent<PlayerGun>();
-		Set(player.m_SmallGun, "m_HeatGlow", HeatGlow(player.m_SmallGun.transform));
-		Set(player.m_SmallGun, "m_BeamPrefab", Hidden(Child<Projectile>(player.m_SmallGun.transform, "Bullet")).gameObject);
+		Wire(player.m_SmallGun, "m_HeatGlow", HeatGlow(player.m_SmallGun.transform));
+		Wire(player.m_SmallGun, "m_BeamPrefab", Hidden(Child<Projectile>(player.m_SmallGun.transform, "Bullet")).gameObject);
 		player.m_PrimaryCannon = Child<PlayerCannon>(Node(upperBody, "RightHandFix"), "BattleCannon");
 		player.m_PrimaryCannon.m_HeatGlow = HeatGlow(player.m_PrimaryCannon.transform);
 		player.m_PrimaryCannon.m_ProjectilePrefab = Hidden(Child<Projectile>(player.m_PrimaryCannon.transform, "Shell")).gameObject;
 		player.m_CarapaceWeapon = Child<PlayerMissileLauncher>(Node(upperBody, "CarapaceWeaponAttach"), "Missiles");
-		Set(player.m_CarapaceWeapon, "m_homingMissile", Hidden(Child<ProjectileHomingMissile>(player.m_CarapaceWeapon.transform, "HomingMissile")));
+		Wire(player.m_CarapaceWeapon, "m_homingMissile", Hidden(Child<ProjectileHomingMissile>(player.m_CarapaceWeapon.transform, "HomingMissile")));
 		player.m_MeleeWeapon = Child<PlayerMeleeWeapon>(Node(Node(upperBody, "LeftForeArm"), "LeftHand"), "Chainsword");
 		player.m_Shield = Child<PlayerShield>(upperBody, "Shield");
 
@@ -164,7 +164,7 @@ public static class Levels
 		hud.m_HUDRoot_Gameplay = UIChild<CanvasGroup>(hud.transform, "HUDRoot_Gameplay").gameObject;
 		hud.m_HUDRoot_Letterboxed = UIChild<CanvasGroup>(hud.transform, "HUDRoot_Letterboxed").gameObject;
 		hud.m_HUDRoot_Dialogue = UIChild<CanvasGroup>(hud.transform, "HUDRoot_Dialogue").gameObject;
-		Set(hud, "m_MultiplayerElementsRoot", UIChild<CanvasGroup>(hud.transform, "MultiplayerElementsRoot").gameObject);
+		Wire(hud, "m_MultiplayerElementsRoot", UIChild<CanvasGroup>(hud.transform, "MultiplayerElementsRoot").gameObject);
 		// The checkpoint notice, with the sequence of tweens that shows and hides it.
 		hud.m_CheckpointNotification = UIChild<PTTweenSequencer>(hud.transform, "CheckpointNotification").gameObject.AddComponent<HUDCheckpointNotification>();
 		// The templates that the HUD's pools copy.
@@ -191,41 +191,5 @@ public static class Levels
 	{
 		component.gameObject.SetActive(false);
 		return component;
-	}
-
-	private static T UIChild<T>(Transform parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
-	}
-
-	private static T Child<T>(Transform parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
-	}
-
-	private static Transform Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go.transform;
-	}
-
-	/// <summary>Sets a serialized field that the class keeps private, as the scene file does.</summary>
-	private static void Set(object target, string field, object value)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo info = type.GetField(field, k_fields | BindingFlags.DeclaredOnly);
-			if (info != null)
-			{
-				info.SetValue(target, value);
-				return;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
 	}
 }

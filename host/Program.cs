@@ -77,22 +77,13 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Scores the prologue's story challenge as a finished mission does, names the knight if a name is given, and
-	/// saves; the game writes its save file on its next frame. Then drops the game's data and loads it back from
-	/// that file.
+	/// Saves a game whose prologue is done (<see cref="PrologueSave"/>), then drops the game's data and loads it
+	/// back from that file.
 	/// </summary>
 	private static void SavePrologueDone(string knightName)
 	{
+		PrologueSave.Write(knightName);
 		GameData game = GameData.GetInstance();
-		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
-		if (knightName != null)
-		{
-			game.GetPlayerData().SetKnightName(knightName);
-			game.GetPlayerData().SetDoneNameEntry();
-		}
-		game.SaveGameNow();
-		new GameObject("PTGameUpdate").AddComponent<PTGameUpdate>();
-		EngineLoop.Step();
 		EngineLoop.Reset();
 		game.ResetToDefaults();
 		game.LoadGame();

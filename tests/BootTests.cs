@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -20,60 +17,26 @@ public class BootTests : IDisposable
 
 	public BootTests()
 	{
-		Restart();
-		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "boot-tests-" + Guid.NewGuid().ToString("N")));
+		GameStart.FreshSave("boot-tests");
 	}
 
 	public void Dispose()
 	{
-		Restart();
+		GameStart.Restart();
 	}
 
-	/// <summary>
-	/// What a new start of the app begins from: no scene and no screen, and no game data in memory (the game keeps
-	/// it in a static that it never drops).
-	/// </summary>
-	private static void Restart()
-	{
-		PTUIScreenManager.UnloadScreenGroups(0);
-		EngineLoop.Reset();
-		typeof(GameData).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
-
-	/// <summary>Starts the game from its first scene and runs frames until the end is reached.</summary>
+	/// <summary>Starts the game from its first scene, noting each scene loaded, and runs frames until the end is reached.</summary>
 	private void Boot(Func<bool> end)
 	{
-		Scenes.Register();
 		SceneManager.sceneLoaded += (scene, mode) => m_loadedScenes.Add(scene.name);
-		EngineLoop.LoadFirstScene(Scenes.First);
-		Assert.True(EngineLoop.RunUntil(end, k_maxFrames));
+		Assert.True(GameStart.Boot(end, k_maxFrames));
 	}
 
-	/// <summary>The screen manager's current screen has this name and has finished entering.</summary>
-	private static bool IsActive(string screenName)
-	{
-		PTUIScreenManager manager = UnityEngine.Object.FindObjectOfType<PTUIScreenManager>();
-		PTUIScreen current = manager != null ? manager.GetCurrentScreen() : null;
-		return current != null && current.GetName() == screenName && current.GetState() == PTUIScreenState.Active;
-	}
-
-	/// <summary>
-	/// Completes the prologue as a finished mission scores it, names the knight if a name is given, and saves
-	/// through the game's own save code; the game writes the file on its next frame. Then the app stops.
-	/// </summary>
+	/// <summary>A save whose prologue is done, written through the game's own save code; then the app stops.</summary>
 	private static void SavePrologueDone(string knightName)
 	{
-		GameData game = GameData.GetInstance();
-		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
-		if (knightName != null)
-		{
-			game.GetPlayerData().SetKnightName(knightName);
-			game.GetPlayerData().SetDoneNameEntry();
-		}
-		game.SaveGameNow();
-		new GameObject("PTGameUpdate").AddComponent<PTGameUpdate>();
-		EngineLoop.Step();
-		Restart();
+		PrologueSave.Write(knightName);
+		GameStart.Restart();
 	}
 
 	[Fact]
@@ -97,7 +60,7 @@ public class BootTests : IDisposable
 	{
 		SavePrologueDone("Valerian");
 
-		Boot(() => IsActive(PTUIScreenManager.HOME_SCREEN_ID));
+		Boot(() => GameStart.IsActive(PTUIScreenManager.HOME_SCREEN_ID));
 
 		Assert.True(GameData.GetInstance().IsPrologueDone());
 		Assert.Equal("Valerian", GameData.GetInstance().GetPlayerData().GetKnightName());
@@ -111,7 +74,7 @@ public class BootTests : IDisposable
 	{
 		SavePrologueDone(null);
 
-		Boot(() => IsActive("EnterName"));
+		Boot(() => GameStart.IsActive("EnterName"));
 
 		Assert.True(GameData.GetInstance().IsPrologueDone());
 		Assert.False(GameData.GetInstance().GetPlayerData().GetDoneNameEntry());

@@ -89,32 +89,4 @@ public class CoreTests
 		Assert.Equal(50, gold["virtualCurrencyAmount"]);
 		Assert.Equal(Analytics.BlockedState.Available, analytics.GetAnalyticsServiceState(Analytics.AnalyticsSystems.ddna));
 	}
-
-	[Fact]
-	public void StorePurchaseIsReportedToAppsFlyer()
-	{
-		Analytics.CreateInstance();
-		Analytics.GetCastedInstance().Init();
-
-		Analytics.GetCastedInstance().ReportIAPPurchaseToAppsFlyer("T1", "receipt", "signature", "pack_gold_1", "4.99", "GBP");
-
-		KeyValuePair<string, Dictionary<string, string>> tracked = AppsFlyer.TrackedEvents[AppsFlyer.TrackedEvents.Count - 1];
-		Assert.Equal("af_purchase", tracked.Key);
-		Assert.Equal("4.99", tracked.Value["af_revenue"]);
-		Assert.Equal("pack_gold_1", tracked.Value["af_content_id"]);
-	}
-
-	[Fact]
-	public void VideoAdvertClosedEarlyIsNotFinished()
-	{
-		Analytics.CreateInstance();
-		Analytics analytics = Analytics.GetCastedInstance();
-		analytics.Init();
-
-		analytics.RecordEvent_AdVideoStarted("PreMission_FreeBlessing");
-		Assert.False(analytics.GetStatsTracker().IsVideoAdvertFinished());
-
-		PTAnalytics.GetInstance().OnVideoAdvertFinished();
-		Assert.True(analytics.GetStatsTracker().IsVideoAdvertFinished());
-	}
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -14,31 +12,18 @@ public class DataTests : IDisposable
 {
 	public DataTests()
 	{
-		EngineLoop.Reset();
-		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "data-tests-" + Guid.NewGuid().ToString("N")));
+		GameStart.FreshSave("data-tests");
 	}
 
 	public void Dispose()
 	{
-		EngineLoop.Reset();
-	}
-
-	/// <summary>
-	/// A new game on the shipped data; a game that another test started is reset onto it.
-	/// </summary>
-	private static GameData StartNewGame()
-	{
-		if (GameData.IsInitialised())
-		{
-			GameData.GetInstance().ResetToDefaults();
-		}
-		return GameData.GetInstance();
+		GameStart.Restart();
 	}
 
 	[Fact]
 	public void CampaignAndTheDataThatUnlocksByLevelNameOnlyLevelsThatExist()
 	{
-		GameData game = StartNewGame();
+		GameData game = GameStart.NewGame();
 
 		GameDataChallenge prologue = game.GetLevelByID("FD01").GetChallenge("Story");
 		Assert.Equal(SpecialMissionType.Prologue, prologue.GetSpecialMissionType());
@@ -81,7 +66,7 @@ public class DataTests : IDisposable
 	[Fact]
 	public void RewardSetsThatTheCodeAndTheDataAskForHoldTheirRewards()
 	{
-		GameData game = StartNewGame();
+		GameData game = GameStart.NewGame();
 		RewardSystem rewards = game.GetRewardSystem();
 
 		string[,] named =
@@ -130,7 +115,7 @@ public class DataTests : IDisposable
 	[Fact]
 	public void EveryWeaponAndNamedItemThatTheDataNamesCanBeMade()
 	{
-		GameData game = StartNewGame();
+		GameData game = GameStart.NewGame();
 		ItemGenerator generator = game.GetItemGenerator();
 
 		for (int i = 0; i < (int)ItemSubType.Count; i++)

@@ -30,13 +30,12 @@ public class EconomyTests : IDisposable
 
 	public EconomyTests()
 	{
-		EngineLoop.Reset();
-		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "economy-tests-" + Guid.NewGuid().ToString("N")));
+		GameStart.FreshSave("economy-tests");
 	}
 
 	public void Dispose()
 	{
-		EngineLoop.Reset();
+		GameStart.Restart();
 	}
 
 	/// <summary>
@@ -46,11 +45,7 @@ public class EconomyTests : IDisposable
 	{
 		ServerFileLocalCacheManager.Create();
 		ServerFileLocalCacheManager.P_cInstance.SaveFileToLocalCache("GameData", new MemoryStream(Encoding.UTF8.GetBytes(k_gameDataXml)));
-		if (GameData.IsInitialised())
-		{
-			GameData.GetInstance().ResetToDefaults();
-		}
-		return GameData.GetInstance();
+		return GameStart.NewGame();
 	}
 
 	private static InventoryItem NewHelm(ItemQuality quality, int level)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,28 +18,14 @@ public class FrontEndTests : IDisposable
 
 	public FrontEndTests()
 	{
-		EngineLoop.Reset();
+		GameStart.FreshSave("frontend-tests");
 		// Dialogs queued by an earlier test (their objects now gone) would hold up the ones here.
 		((System.Collections.IList)typeof(PTUIDialogManager).GetField("s_queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "frontend-tests-" + Guid.NewGuid().ToString("N")));
 	}
 
 	public void Dispose()
 	{
-		PTUIScreenManager.UnloadScreenGroups(0);
-		EngineLoop.Reset();
-	}
-
-	/// <summary>
-	/// A fresh game on the campaign that ships with the game.
-	/// </summary>
-	private static GameData StartNewGame()
-	{
-		if (GameData.IsInitialised())
-		{
-			GameData.GetInstance().ResetToDefaults();
-		}
-		return GameData.GetInstance();
+		GameStart.Restart();
 	}
 
 	private static T AddChild<T>(Transform parent, string name) where T : Component
@@ -98,24 +83,12 @@ public class FrontEndTests : IDisposable
 	public void EveryFrontEndScreenEntersByNameFilledFromThePlayersData()
 	{
 		// A player past the prologue, with a named knight.
-		GameData game = StartNewGame();
+		GameData game = GameStart.NewGame();
 		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
 		game.GetPlayerData().SetDoneNameEntry();
 		game.GetPlayerData().SetKnightName("Sir Gareth");
-		List<string> errors = new List<string>();
-		Application.logMessageReceived += (message, stackTrace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error)
-			{
-				errors.Add(message + "\n" + stackTrace);
-			}
-		};
-
-		Scenes.Register();
-		EngineLoop.LoadFirstScene(Global.SCENE_FRONT_END);
-		PTUIScreenManager manager = PTUIScreenManager.GetInstance();
-		Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300));
-		Assert.Equal("Home", manager.GetCurrentScreen().GetName());
+		List<string> errors = GameStart.LoggedErrors();
+		PTUIScreenManager manager = GameStart.FrontEnd();
 
 		List<string> screens = GetRegisteredFrontEndScreens();
 		Assert.Contains("Wargear", screens);
@@ -139,6 +112,13 @@ public class FrontEndTests : IDisposable
 			}
 			else
 			{
+				// The supply drops open from the shop once the first crate is unlocked, two missions on.
+				if (screenName == "SupplyDrops")
+				{
+					game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
+					game.GetLevelByID("RS02").GetChallenge("Story").UpdateHighScore(1, 1);
+					Assert.True(SupplyDrop.IsSupplyDropAvailable());
+				}
 				PTUIScreenManager.ActivateScreen(screenName);
 			}
 			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetName() == screenName, 300),
@@ -159,7 +139,7 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void DailyRewardsDialogShowsTodaysRewardOnHome()
 	{
-		GameData game = StartNewGame();
+		GameData game = GameStart.NewGame();
 		// Daily rewards open with the campaign's second mission.
 		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
 		game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
@@ -206,7 +186,7 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void ItemComparisonGivesTheStatDifferences()
 	{
-		StartNewGame();
+		GameStart.NewGame();
 		ItemComparison comparison = LoadSceneWith<ItemComparison>();
 		InventoryItem selected = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 3);
 		selected.SetSubType(ItemSubType.Helm);
@@ -231,7 +211,7 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void NameEntryRefusesABlankNameAndKeepsAGoodOne()
 	{
-		GameDataPlayer player = StartNewGame().GetPlayerData();
+		GameDataPlayer player = GameStart.NewGame().GetPlayerData();
 		KnightNameInput nameInput = LoadSceneWith<KnightNameInput>();
 		string defaultName = player.GetKnightName();
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -39,15 +38,10 @@ public class GameplayTests
 	/// </summary>
 	private static void ResetLevel()
 	{
-		EngineLoop.Reset();
-		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "gameplay-tests-" + Guid.NewGuid().ToString("N")));
+		GameStart.FreshSave("gameplay-tests");
 		AttackableObjectManager.Reset();
 		ObjectiveManager.GetInstance().Reset(false);
-		if (GameData.IsInitialised())
-		{
-			GameData.GetInstance().ResetToDefaults();
-		}
-		GameData.GetInstance();
+		GameStart.NewGame();
 		ScoreData.GetInstance().OnLevelStarted();
 		new GameObject("Audio").AddComponent<PTAudio>();
 		GameObject highlights = new GameObject("Highlights");

@@ -1,31 +1,25 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Two jobs as the game joins them: a mission's end (ScoreData, as LevelManager ends the level in
-/// the Game scene) paying score, stars, XP, ore and loot into the player's data and unlocking the
-/// next level; and quests taking slots in the quest system that the game's update runs, progressing
-/// on the events the game raises, completing and paying their reward.
+/// Two jobs as the game joins them, in a level of the start's level table: a mission's end
+/// (ScoreData, as LevelManager ends the level) paying score, stars, XP, ore and loot into the
+/// player's data and unlocking the next level; and quests taking slots in the quest system that the
+/// game's update runs, progressing on the events the game raises, completing and paying their reward.
 /// </summary>
 [Collection("Engine")]
 public class JobsMissionTests : IDisposable
 {
-	private const string k_levelScene = "JobsMissionLevel";
-
 	public JobsMissionTests()
 	{
-		EngineLoop.Reset();
-		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "jobs-mission-tests-" + Guid.NewGuid().ToString("N")));
+		GameStart.FreshSave("jobs-mission-tests");
 	}
 
 	public void Dispose()
 	{
-		EngineLoop.Reset();
+		GameStart.Restart();
 	}
 
 	/// <summary>
@@ -33,11 +27,7 @@ public class JobsMissionTests : IDisposable
 	/// </summary>
 	private static GameData StartNewGame(params string[] completedLevels)
 	{
-		if (GameData.IsInitialised())
-		{
-			GameData.GetInstance().ResetToDefaults();
-		}
-		GameData game = GameData.GetInstance();
+		GameData game = GameStart.NewGame();
 		foreach (string levelID in completedLevels)
 		{
 			game.GetLevelByID(levelID).GetChallenge("Story").UpdateHighScore(1000, 1);
@@ -46,24 +36,18 @@ public class JobsMissionTests : IDisposable
 	}
 
 	/// <summary>
-	/// Selects the level's story mission as the mission details screen does and loads the level: its
-	/// Game (whose Awake starts the scoring), the audio and the currency bar. The knight comes from a
-	/// prefab in the game (not shipped), so a blank one is handed to the Game as its LateInit would.
+	/// Selects the level's story mission as the mission details screen does and loads the level as
+	/// Global does, through the loading screen, from the start's scene and level table, until the
+	/// Game has spawned the knight.
 	/// </summary>
 	private static void StartMission(GameData game, string levelID)
 	{
 		game.SetSelectedLevelByID(levelID);
 		game.SetSelectedChallenge(game.GetSelectedLevel().GetChallenge("Story"));
-		SceneManager.RegisterScene(k_levelScene, typeof(UICurrencyBar), typeof(PTAudio), typeof(Game));
-		EngineLoop.LoadFirstScene(k_levelScene);
-
-		GameObject knight = new GameObject("[Player]");
-		knight.AddComponent<Rigidbody>();
-		typeof(Game).GetField("m_Player", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Game.GetInstance(), knight.AddComponent<Player>());
-		knight.SetActive(false);
-		GameObject highlights = new GameObject("Highlights");
-		highlights.AddComponent<UnitHighlightManager>();
-		highlights.SetActive(false);
+		Scenes.Register();
+		EngineLoop.LoadFirstScene("Global");
+		Global.LoadSelectedLevel();
+		Assert.True(EngineLoop.RunUntil(() => Game.GetInstance() != null && Game.GetInstance().GetPlayer() != null, 300));
 	}
 
 	private static AttackableObject NewEnemy(string scoreDefID)

@@ -15,13 +15,12 @@ public class JoinsTests : IDisposable
 {
 	public JoinsTests()
 	{
-		EngineLoop.Reset();
-		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "joins-tests-" + Guid.NewGuid().ToString("N")));
+		GameStart.FreshSave("joins-tests");
 	}
 
 	public void Dispose()
 	{
-		EngineLoop.Reset();
+		GameStart.Restart();
 	}
 
 	[Fact]
@@ -97,11 +96,7 @@ public class JoinsTests : IDisposable
 		ServerFileLocalCacheManager.P_cInstance.SaveFileToLocalCache("GameData", new MemoryStream(Encoding.UTF8.GetBytes(
 			"<GameData><Chapter ID='CH0' Available='1'><Level ID='FD01'/></Chapter><Chapter ID='PATROLS' Available='1' Patrol='1'/>" +
 			"<Level ID='FD01' Enabled='1'><Challenge ID='Story' Type='Story'/></Level></GameData>")));
-		if (GameData.IsInitialised())
-		{
-			GameData.GetInstance().ResetToDefaults();
-		}
-		GameData.GetInstance();
+		GameStart.NewGame();
 	}
 
 	static Intervention ReadIntervention(string xml)

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,40 +16,21 @@ public class MissionTests : IDisposable
 	/// <summary>About 13 s of play: at a walk the knight passes the spline's second control point, 20 m on.</summary>
 	private const int k_playFrames = 400;
 
-	private readonly List<string> m_errors = new List<string>();
-
 	public MissionTests()
 	{
-		Restart();
-		Application.SetPersistentDataPath(Path.Combine(Path.GetTempPath(), "mission-tests-" + Guid.NewGuid().ToString("N")));
+		GameStart.FreshSave("mission-tests");
 	}
 
 	public void Dispose()
 	{
-		Restart();
-	}
-
-	/// <summary>A new start of the app: no scene, no screen and no game data in memory (the game keeps it in a static).</summary>
-	private static void Restart()
-	{
-		PTUIScreenManager.UnloadScreenGroups(0);
-		EngineLoop.Reset();
-		typeof(GameData).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameStart.Restart();
 	}
 
 	[Fact]
 	public void OnAFreshSaveThePrologueStartsAndTheKnightWalksItsSplineThroughACheckpoint()
 	{
-		Scenes.Register();
-		Application.logMessageReceived += (condition, stackTrace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert)
-			{
-				m_errors.Add(condition + "\n" + stackTrace);
-			}
-		};
-		EngineLoop.LoadFirstScene(Scenes.First);
-		Assert.True(EngineLoop.RunUntil(() => Game.GetInstance() != null && Game.GetInstance().GetPlayer() != null, k_maxBootFrames));
+		List<string> errors = GameStart.LoggedErrors();
+		Assert.True(GameStart.Boot(() => Game.GetInstance() != null && Game.GetInstance().GetPlayer() != null, k_maxBootFrames));
 
 		Game game = Game.GetInstance();
 		Player player = game.GetPlayer();
@@ -72,6 +51,6 @@ public class MissionTests : IDisposable
 		Assert.Equal(1, player.GetFurthestSplinePointPassed());
 		Assert.True(ScoreData.GetInstance().HasValidCheckpoint());
 		Assert.Equal(spline.name, ScoreData.GetInstance().GetCheckpointSplineName());
-		Assert.Empty(m_errors);
+		Assert.Empty(errors);
 	}
 }
