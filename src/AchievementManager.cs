@@ -43,25 +43,22 @@ public class AchievementManager
 		m_filters.Clear();
 
 		TextAsset asset = Resources.Load("AchievementData") as TextAsset;
-		if (asset != null)
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml(asset.text);
+		foreach (XmlElement xml in doc.SelectNodes("Achievements/Achievement"))
 		{
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(asset.text);
-			foreach (XmlElement xml in doc.SelectNodes("Achievements/Achievement"))
-			{
-				Achievement_Counter achievement = new Achievement_Counter(
-					XmlUtil.GetString(xml, "ID", string.Empty),
-					XmlUtil.GetString(xml, "Name", string.Empty),
-					XmlUtil.GetString(xml, "Desc", string.Empty),
-					XmlUtil.GetString(xml, "Unlock", string.Empty),
-					XmlUtil.GetInt(xml, "Value", 1),
-					XmlUtil.GetBool(xml, "Visible", true),
-					XmlUtil.GetInt(xml, "Target", 1));
-				m_achievements.Add(achievement);
-				m_events[achievement] = XmlUtil.GetString(xml, "Event", string.Empty);
-				m_filters[achievement] = XmlUtil.GetString(xml, "Filter", string.Empty);
-				Achievement.AchievementMapping[achievement.GameID] = XmlUtil.GetString(xml, "PlayID", string.Empty);
-			}
+			Achievement_Counter achievement = new Achievement_Counter(
+				XmlUtil.GetString(xml, "ID", string.Empty),
+				XmlUtil.GetString(xml, "Name", string.Empty),
+				XmlUtil.GetString(xml, "Desc", string.Empty),
+				XmlUtil.GetString(xml, "Unlock", string.Empty),
+				XmlUtil.GetInt(xml, "Value", 1),
+				XmlUtil.GetBool(xml, "Visible", true),
+				XmlUtil.GetInt(xml, "Target", 1));
+			m_achievements.Add(achievement);
+			m_events[achievement] = XmlUtil.GetString(xml, "Event", string.Empty);
+			m_filters[achievement] = XmlUtil.GetString(xml, "Filter", string.Empty);
+			Achievement.AchievementMapping[achievement.GameID] = XmlUtil.GetString(xml, "PlayID", string.Empty);
 		}
 
 		GameData.GetInstance().RegisterSaveGameHandlers(Load, Save);
@@ -222,19 +219,11 @@ public class AchievementManager
 	}
 
 	/// <summary>
-	/// Google Play Games' achievements list, once the player is signed in.
+	/// Google Play Games' achievements list.
 	/// </summary>
 	public static void ShowAchievements()
 	{
-		PTGPGServicesManager gpgs = PTGPGServicesManager.GetInstance();
-		if (gpgs.IsAuthenticated())
-		{
-			gpgs.ShowAchievementsUI();
-		}
-		else
-		{
-			gpgs.Authenticate(false);
-		}
+		PTGPGServicesManager.GetInstance().ShowAchievementsUI();
 	}
 	#endregion
 

@@ -12,7 +12,7 @@ public class Achievement_Counter : Achievement
 	public Achievement_Counter(string strGameID, string strName, string strDescription, string strUnlockText, int iValue, bool bVisible, int iTarget)
 		: base(strGameID, strName, strDescription, strUnlockText, iValue, bVisible, 3.0f, null)
 	{
-		m_iTarget = Mathf.Max(1, iTarget);
+		m_iTarget = iTarget;
 	}
 
 	public override bool IsIncremental { get { return true; } }

@@ -14,18 +14,9 @@ public class AudioBankSetup : MonoBehaviour
 	/// </summary>
 	public void Initialize()
 	{
-		PTAudio audio = PTAudio.GetInstance();
-		if (audio == null || m_audioBanks == null)
-		{
-			return;
-		}
-
 		for (int i = 0; i < m_audioBanks.Length; i++)
 		{
-			if (m_audioBanks[i] != null)
-			{
-				audio.LoadAudioBank(m_audioBanks[i]);
-			}
+			PTAudio.GetInstance().LoadAudioBank(m_audioBanks[i]);
 		}
 	}
 }

@@ -20,7 +20,7 @@ public class CameraManager : MonoBehaviour
 	private const float k_fZoomRate = 8.0f;
 
 	/// <summary>
-	/// How far an aim ray reaches, as for the player's shots.
+	/// How far an aim ray reaches.
 	/// </summary>
 	private const float k_fAimDistance = 1000.0f;
 
@@ -165,14 +165,11 @@ public class CameraManager : MonoBehaviour
 
 		m_Shake.Process(fTimeStep);
 
-		if (m_MainCamera != null)
-		{
-			m_MainCamera.transform.position = state.vPos + m_Shake.GetPositionOffset();
-			m_MainCamera.transform.rotation = state.qOrient;
-			// Zooming by z narrows the view so that z times less of it fills the screen.
-			float fHalfFoV = Mathf.Atan(Mathf.Tan(state.fFoV * 0.5f * Mathf.Deg2Rad) / m_fZoom);
-			m_MainCamera.fieldOfView = 2.0f * fHalfFoV * Mathf.Rad2Deg;
-		}
+		m_MainCamera.transform.position = state.vPos + m_Shake.GetPositionOffset();
+		m_MainCamera.transform.rotation = state.qOrient;
+		// Zooming by z narrows the view so that z times less of it fills the screen.
+		float fHalfFoV = Mathf.Atan(Mathf.Tan(state.fFoV * 0.5f * Mathf.Deg2Rad) / m_fZoom);
+		m_MainCamera.fieldOfView = 2.0f * fHalfFoV * Mathf.Rad2Deg;
 	}
 
 	/// <summary>
@@ -229,28 +226,15 @@ public class CameraManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The world point under a screen position: the nearest shootable surface along the view ray,
-	/// or the point at full aim distance when the ray hits nothing. False without a main camera.
+	/// The nearest shootable surface along the view ray under a screen position. False, with no
+	/// point, when the ray hits nothing.
 	/// </summary>
 	public bool RaycastAimPos(Vector2 vScreenPos, out Vector3 vAimPos)
 	{
-		vAimPos = Vector3.zero;
-		if (m_MainCamera == null)
-		{
-			return false;
-		}
-
-		Ray ray = m_MainCamera.ScreenPointToRay(vScreenPos);
 		RaycastHit hit;
-		if (Physics.Raycast(ray, out hit, k_fAimDistance, LayerHelper.PlayerShotLayerMask()))
-		{
-			vAimPos = hit.point;
-		}
-		else
-		{
-			vAimPos = ray.GetPoint(k_fAimDistance);
-		}
-		return true;
+		bool bHit = Physics.Raycast(m_MainCamera.ScreenPointToRay(vScreenPos), out hit, k_fAimDistance, LayerHelper.PlayerShotLayerMask());
+		vAimPos = hit.point;
+		return bHit;
 	}
 
 	/// <summary>
@@ -259,11 +243,6 @@ public class CameraManager : MonoBehaviour
 	/// </summary>
 	public bool FrustumCheck(Vector3 vPos, float fRadius)
 	{
-		if (m_MainCamera == null)
-		{
-			return true;
-		}
-
 		foreach (Plane plane in GeometryUtility.CalculateFrustumPlanes(m_MainCamera))
 		{
 			if (plane.GetDistanceToPoint(vPos) < -fRadius)
@@ -276,7 +255,7 @@ public class CameraManager : MonoBehaviour
 
 	public void InitPostFX()
 	{
-		PTMultiPostFX postFX = (m_MainCamera != null) ? m_MainCamera.GetComponent<PTMultiPostFX>() : null;
+		PTMultiPostFX postFX = m_MainCamera.GetComponent<PTMultiPostFX>();
 		if (postFX != null)
 		{
 			postFX.EnableEffect(PTPostFX.Bloom, PerformanceManager.BloomEnabled(false));

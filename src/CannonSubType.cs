@@ -1,10 +1,6 @@
 /// <summary>
-/// The cannon kinds an NPC knight can carry, as the cannon item sub types name them.
+/// The cannon kind an NPC knight carries, set on its cannon behaviour. No kind is named in the code.
 /// </summary>
 public enum CannonSubType
 {
-	BattleCannon,
-	ThermalCannon,
-	GatlingCannon,
-	LightningCannon
 }

@@ -2,13 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The forge's pipelines, one button each, showing whether each is locked, forging (with the time
-/// left), finished or free. Pressing one selects that pipeline.
+/// left), finished or free, and which one is selected.
 /// </summary>
 public class Crafting_PipelineSelectionArea : MonoBehaviour
 {
-	[SerializeField]
-	private UIScreen_Crafting m_parentScreen;
-
 	/// <summary>
 	/// One for each pipeline, in pipeline order.
 	/// </summary>
@@ -66,11 +63,5 @@ public class Crafting_PipelineSelectionArea : MonoBehaviour
 			m_pipelineButtons[i].m_textLabel.text = status;
 			m_pipelineButtons[i].SetSelected(i == selected);
 		}
-	}
-
-	public void OnPipelinePressed(int pipelineIndex)
-	{
-		GameData.GetInstance().GetCraftingData().SetCurrentlySelectedPipeline(pipelineIndex);
-		m_parentScreen.RefreshAll();
 	}
 }

@@ -14,9 +14,6 @@ public class Crafting_SourceArea : MonoBehaviour, IInventoryItemListParent
 	[SerializeField]
 	private InventoryItemList m_itemList;
 
-	[SerializeField]
-	private GameObject m_noItemsMessage;
-
 	/// <summary>
 	/// Items of a higher quality are left out of the list.
 	/// </summary>
@@ -87,7 +84,6 @@ public class Crafting_SourceArea : MonoBehaviour, IInventoryItemListParent
 		m_itemList.SetMode(listMode);
 		m_itemList.PopulateItemList(items, false);
 		m_lastItemCount = items.Count;
-		m_noItemsMessage.SetActive(m_lastItemCount == 0);
 	}
 
 	/// <summary>

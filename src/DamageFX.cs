@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shows the damage effect elements under an attackable as its health drops, and hides them again
-/// when it heals or respawns.
+/// Shows each damage effect element under an attackable while its health is below the element's
+/// threshold; checked when the attackable is set up (each spawn) and after each attack.
 /// </summary>
 public class DamageFX : MonoBehaviour
 {
@@ -26,7 +26,7 @@ public class DamageFX : MonoBehaviour
 
 	private void Refresh()
 	{
-		float fHealth = (m_Owner.GetInitialHP() > 0.0f) ? (m_Owner.GetHP() / m_Owner.GetInitialHP()) : 0.0f;
+		float fHealth = m_Owner.GetHP() / m_Owner.GetInitialHP();
 		foreach (DamageFXElement element in m_Elements)
 		{
 			element.gameObject.SetActive(fHealth < element.HealthThreshold);

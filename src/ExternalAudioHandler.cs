@@ -4,20 +4,16 @@
 /// </summary>
 public static class ExternalAudioHandler
 {
-	private static bool s_listenerRegistered;
-
 	public static bool Active
 	{
-		get { return s_listenerRegistered && s_externalAudioPlaying; }
+		get { return false; }
 	}
 
-	private static bool s_externalAudioPlaying = false;
-
 	/// <summary>
-	/// Starts listening for other apps' audio; the music calls this when it wakes.
+	/// Starts listening for other apps' audio; the music calls this when it wakes. There is nothing
+	/// to listen to on Android.
 	/// </summary>
 	public static void RegisterUnityExternalAudioCallbackListener()
 	{
-		s_listenerRegistered = true;
 	}
 }

@@ -42,11 +42,6 @@ public static class GameDataUnlocking
 		return GetLevelUnlocked(GameData.GetInstance().GetLevelIndexByID(levelID));
 	}
 
-	public static bool GetLevelUnlocked(string levelID, ref bool justUnlocked)
-	{
-		return GetLevelUnlocked(GameData.GetInstance().GetLevelIndexByID(levelID), ref justUnlocked);
-	}
-
 	/// <summary>
 	/// True when the challenge has been cleared with at least requiredStars stars.
 	/// </summary>

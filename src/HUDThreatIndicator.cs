@@ -13,8 +13,8 @@ public class HUDThreatIndicator : PTPoolable
 	/// <summary>
 	/// Filled by the fraction of warning time left.
 	/// </summary>
-	public Image TimerFill;
-	public GameObject PulseNode;
+	public Image m_TimerFill;
+	public GameObject m_PulseNode;
 
 	private static List<HUDThreatIndicator> s_ActiveIndicators = new List<HUDThreatIndicator>();
 
@@ -67,9 +67,9 @@ public class HUDThreatIndicator : PTPoolable
 		m_vScreenPos = m_Cam.WorldToScreenPoint(vWorldPos);
 		transform.localPosition = m_HUD.ScreenCoordsToCanvasCoords(new Vector2(m_vScreenPos.x, m_vScreenPos.y));
 
-		if (TimerFill != null)
+		if (m_TimerFill != null)
 		{
-			TimerFill.fillAmount = fTimeLeft;
+			m_TimerFill.fillAmount = fTimeLeft;
 		}
 	}
 
@@ -80,9 +80,9 @@ public class HUDThreatIndicator : PTPoolable
 
 	public void TogglePulsing(bool bPulsing)
 	{
-		if (PulseNode != null)
+		if (m_PulseNode != null)
 		{
-			PulseNode.SetActive(bPulsing);
+			m_PulseNode.SetActive(bPulsing);
 		}
 	}
 

@@ -36,7 +36,6 @@ public class Inventory
 
 	private List<InventoryItem> m_items = new List<InventoryItem>();
 	private List<ItemSlot> m_newlyEquippedSlots = new List<ItemSlot>();
-	private LimitStatus m_limitStatus = LimitStatus.OK;
 
 	public Inventory()
 	{
@@ -444,12 +443,11 @@ public class Inventory
 	}
 
 	/// <summary>
-	/// Updates the status from the item count and returns true while it is below the given limit.
+	/// True while the status, from the item count now, is below the given limit.
 	/// </summary>
 	public bool UpdateAndCheckLimitStatus(LimitStatus limit)
 	{
-		m_limitStatus = GetLimitStatus();
-		return m_limitStatus < limit;
+		return GetLimitStatus() < limit;
 	}
 	#endregion
 
@@ -481,7 +479,6 @@ public class Inventory
 			LoadDefaultInventory(k_strDefaultInventoryName, null);
 			m_newlyEquippedSlots.Clear();
 		}
-		m_limitStatus = GetLimitStatus();
 	}
 
 	public void Save(RenleRen kvs)

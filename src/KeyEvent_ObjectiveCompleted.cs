@@ -11,9 +11,4 @@ public class KeyEvent_ObjectiveCompleted : KeyEvent
 		Objective objective = ObjectiveManager.GetInstance().FindObjective(ObjectiveID);
 		return objective != null && objective.GetState() == EObjectiveState.Success;
 	}
-
-	public override string GetEditorName()
-	{
-		return "Objective Completed";
-	}
 }

@@ -17,9 +17,4 @@ public class KeyEvent_PlayerReachedPoint : KeyEvent
 		Player player = Game.GetInstance().GetPlayer();
 		return player.GetSpline() != null && player.GetSpline().GetSplineID() == SplineID && player.GetFurthestSplinePointPassed() >= ControlPoint;
 	}
-
-	public override string GetEditorName()
-	{
-		return "Player Reached Point";
-	}
 }

@@ -24,9 +24,4 @@ public class KeyEvent_UnitDestroyed : KeyEvent
 		}
 		return m_bUnitSeen && iCount == 0;
 	}
-
-	public override string GetEditorName()
-	{
-		return "Unit Destroyed";
-	}
 }

@@ -27,9 +27,4 @@ public class KeyEvent_UnitHealthUnder : KeyEvent
 		AttackableObject unit = unitRef.Attackable;
 		return unit.GetHP() < unit.GetInitialHP() * Health;
 	}
-
-	public override string GetEditorName()
-	{
-		return "Unit Health Under";
-	}
 }

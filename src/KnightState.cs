@@ -681,7 +681,7 @@ public class KnightState
 		nodeCustomisation.SetAttribute( "currentEmblem", m_currentEmblem );
 		nodeCustomisation.SetAttribute( "knightModelMesh", KnightMesh.ToString() );
 
-		int numSlots = System.Enum.GetValues(typeof(ItemSlot)).Length;
+		int numSlots = (int)ItemSlot.Weapon_Melee + 1; // the slots a knight equips (not Named, a crate's)
 		for (int ii = 1; ii < numSlots; ii++) 
 		{	
 			KnightStateSlot srcKnightSlot = m_slots [ii];
@@ -750,7 +750,7 @@ public class KnightState
 		{
 			return false;
 		}
-		int numSlots = System.Enum.GetValues(typeof(ItemSlot)).Length;
+		int numSlots = (int)ItemSlot.Weapon_Melee + 1; // the slots a knight equips (not Named, a crate's)
 		XmlElement knightElement = rootNode.SelectSingleNode("Knight") as XmlElement;
 		XmlElement customisationElement = rootNode.SelectSingleNode("Customisation") as XmlElement;
 		if(knightElement == null || customisationElement == null ) return false; // cant load without the knight and customisation elements

@@ -47,9 +47,4 @@ public class LevelAction_Camera : LevelAction
 		camMgr.SwitchGameCamera(CameraName, BlendTime);
 		return true;
 	}
-
-	public override string GetEditorName()
-	{
-		return "Camera";
-	}
 }

@@ -9,9 +9,4 @@ public class LevelAction_Checkpoint : LevelAction
 		Game.GetInstance().GetLevelManager().CheckpointReached();
 		return true;
 	}
-
-	public override string GetEditorName()
-	{
-		return "Checkpoint";
-	}
 }

@@ -25,8 +25,4 @@ public class MultiplayerCV
 
 	public int MultiplayerValuesEnemyLevelOffset;
 	public int MaxLevelDiffSinceLastFullRescan;
-
-	public MultiplayerCV()
-	{
-	}
 }

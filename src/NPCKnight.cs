@@ -44,7 +44,9 @@ public class NPCKnight : AttackableLargeEnemy
 	{
 		KnightState knight = GetOpponentKnightState();
 		if (knight != null)
+		{
 			return knight.CalcTotalMultiplayerOpponentDmgMultiplier();
+		}
 		return 1f;
 	}
 
@@ -52,7 +54,9 @@ public class NPCKnight : AttackableLargeEnemy
 	{
 		KnightState knight = GetOpponentKnightState();
 		if (knight != null)
+		{
 			return knight.CalcTotalMultiplayerFuryMeterBuildupMultiplier();
+		}
 		return 1f;
 	}
 
@@ -60,7 +64,9 @@ public class NPCKnight : AttackableLargeEnemy
 	{
 		KnightState knight = GetOpponentKnightState();
 		if (knight != null)
+		{
 			return knight.CalcTotalMultiplayerFuryMeterBuildupResistance();
+		}
 		return 1f;
 	}
 

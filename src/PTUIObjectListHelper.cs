@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Fills UI lists with copies of a template entry.
+/// </summary>
 public static class PTUIObjectListHelper
 {
 	/// <summary>

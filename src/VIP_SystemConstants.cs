@@ -8,7 +8,6 @@ public static class VIP_SystemConstants
 	/// </summary>
 	public enum eVIPLevels
 	{
-		None = 0,
 		Initiate = 1
 	}
 }

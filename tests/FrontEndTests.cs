@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using GameSparks.Api.Responses;
+using GameSparks.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -8,7 +13,7 @@ using Xunit;
 /// <summary>
 /// The front end's screens and their parts (issue 9), driven as the game drives them: every front
 /// end screen that ScreenGroups registers, entered by name in the front end that the start's scene
-/// table builds; the daily reward dialog that DailyRewards opens over Home; the wargear item
+/// table builds (those that show what the game's server sent, on its answers); the daily reward dialog that DailyRewards opens over Home; the wargear item
 /// comparison; and the knight's name entry.
 /// </summary>
 [Collection("Engine")]
@@ -74,10 +79,54 @@ public class FrontEndTests : IDisposable
 	}
 
 	/// <summary>
-	/// The screens that show what the game's server sent (an event, another knight's profile): offline, as here,
-	/// the player has none and no way leads there.
+	/// What the game's server sent while the device was online (tests/Data/ServerAnswers.json, each answer under the event
+	/// key of the request it answers): the events on now, three multiplayer opponents and another knight's profile, each
+	/// handed to the GameSparks handler of its request as the server's reply is.
 	/// </summary>
-	private static readonly string[] s_serverFedScreens = { "EventDetails", "EventRewards", "Multiplayer_SelectOpponent", "KnightProfile" };
+	private static void ReceiveServerAnswers(GameData game, [CallerFilePath] string here = null)
+	{
+		Dictionary<string, object> answers = (Dictionary<string, object>)DeltaDNA.MiniJSON.Json.Deserialize(
+			File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "Data", "ServerAnswers.json")));
+		foreach (Dictionary<string, object> opponent in (List<object>)ScriptData(answers, "GetMultiplayerOpponentList")["OpponentList"])
+		{
+			opponent["knightState"] = RivalKnight(game, "Sir " + opponent["playerID"], Convert.ToInt32(opponent["KnightLevel"]));
+		}
+		ScriptData(answers, "RequestKnightProfile")["knightState"] = RivalKnight(game, "Sir Kay", 4);
+
+		// The game's session with its server, which the server's settings turned on (now offline: nothing more comes).
+		GSManager.Init(null, null, null, null, null, null);
+		Answer("OnGetAllPeriodicChallenges", "m_onAllAvailablePeriodicChallengesReceived", answers["GetAllPeriodicChallenges"],
+			Delegate.CreateDelegate(typeof(Action<List<GSData>>), game.GetPeriodicChallengeCollection(), "OnAllAvailablePeriodicChallengesReceived"));
+		Answer("OnMultiplayerOppenentListReceived", "m_onMultiplayerOpponentListReceived", answers["GetMultiplayerOpponentList"],
+			Delegate.CreateDelegate(typeof(Action<List<MultiplayerOpponentData>>), game.GetMultiplayerData(), "OnOpponentListReceived"));
+		// The screen that asked for the profile hands it on to the profile screen.
+		Answer("OnKnightProfileReceived", "m_onProfileRecievedCallback", answers["RequestKnightProfile"], (Action<KnightProfile>)UIScreen_KnightProfile.SetKnightProfile);
+	}
+
+	private static Dictionary<string, object> ScriptData(Dictionary<string, object> answers, string eventKey)
+	{
+		return (Dictionary<string, object>)((Dictionary<string, object>)answers[eventKey])["scriptData"];
+	}
+
+	/// <summary>A rival's knight as the rival's game sends it to the server: here the player's knight under another name.</summary>
+	private static string RivalKnight(GameData game, string name, int level)
+	{
+		KnightState knight = new KnightState();
+		knight.CopyFrom(game.GetMainKnightState());
+		knight.KnightName = name;
+		knight.Level = level;
+		return knight.SerialiseAsBase64EncodedXML();
+	}
+
+	/// <summary>The server's answer to the request whose reply goes to this callback, given to the request's handler.</summary>
+	private static void Answer(string handler, string callbackField, object answer, Delegate callback)
+	{
+		GSManager gameSparks = GSManager.GetInstance();
+		typeof(GSManager).GetField(callbackField, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gameSparks, callback);
+		LogEventResponse response = new LogEventResponse();
+		typeof(GSTypedResponse).GetMethod("SetData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(response, new object[] { new GSData((Dictionary<string, object>)answer) });
+		typeof(GSManager).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gameSparks, new object[] { response });
+	}
 
 	[Fact]
 	public void EveryFrontEndScreenEntersByNameFilledFromThePlayersData()
@@ -89,17 +138,21 @@ public class FrontEndTests : IDisposable
 		game.GetPlayerData().SetKnightName("Sir Gareth");
 		List<string> errors = GameStart.LoggedErrors();
 		PTUIScreenManager manager = GameStart.FrontEnd();
+		ReceiveServerAnswers(game);
 
 		List<string> screens = GetRegisteredFrontEndScreens();
 		Assert.Contains("Wargear", screens);
 		foreach (string screenName in screens)
 		{
-			if (Array.IndexOf(s_serverFedScreens, screenName) >= 0)
+			// An event's details open on the event pressed among those on now, mission details on the mission chosen on
+			// the campaign map, the crate screen on a crate won.
+			if (screenName == "EventDetails")
 			{
-				continue;
+				PTUIScreenManager.ActivateScreen("EventsOverview");
+				Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("EventsOverview"), 300));
+				GetField<List<EventOverviewPanel>>(manager.GetCurrentScreen(), "m_eventPanels")[0].OnPressed();
 			}
-			// Mission details open on the mission chosen on the campaign map, the crate screen on a crate won.
-			if (screenName == "MissionDetails")
+			else if (screenName == "MissionDetails")
 			{
 				UIScreen_CampaignMap.GetInstance().GetComponentInChildren<UICampaignMissionButton>().SelectThisMission();
 			}
@@ -123,7 +176,12 @@ public class FrontEndTests : IDisposable
 			}
 			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen() != null && manager.GetCurrentScreen().GetName() == screenName, 300),
 				screenName + " did not become the current screen");
-			// A screen with nothing to show (no event, sale, deal or store offer offline) goes back where it came from.
+			// The event's screens show the event the server sent (offline, as here, they then go back home at once).
+			if (screenName == "EventDetails" || screenName == "EventRewards")
+			{
+				Assert.Equal("DAILY TRIAL", GetField<DrateLinMeshPro>(manager.GetCurrentScreen(), screenName == "EventDetails" ? "m_eventTitle" : "m_title").text);
+			}
+			// A screen with nothing to show (no sale, deal or store offer offline) goes back where it came from.
 			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300), screenName + " did not settle");
 			Assert.True(errors.Count == 0, screenName + ": " + string.Join("; ", errors));
 
@@ -132,6 +190,21 @@ public class FrontEndTests : IDisposable
 				KnightProfileBasicInfo info = manager.GetCurrentScreen().GetComponentInChildren<KnightProfileBasicInfo>();
 				Assert.Equal("Sir Gareth", GetField<DrateLinMeshPro>(info, "m_knightName").text);
 				Assert.Equal(game.GetPlayerData().GetCurrentLevel().ToString(), GetField<DrateLinMeshPro>(info, "m_level").text);
+			}
+			else if (screenName == "KnightProfile")
+			{
+				// Another knight's: the account's name, the knight's level and the record from the server.
+				KnightProfileBasicInfo info = GetField<KnightProfileBasicInfo>(manager.GetCurrentScreen(), "m_strangerInfo");
+				Assert.Equal("Kay", GetField<DrateLinMeshPro>(info, "m_knightName").text);
+				Assert.Equal("4", GetField<DrateLinMeshPro>(info, "m_level").text);
+				KnightProfileStatsPanel stats = GetField<KnightProfileStatsPanel>(manager.GetCurrentScreen(), "m_statsPanel");
+				Assert.StartsWith("4 / 6\n", GetField<DrateLinMeshPro>(stats, "m_recordValues").text);
+			}
+			else if (screenName == "Multiplayer_SelectOpponent")
+			{
+				// The opponents the server found, the most rank points to win first.
+				MultiplayerOpponentDataView[] opponents = GetField<MultiplayerOpponentDataView[]>(manager.GetCurrentScreen(), "m_opponentViews");
+				Assert.Equal(new[] { "Sir Lamorak", "Sir Kay", "Sir Bors" }, opponents.Select(view => GetField<DrateLinMeshPro>(view, "m_displayNameField").text));
 			}
 		}
 	}

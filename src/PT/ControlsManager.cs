@@ -77,9 +77,19 @@ namespace PT
 			return false;
 		}
 
+		public bool MousePresent()
+		{
+			return false;
+		}
+
 		public bool MouseInUse()
 		{
 			return false;
+		}
+
+		public MaybeBool KeyboardPresent()
+		{
+			return MaybeBool.False;
 		}
 
 		public bool StylusSupported()
@@ -90,6 +100,11 @@ namespace PT
 		public bool StylusInUse()
 		{
 			return ForceTouchProcessor.IsPencilInUse;
+		}
+
+		public MaybeBool StylusPresent()
+		{
+			return ForceTouchProcessor.IsPencilAvailable ? MaybeBool.True : MaybeBool.False;
 		}
 
 		public bool ZoomIsAvailable()

@@ -1,12 +1,8 @@
-// Stand-in for the DeltaDNA SDK's engagement request: a decision point and the parameters sent with it.
-using System.Collections.Generic;
-
+// Stand-in for the DeltaDNA SDK's engagement request: a decision point; nothing is sent, so its parameters are not kept.
 namespace DeltaDNA
 {
 	public class Engagement
 	{
-		private Dictionary<string, object> m_parameters = new Dictionary<string, object>();
-
 		public Engagement(string decisionPoint)
 		{
 			DecisionPoint = decisionPoint;
@@ -16,7 +12,6 @@ namespace DeltaDNA
 
 		public Engagement AddParam(string key, object value)
 		{
-			m_parameters[key] = value;
 			return this;
 		}
 	}

@@ -93,7 +93,7 @@ namespace DeltaDNA.MiniJSON
 			{
 				writer.WriteNullValue();
 			}
-			else if (value is string || value is char || value is System.Enum)
+			else if (value is string)
 			{
 				writer.WriteStringValue(value.ToString());
 			}

@@ -1,23 +1,18 @@
-// Stand-in for Google Play Games' saved-game metadata change, built with its Builder.
+// Stand-in for Google Play Games' saved-game metadata change, built with its Builder; no commit succeeds here, so it holds nothing.
 namespace GooglePlayGames.BasicApi.SavedGame
 {
 	public struct SavedGameMetadataUpdate
 	{
-		public string UpdatedDescription { get; private set; }
-
 		public struct Builder
 		{
-			private string m_description;
-
 			public Builder WithUpdatedDescription(string description)
 			{
-				m_description = description;
 				return this;
 			}
 
 			public SavedGameMetadataUpdate Build()
 			{
-				return new SavedGameMetadataUpdate { UpdatedDescription = m_description };
+				return new SavedGameMetadataUpdate();
 			}
 		}
 	}

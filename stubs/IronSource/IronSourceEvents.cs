@@ -1,4 +1,4 @@
-// Stand-in for the ironSource ads SDK's events: only the failures of loads and shows are ever raised, as no ad is available.
+// Stand-in for the ironSource ads SDK's events: only failures (of loads, shows and the offerwall credits query) are ever raised, as no ad is available.
 using System;
 using System.Collections.Generic;
 

@@ -1,20 +1,12 @@
-// Stand-in for Prime31's Android local notification, as the game hands it to EtceteraAndroid.scheduleNotification.
+// Stand-in for Prime31's Android local notification, as the game hands it to EtceteraAndroid.scheduleNotification (which shows nothing, so it keeps nothing).
 namespace Prime31
 {
 	public class AndroidNotificationConfiguration
 	{
-		public long secondsFromNow;
-		public string title;
-		public string subtitle;
-		public string tickerText;
 		public int requestCode;
 
 		public AndroidNotificationConfiguration(long secondsFromNow, string title, string subtitle, string tickerText)
 		{
-			this.secondsFromNow = secondsFromNow;
-			this.title = title;
-			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 }

@@ -3,10 +3,10 @@ namespace Prime31
 {
 	public class GooglePurchase
 	{
-		public string productId { get; set; }
+		public string productId { get; private set; }
 
-		public string originalJson { get; set; }
+		public string originalJson { get; private set; }
 
-		public string signature { get; set; }
+		public string signature { get; private set; }
 	}
 }

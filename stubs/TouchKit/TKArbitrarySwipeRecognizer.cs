@@ -14,13 +14,7 @@ public class TKArbitrarySwipeRecognizer : TKAbstractGestureRecognizer
 
 	public TKArbitrarySwipeRecognizer(float minimumDistance)
 	{
-		this.minimumDistance = minimumDistance;
 	}
-
-	/// <summary>
-	/// How far, in design-time pixels, a swipe must travel to count.
-	/// </summary>
-	public float minimumDistance { get; private set; }
 
 	/// <summary>
 	/// Of up, down, left and right, the one nearest the last swipe's direction.

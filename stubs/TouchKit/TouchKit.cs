@@ -1,14 +1,12 @@
-// Stand-in for the TouchKit gesture plug-in: it holds the game's recognizers, but no touch ever arrives, so none of them fires.
-using System.Collections.Generic;
+// Stand-in for the TouchKit gesture plug-in: no touch ever arrives, so no recognizer is kept and none fires.
 using UnityEngine;
 
 public class TouchKit : MonoBehaviour
 {
 	private static TouchKit s_instance;
-	private List<TKAbstractGestureRecognizer> m_gestureRecognizers = new List<TKAbstractGestureRecognizer>();
 
 	/// <summary>
-	/// Screen pixels per design-time pixel, applied to gesture distances.
+	/// Screen pixels per design-time pixel.
 	/// </summary>
 	public float runtimeDistanceModifier = 1f;
 	public Vector2 designTimeResolution;
@@ -40,22 +38,13 @@ public class TouchKit : MonoBehaviour
 
 	public static void addGestureRecognizer(TKAbstractGestureRecognizer recognizer)
 	{
-		instance.m_gestureRecognizers.Add(recognizer);
 	}
 
 	public static void removeGestureRecognizer(TKAbstractGestureRecognizer recognizer)
 	{
-		if (s_instance != null)
-		{
-			s_instance.m_gestureRecognizers.Remove(recognizer);
-		}
 	}
 
 	public static void removeAllGestureRecognizers()
 	{
-		if (s_instance != null)
-		{
-			s_instance.m_gestureRecognizers.Clear();
-		}
 	}
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
 
 		internal readonly MonoBehaviour m_owner;
 		internal readonly IEnumerator m_routine;
-		internal readonly string m_methodName;
 		internal bool m_finished;
 		Wait m_wait;
 		int m_targetFrame;
@@ -32,11 +31,10 @@ namespace UnityEngine
 		AsyncOperation m_async;
 		readonly List<Coroutine> m_waiters = new List<Coroutine>();
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_owner = owner;
 			m_routine = routine;
-			m_methodName = methodName;
 			owner.m_coroutines.Add(this);
 			EngineLoop.s_coroutines.Add(this);
 		}
@@ -139,7 +137,7 @@ namespace UnityEngine
 			Coroutine nested = current as Coroutine;
 			if (nested == null && current is IEnumerator)
 			{
-				nested = new Coroutine(m_owner, (IEnumerator)current, null);
+				nested = new Coroutine(m_owner, (IEnumerator)current);
 				nested.Advance();
 			}
 			if (nested != null)

@@ -10,32 +10,16 @@ namespace UnityEngine
 	/// The player loop. The start program (and each test) registers its scenes with
 	/// <see cref="SceneManager.RegisterScene(string, Action)"/>, calls <see cref="LoadFirstScene"/>, then
 	/// <see cref="Step"/> or <see cref="Run"/>. One frame (<see cref="Step"/>) does, in order: pending scene loads,
-	/// Start for components that have not started, FixedUpdate (once), Update, coroutines, Invoke timers, LateUpdate,
+	/// Start for components that have not started, FixedUpdate (once), Update, coroutines, LateUpdate,
 	/// end-of-frame coroutines, pending Destroys, scene loads asked for in this frame, OnApplicationQuit after
 	/// Application.Quit; then Time advances by 1/30 s × timeScale.
 	/// </summary>
 	public static class EngineLoop
 	{
-		sealed class PendingDestroy
-		{
-			public Object Target;
-			public double Due;
-		}
-
-		sealed class InvokeTimer
-		{
-			public MonoBehaviour Owner;
-			public string Name;
-			public MethodInfo Method;
-			public double Due;
-			public float Repeat;
-		}
-
 		internal static readonly List<GameObject> s_gameObjects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-		static readonly List<PendingDestroy> s_destroys = new List<PendingDestroy>();
-		static readonly List<InvokeTimer> s_invokes = new List<InvokeTimer>();
+		static readonly List<Object> s_destroys = new List<Object>();
 		internal static bool s_inFrame;
 		internal static bool s_inEndOfFrame;
 		internal static bool s_compactNeeded;
@@ -63,7 +47,6 @@ namespace UnityEngine
 				RunMessage(m => m.FixedUpdate);
 				RunMessage(m => m.Update);
 				RunCoroutines(false);
-				RunInvokes();
 				RunMessage(m => m.LateUpdate);
 				s_inEndOfFrame = true;
 				RunCoroutines(true);
@@ -110,21 +93,9 @@ namespace UnityEngine
 			return condition();
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every live script, as the device does when the app goes to the background and back.</summary>
-		public static void SendApplicationPause(bool paused)
-		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-			{
-				if (mb.m_live && !mb.m_destroyed)
-				{
-					Lifecycle.Call(mb, Lifecycle.Get(mb.GetType()).OnApplicationPause, paused);
-				}
-			}
-		}
-
 		/// <summary>
-		/// Destroys every object (OnDisable/OnDestroy run), forgets the registered scenes, pending loads, destroys,
-		/// timers and coroutines, resets Time, the quit flag, the engine's events (logMessageReceived, sceneLoaded) and
+		/// Destroys every object (OnDisable/OnDestroy run), forgets the registered scenes, pending loads, destroys
+		/// and coroutines, resets Time, the quit flag, the engine's events (logMessageReceived, sceneLoaded) and
 		/// the PlayerPrefs and Resources caches, so that a test starts clean. The persistentDataPath override stays.
 		/// </summary>
 		public static void Reset()
@@ -143,7 +114,6 @@ namespace UnityEngine
 			s_behaviours.Clear();
 			s_coroutines.Clear();
 			s_destroys.Clear();
-			s_invokes.Clear();
 			Lifecycle.s_held.Clear();
 			Lifecycle.s_holdDepth = 0;
 			s_quitSent = false;
@@ -204,44 +174,19 @@ namespace UnityEngine
 			}
 		}
 
-		static void RunInvokes()
-		{
-			foreach (InvokeTimer timer in s_invokes.ToArray())
-			{
-				if (timer.Owner.m_destroyed)
-				{
-					s_invokes.Remove(timer);
-					continue;
-				}
-				if (Time.s_time < timer.Due - 1e-6 || !s_invokes.Contains(timer))
-				{
-					continue;
-				}
-				if (timer.Repeat < 0f)
-				{
-					s_invokes.Remove(timer);
-				}
-				else
-				{
-					timer.Due = Math.Max(timer.Due + timer.Repeat, Time.s_time + 1e-5);
-				}
-				Lifecycle.Call(timer.Owner, timer.Method);
-			}
-		}
-
 		static void RunDestroys()
 		{
 			for (int pass = 0; pass < 16; pass++)
 			{
-				List<PendingDestroy> due = s_destroys.FindAll(d => d.Due <= Time.s_time + 1e-6);
-				if (due.Count == 0)
+				if (s_destroys.Count == 0)
 				{
 					return;
 				}
-				s_destroys.RemoveAll(d => due.Contains(d));
-				foreach (PendingDestroy d in due)
+				Object[] due = s_destroys.ToArray();
+				s_destroys.Clear();
+				foreach (Object target in due)
 				{
-					Lifecycle.DestroyNow(d.Target);
+					Lifecycle.DestroyNow(target);
 				}
 			}
 		}
@@ -258,33 +203,11 @@ namespace UnityEngine
 		}
 
 		// -------------------------------------------------------------------------------------------------
-		// Destroy and Invoke queues
+		// Destroy queue
 
-		internal static void QueueDestroy(Object target, float delay)
+		internal static void QueueDestroy(Object target)
 		{
-			s_destroys.Add(new PendingDestroy { Target = target, Due = Time.s_time + Math.Max(0f, delay) });
-		}
-
-		/// <summary>A timer in scaled time; a negative repeatRate calls once.</summary>
-		internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float repeatRate)
-		{
-			MethodInfo method = Lifecycle.FindMethod(owner.GetType(), methodName, 0);
-			if (method == null)
-			{
-				Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + methodName + " couldn't be called.");
-				return;
-			}
-			s_invokes.Add(new InvokeTimer { Owner = owner, Name = methodName, Method = method, Due = Time.s_time + Math.Max(0f, time), Repeat = repeatRate });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-		{
-			s_invokes.RemoveAll(t => t.Owner == owner && (methodName == null || t.Name == methodName));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			return s_invokes.Exists(t => t.Owner == owner && (methodName == null || t.Name == methodName));
+			s_destroys.Add(target);
 		}
 	}
 }

@@ -112,8 +112,6 @@ namespace UnityEngine
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				AddRequired(req.m_Type0);
-				AddRequired(req.m_Type1);
-				AddRequired(req.m_Type2);
 			}
 			Component c = (Component)RuntimeHelpers.GetUninitializedObject(componentType);
 			c.m_gameObject = this;

@@ -23,7 +23,6 @@ namespace UnityEngine
 			public MethodInfo LateUpdate;
 			public MethodInfo OnDisable;
 			public MethodInfo OnDestroy;
-			public MethodInfo OnApplicationPause;
 			public MethodInfo OnApplicationQuit;
 		}
 
@@ -48,7 +47,6 @@ namespace UnityEngine
 				m.LateUpdate = FindMethod(type, "LateUpdate", 0);
 				m.OnDisable = FindMethod(type, "OnDisable", 0);
 				m.OnDestroy = FindMethod(type, "OnDestroy", 0);
-				m.OnApplicationPause = FindMethod(type, "OnApplicationPause", 1);
 				m.OnApplicationQuit = FindMethod(type, "OnApplicationQuit", 0);
 				s_messages[type] = m;
 			}

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// The base of the game's scripts. The player loop (EngineLoop) calls its messages by reflection (Awake, OnEnable,
-	/// Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, ...) and runs its coroutines and Invoke timers.
+	/// Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, ...) and runs its coroutines.
 	/// </summary>
 	public class MonoBehaviour : Behaviour
 	{
@@ -20,7 +20,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return StartCoroutineInternal(routine, null);
+			return StartCoroutineInternal(routine);
 		}
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -44,10 +44,10 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException ?? e);
 				return null;
 			}
-			return StartCoroutineInternal(routine, methodName);
+			return StartCoroutineInternal(routine);
 		}
 
-		Coroutine StartCoroutineInternal(IEnumerator routine, string methodName)
+		Coroutine StartCoroutineInternal(IEnumerator routine)
 		{
 			if (routine == null)
 			{
@@ -58,7 +58,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			Coroutine coroutine = new Coroutine(this, routine, methodName);
+			Coroutine coroutine = new Coroutine(this, routine);
 			coroutine.Advance();
 			return coroutine;
 		}
@@ -74,25 +74,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && routine.m_owner == this)
-			{
-				routine.Stop();
-			}
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in m_coroutines.ToArray())
-			{
-				if (c.m_methodName == methodName)
-				{
-					c.Stop();
-				}
-			}
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in m_coroutines.ToArray())
@@ -100,13 +81,6 @@ namespace UnityEngine
 				c.Stop();
 			}
 		}
-
-		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineLoop.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { EngineLoop.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return EngineLoop.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return EngineLoop.IsInvoking(this, methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

@@ -67,28 +67,22 @@ namespace UnityEngine
 		// Instantiate: a copy of the object tree, see ObjectCloner.
 
 		public static Object Instantiate(Object original) { return ObjectCloner.Instantiate(original, null, false, false, default(Vector3), default(Quaternion)); }
-		public static Object Instantiate(Object original, Transform parent) { return ObjectCloner.Instantiate(original, parent, false, false, default(Vector3), default(Quaternion)); }
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return ObjectCloner.Instantiate(original, parent, instantiateInWorldSpace, false, default(Vector3), default(Quaternion)); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return ObjectCloner.Instantiate(original, null, true, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return ObjectCloner.Instantiate(original, parent, true, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
 		// -------------------------------------------------------------------------------------------------
-		// Destroy: at the end of the frame (or after a delay in scaled time).
+		// Destroy: at the end of the frame.
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
-		public static void Destroy(Object obj, float t)
+		public static void Destroy(Object obj)
 		{
 			if (IsNull(obj))
 			{
 				return;
 			}
-			EngineLoop.QueueDestroy(obj, t);
+			EngineLoop.QueueDestroy(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)

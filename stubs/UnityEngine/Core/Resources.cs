@@ -10,9 +10,9 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// Loads assets from the Resources folder beside the running assembly (AppContext.BaseDirectory/Resources). A
-	/// .xml/.txt/.json/.bytes/.csv file becomes a TextAsset. A ScriptableObject comes from a .asset file holding JSON,
+	/// .xml/.txt/.json/.bytes file becomes a TextAsset. A ScriptableObject comes from a .asset file holding JSON,
 	/// {"class": "&lt;class name&gt;", "fields": {"&lt;serialized field&gt;": value, ...}}: the instance gets those fields
-	/// (strings, numbers, bools, enums by name, arrays and lists of those, structs such as a colour and
+	/// (strings, numbers, bools, arrays and lists of those, structs such as a colour and
 	/// [Serializable] classes as JSON objects of their fields; {} for an engine object, e.g. a material, gives a
 	/// blank one, as missing art), then Awake and OnEnable, as Unity deserializes an asset before waking it.
 	/// A prefab comes from the code that the start registered for its path (<see cref="RegisterPrefab"/>). Anything
@@ -21,7 +21,7 @@ namespace UnityEngine
 	/// </summary>
 	public class Resources
 	{
-		static readonly string[] s_textExtensions = { ".xml", ".txt", ".json", ".bytes", ".csv" };
+		static readonly string[] s_textExtensions = { ".xml", ".txt", ".json", ".bytes" };
 		const BindingFlags k_declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, Func<GameObject>> s_prefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
@@ -211,11 +211,7 @@ namespace UnityEngine
 			{
 				return value.GetBoolean();
 			}
-			if (type.IsEnum)
-			{
-				return Enum.Parse(type, value.GetString());
-			}
-			if (type.IsPrimitive || type == typeof(decimal))
+			if (type.IsPrimitive)
 			{
 				return Convert.ChangeType(value.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
 			}

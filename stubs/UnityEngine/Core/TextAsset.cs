@@ -10,14 +10,6 @@ namespace UnityEngine
 		readonly byte[] m_bytes;
 		readonly string m_text;
 
-		public TextAsset() : this("") { }
-
-		public TextAsset(string text)
-		{
-			m_text = text ?? "";
-			m_bytes = Encoding.UTF8.GetBytes(m_text);
-		}
-
 		internal TextAsset(string path, bool fromFile)
 		{
 			m_bytes = File.ReadAllBytes(path);
@@ -30,7 +22,5 @@ namespace UnityEngine
 
 		public string text { get { return m_text; } }
 		public byte[] bytes { get { return m_bytes; } }
-
-		public override string ToString() { return m_text; }
 	}
 }

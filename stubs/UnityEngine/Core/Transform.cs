@@ -259,7 +259,6 @@ namespace UnityEngine
 			position = position + (relativeTo == Space.Self ? TransformDirection(translation) : translation);
 		}
 
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)

@@ -10,7 +10,7 @@ namespace UnityEngine
 	/// A web request that is done at once: a file:// URL reads the file; any other URL ends with the error
 	/// "offline", as the device has no connection. Nothing here opens a network connection.
 	/// </summary>
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		readonly byte[] m_bytes = new byte[0];
 		readonly string m_error;
@@ -19,7 +19,6 @@ namespace UnityEngine
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
 			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
 				string path = Uri.UnescapeDataString(url.Substring("file://".Length));
@@ -38,14 +37,10 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get; private set; }
-		public bool isDone { get { return true; } }
 		public string error { get { return m_error; } }
 		public byte[] bytes { get { return m_bytes; } }
 		public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
 
 		public override bool keepWaiting { get { return false; } }
-
-		public void Dispose() { }
 	}
 }

@@ -1,13 +1,9 @@
-// Stands in for the Unity engine: UnityEngine.WWWForm, the fields of a form post (held, never sent).
-using System.Collections.Generic;
-
+// Stands in for the Unity engine: UnityEngine.WWWForm, the fields of a form post (never sent: the device is offline).
 namespace UnityEngine
 {
 	public class WWWForm
 	{
-		readonly Dictionary<string, object> m_fields = new Dictionary<string, object>();
-
-		public void AddField(string fieldName, string value) { m_fields[fieldName] = value; }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { m_fields[fieldName] = contents; }
+		public void AddField(string fieldName, string value) { }
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { }
 	}
 }

@@ -5,9 +5,7 @@ namespace UnityEngine.EventSystems
 	{
 		public enum InputButton
 		{
-			Left = 0,
-			Right = 1,
-			Middle = 2
+			Left = 0
 		}
 
 		public PointerEventData(EventSystem eventSystem)

@@ -11,7 +11,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnEnable() { }
 		protected virtual void Start() { }
 		protected virtual void OnDisable() { }
-		protected virtual void OnDestroy() { }
 
 		/// <summary>True while the component is enabled on an active object.</summary>
 		public virtual bool IsActive()

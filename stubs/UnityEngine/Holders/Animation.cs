@@ -8,9 +8,6 @@ namespace UnityEngine
 	{
 		private readonly List<AnimationState> m_States = new List<AnimationState>();
 
-		/// <summary>The default clip, played by Play().</summary>
-		public AnimationClip clip { get; set; }
-
 		public AnimationState this[string name]
 		{
 			get { return Find(name); }
@@ -37,17 +34,10 @@ namespace UnityEngine
 			return state != null && state.enabled;
 		}
 
+		/// <summary>Plays the default clip: none is set here (scenes are built by code), so nothing plays.</summary>
 		public bool Play()
 		{
-			if (clip == null)
-			{
-				return false;
-			}
-			if (Find(clip.name) == null)
-			{
-				AddClip(clip, clip.name);
-			}
-			return Play(clip.name);
+			return false;
 		}
 
 		/// <summary>Starts the named state from its beginning and stops the others; false if there is none.</summary>

@@ -3,11 +3,6 @@ namespace UnityEngine
 {
 	public class AnimationClip : Motion
 	{
-		public AnimationClip()
-		{
-			name = string.Empty;
-		}
-
 		/// <summary>The clip's length in seconds (0 for a blank clip).</summary>
 		public float length { get; set; }
 	}

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: Animator, parameters kept by name; no state machine runs.
+// Stands in for the Unity engine: Animator, float parameters kept by name; no state machine runs.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,15 +6,15 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-		private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
-		private readonly HashSet<string> m_Triggers = new HashSet<string>();
 
 		public float speed { get; set; } = 1f;
 
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
 		public float GetFloat(string name) { return m_Floats.TryGetValue(name, out float v) ? v : 0f; }
-		public void SetBool(string name, bool value) { m_Bools[name] = value; }
-		public void SetTrigger(string name) { m_Triggers.Add(name); }
+
+		/// <summary>No state machine runs, so bools and triggers lead nowhere and are not kept.</summary>
+		public void SetBool(string name, bool value) { }
+		public void SetTrigger(string name) { }
 
 		/// <summary>No state machine runs, so there is nothing to blend to.</summary>
 		public void CrossFade(string stateName, float normalizedTransitionDuration) { }

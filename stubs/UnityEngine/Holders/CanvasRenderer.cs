@@ -1,19 +1,9 @@
-// Stands in for the Unity engine: CanvasRenderer, a holder of what a UI element would draw (alpha, material).
+// Stands in for the Unity engine: CanvasRenderer, what draws a UI element; nothing is drawn, so its alpha and material change nothing.
 namespace UnityEngine
 {
 	public class CanvasRenderer : Component
 	{
-		private float m_Alpha = 1f;
-		private Material m_Material;
-		private Texture m_Texture;
-
-		public void SetAlpha(float alpha) { m_Alpha = alpha; }
-		public float GetAlpha() { return m_Alpha; }
-
-		public void SetMaterial(Material material, Texture texture)
-		{
-			m_Material = material;
-			m_Texture = texture;
-		}
+		public void SetAlpha(float alpha) { }
+		public void SetMaterial(Material material, Texture texture) { }
 	}
 }

@@ -3,7 +3,6 @@ namespace UnityEngine.Rendering
 {
 	public enum LightProbeUsage
 	{
-		Off = 0,
 		BlendProbes = 1
 	}
 }

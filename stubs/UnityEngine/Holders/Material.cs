@@ -9,8 +9,6 @@ namespace UnityEngine
 		private Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 		private Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
 		private Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-		private Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
-		private HashSet<string> m_Keywords = new HashSet<string>();
 
 		public Material(Shader shader)
 		{
@@ -34,12 +32,6 @@ namespace UnityEngine
 			set { SetColor("_Color", value); }
 		}
 
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
 		public Vector2 mainTextureOffset { get; set; }
 
 		public bool HasProperty(string propertyName)
@@ -49,20 +41,18 @@ namespace UnityEngine
 
 		public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
 		public void SetFloat(int nameID, float value) { SetFloat(Shader.NameOfID(nameID), value); }
-		public float GetFloat(string propertyName) { return m_Floats.TryGetValue(propertyName, out float v) ? v : 0f; }
 		public void SetColor(string propertyName, Color value) { m_Colors[propertyName] = value; }
 		public void SetColor(int nameID, Color value) { SetColor(Shader.NameOfID(nameID), value); }
 		public Color GetColor(string propertyName) { return m_Colors.TryGetValue(propertyName, out Color v) ? v : new Color(0f, 0f, 0f, 0f); }
 		public void SetVector(string propertyName, Vector4 value) { m_Vectors[propertyName] = value; }
 		public void SetVector(int nameID, Vector4 value) { SetVector(Shader.NameOfID(nameID), value); }
-		public Vector4 GetVector(string propertyName) { return m_Vectors.TryGetValue(propertyName, out Vector4 v) ? v : Vector4.zero; }
 		public void SetTexture(string propertyName, Texture value) { m_Textures[propertyName] = value; }
 		public void SetTexture(int nameID, Texture value) { SetTexture(Shader.NameOfID(nameID), value); }
-		public void SetTextureScale(string propertyName, Vector2 scale) { m_TextureScales[propertyName] = scale; }
-		public Texture GetTexture(string propertyName) { return m_Textures.TryGetValue(propertyName, out Texture v) ? v : null; }
 
-		public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
+		/// <summary>Texture scales and shader keywords change only how it would be drawn: nothing is kept.</summary>
+		public void SetTextureScale(string propertyName, Vector2 scale) { }
+		public void EnableKeyword(string keyword) { }
+		public void DisableKeyword(string keyword) { }
 
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
@@ -70,8 +60,6 @@ namespace UnityEngine
 			m_Colors = new Dictionary<string, Color>(mat.m_Colors);
 			m_Vectors = new Dictionary<string, Vector4>(mat.m_Vectors);
 			m_Textures = new Dictionary<string, Texture>(mat.m_Textures);
-			m_TextureScales = new Dictionary<string, Vector2>(mat.m_TextureScales);
-			m_Keywords = new HashSet<string>(mat.m_Keywords);
 		}
 
 		/// <summary>Nothing is drawn here; the pass counts as set.</summary>

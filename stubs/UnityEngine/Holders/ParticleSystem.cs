@@ -97,8 +97,6 @@ namespace UnityEngine
 			public ParticleSystemCurveMode mode { get; set; }
 			public float constantMin { get; set; }
 			public float constantMax { get; set; }
-
-			public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
 		}
 
 		public struct MinMaxGradient

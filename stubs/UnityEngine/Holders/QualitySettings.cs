@@ -7,11 +7,7 @@ namespace UnityEngine
 		public static int masterTextureLimit { get; set; }
 		public static int vSyncCount { get; set; } = 1;
 
-		private static int s_Level;
-
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges)
-		{
-			s_Level = index;
-		}
+		/// <summary>The level changes only how things would be drawn: nothing is kept.</summary>
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 }

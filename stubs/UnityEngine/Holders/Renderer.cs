@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		private Material[] m_SharedMaterials = new Material[0];
 		private bool[] m_Instanced = new bool[0];
-		private MaterialPropertyBlock m_PropertyBlock;
 
 		public bool enabled { get; set; } = true;
 		public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
@@ -105,9 +104,7 @@ namespace UnityEngine
 			m_Instanced[index] = true;
 		}
 
-		public void SetPropertyBlock(MaterialPropertyBlock properties)
-		{
-			m_PropertyBlock = properties;
-		}
+		/// <summary>Per-renderer values change only how it would be drawn: nothing is kept.</summary>
+		public void SetPropertyBlock(MaterialPropertyBlock properties) { }
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: Shader, a named holder; global shader values are kept, nothing is compiled.
+// Stands in for the Unity engine: Shader, a named holder; nothing is compiled, and global values and keywords change nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<string, int> s_IDs = new Dictionary<string, int>();
 		private static readonly List<string> s_Names = new List<string>();
-		private static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
-		private static readonly HashSet<string> s_Keywords = new HashSet<string>();
 
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
@@ -36,12 +34,12 @@ namespace UnityEngine
 			return nameID >= 0 && nameID < s_Names.Count ? s_Names[nameID] : "#" + nameID;
 		}
 
-		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
-		public static void SetGlobalFloat(int nameID, float value) { s_Globals[NameOfID(nameID)] = value; }
-		public static void SetGlobalVector(string propertyName, Vector4 value) { s_Globals[propertyName] = value; }
-		public static void SetGlobalColor(string propertyName, Color value) { s_Globals[propertyName] = value; }
-		public static void EnableKeyword(string keyword) { s_Keywords.Add(keyword); }
-		public static void DisableKeyword(string keyword) { s_Keywords.Remove(keyword); }
+		public static void SetGlobalFloat(string propertyName, float value) { }
+		public static void SetGlobalFloat(int nameID, float value) { }
+		public static void SetGlobalVector(string propertyName, Vector4 value) { }
+		public static void SetGlobalColor(string propertyName, Color value) { }
+		public static void EnableKeyword(string keyword) { }
+		public static void DisableKeyword(string keyword) { }
 
 		/// <summary>There is nothing to warm up here.</summary>
 		public static void WarmupAllShaders() { }

@@ -1,6 +1,4 @@
 // Stands in for the Unity engine: Color32, an RGBA colour of bytes.
-using System.Globalization;
-
 namespace UnityEngine
 {
 	public struct Color32
@@ -31,11 +29,6 @@ namespace UnityEngine
 		private static byte ToByte(float f)
 		{
 			return (byte)Mathf.Round(Mathf.Clamp01(f) * 255f);
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
 		}
 	}
 }

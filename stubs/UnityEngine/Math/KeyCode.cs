@@ -4,10 +4,6 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		Escape = 27,
-		Space = 32,
-		E = 101,
-		P = 112,
-		R = 114,
 		RightShift = 303,
 		LeftShift = 304,
 		JoystickButton14 = 344

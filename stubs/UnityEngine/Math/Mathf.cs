@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
-		public static float Log(float f) { return (float)Math.Log(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int value) { return Math.Abs(value); }
 
@@ -28,23 +27,6 @@ namespace UnityEngine
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-
-		public static float Min(params float[] values)
-		{
-			if (values.Length == 0)
-			{
-				return 0f;
-			}
-			float m = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] < m)
-				{
-					m = values[i];
-				}
-			}
-			return m;
-		}
 
 		public static int Min(params int[] values)
 		{
@@ -56,40 +38,6 @@ namespace UnityEngine
 			for (int i = 1; i < values.Length; i++)
 			{
 				if (values[i] < m)
-				{
-					m = values[i];
-				}
-			}
-			return m;
-		}
-
-		public static float Max(params float[] values)
-		{
-			if (values.Length == 0)
-			{
-				return 0f;
-			}
-			float m = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] > m)
-				{
-					m = values[i];
-				}
-			}
-			return m;
-		}
-
-		public static int Max(params int[] values)
-		{
-			if (values.Length == 0)
-			{
-				return 0;
-			}
-			int m = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] > m)
 				{
 					m = values[i];
 				}
@@ -144,12 +92,6 @@ namespace UnityEngine
 				return 1f;
 			}
 			return value;
-		}
-
-		/// <summary>t wrapped into 0..length (never negative).</summary>
-		public static float Repeat(float t, float length)
-		{
-			return Clamp(t - Floor(t / length) * length, 0f, length);
 		}
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }

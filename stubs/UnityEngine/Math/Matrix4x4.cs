@@ -180,16 +180,6 @@ namespace UnityEngine
 			return res;
 		}
 
-		/// <summary>Transforms a direction (no translation).</summary>
-		public Vector3 MultiplyVector(Vector3 vector)
-		{
-			Vector3 res;
-			res.x = m00 * vector.x + m01 * vector.y + m02 * vector.z;
-			res.y = m10 * vector.x + m11 * vector.y + m12 * vector.z;
-			res.z = m20 * vector.x + m21 * vector.y + m22 * vector.z;
-			return res;
-		}
-
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
 		{
 			Matrix4x4 res = new Matrix4x4();

@@ -1,6 +1,5 @@
 // Stands in for the Unity engine: Vector2, a 2D vector with Unity's maths.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -72,10 +71,5 @@ namespace UnityEngine
 		public bool Equals(Vector2 other) { return x.Equals(other.x) && y.Equals(other.y); }
 		public override bool Equals(object other) { return other is Vector2 && Equals((Vector2)other); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
-		}
 	}
 }

@@ -40,11 +40,6 @@ namespace TMPro
 		/// <summary>The extent of the built text: empty, as no mesh is built here.</summary>
 		public Bounds bounds { get; private set; }
 
-		public void SetText(string text)
-		{
-			this.text = text;
-		}
-
 		/// <summary>Takes in the changes at once (there is no mesh to build).</summary>
 		public void ForceMeshUpdate()
 		{

@@ -20,13 +20,9 @@ namespace UnityEngine.UI
 			set { m_OnClick = value; }
 		}
 
-		/// <summary>A left click on an active, interactable button invokes onClick.</summary>
+		/// <summary>A click on an active, interactable button invokes onClick.</summary>
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-			{
-				return;
-			}
 			if (!IsActive() || !IsInteractable())
 			{
 				return;

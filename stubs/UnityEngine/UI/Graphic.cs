@@ -57,11 +57,6 @@ namespace UnityEngine.UI
 			get { return GetComponent<RectTransform>(); }
 		}
 
-		public CanvasRenderer canvasRenderer
-		{
-			get { return GetComponent<CanvasRenderer>(); }
-		}
-
 		public virtual void SetAllDirty()
 		{
 			SetVerticesDirty();
@@ -77,14 +72,7 @@ namespace UnityEngine.UI
 			vh.Clear();
 		}
 
-		/// <summary>Sets the alpha at once (there are no frames to fade over).</summary>
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-		{
-			CanvasRenderer cr = canvasRenderer;
-			if (cr != null)
-			{
-				cr.SetAlpha(alpha);
-			}
-		}
+		/// <summary>Fades what the CanvasRenderer draws: nothing is drawn here.</summary>
+		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
 	}
 }

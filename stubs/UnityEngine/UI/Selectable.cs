@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: UnityEngine.UI.Selectable, an interactive UI element's interactable, press and hover state.
+// Stands in for the Unity engine: UnityEngine.UI.Selectable, an interactive UI element's interactable and press state.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -7,27 +7,16 @@ namespace UnityEngine.UI
 	{
 		protected enum SelectionState
 		{
-			Normal = 0,
-			Highlighted = 1,
-			Pressed = 2,
-			Disabled = 3
+			Normal = 0
 		}
 
 		private bool m_Interactable = true;
-		private bool m_IsPointerInside;
 		private bool m_IsPointerDown;
 
 		public bool interactable
 		{
 			get { return m_Interactable; }
-			set
-			{
-				if (m_Interactable != value)
-				{
-					m_Interactable = value;
-					DoStateTransition(currentSelectionState, false);
-				}
-			}
+			set { m_Interactable = value; }
 		}
 
 		public Graphic targetGraphic { get; set; }
@@ -40,22 +29,6 @@ namespace UnityEngine.UI
 			set { targetGraphic = value; }
 		}
 
-		protected SelectionState currentSelectionState
-		{
-			get
-			{
-				if (!IsInteractable())
-				{
-					return SelectionState.Disabled;
-				}
-				if (m_IsPointerDown)
-				{
-					return SelectionState.Pressed;
-				}
-				return m_IsPointerInside ? SelectionState.Highlighted : SelectionState.Normal;
-			}
-		}
-
 		/// <summary>Takes the Graphic on the same object as the target when none was set.</summary>
 		protected override void Awake()
 		{
@@ -65,17 +38,9 @@ namespace UnityEngine.UI
 			}
 		}
 
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			DoStateTransition(currentSelectionState, true);
-		}
-
 		protected override void OnDisable()
 		{
 			m_IsPointerDown = false;
-			m_IsPointerInside = false;
-			DoStateTransition(currentSelectionState, true);
 			base.OnDisable();
 		}
 
@@ -107,38 +72,20 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-			{
-				return;
-			}
 			if (IsInteractable() && EventSystem.current != null)
 			{
 				EventSystem.current.SetSelectedGameObject(gameObject);
 			}
 			m_IsPointerDown = true;
-			DoStateTransition(currentSelectionState, false);
 		}
 
 		public virtual void OnPointerUp(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-			{
-				return;
-			}
 			m_IsPointerDown = false;
-			DoStateTransition(currentSelectionState, false);
 		}
 
-		public virtual void OnPointerEnter(PointerEventData eventData)
-		{
-			m_IsPointerInside = true;
-			DoStateTransition(currentSelectionState, false);
-		}
-
-		public virtual void OnPointerExit(PointerEventData eventData)
-		{
-			m_IsPointerInside = false;
-			DoStateTransition(currentSelectionState, false);
-		}
+		/// <summary>Hovering changes only how the element is drawn: nothing is kept.</summary>
+		public virtual void OnPointerEnter(PointerEventData eventData) { }
+		public virtual void OnPointerExit(PointerEventData eventData) { }
 	}
 }

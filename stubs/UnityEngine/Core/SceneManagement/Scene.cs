@@ -11,8 +11,5 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public string name { get { return m_data != null ? m_data.m_name : null; } }
-		public bool isLoaded { get { return m_data != null && m_data.m_isLoaded; } }
-
-		public bool IsValid() { return m_data != null; }
 	}
 }

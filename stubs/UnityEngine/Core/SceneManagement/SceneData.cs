@@ -4,7 +4,6 @@ namespace UnityEngine.SceneManagement
 	internal sealed class SceneData
 	{
 		internal readonly string m_name;
-		internal bool m_isLoaded;
 
 		internal SceneData(string name)
 		{

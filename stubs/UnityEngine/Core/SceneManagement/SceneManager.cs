@@ -72,8 +72,6 @@ namespace UnityEngine.SceneManagement
 			s_pending.Add(new PendingLoad { Name = sceneName, Mode = mode, Operation = new AsyncOperation() });
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			PendingLoad load = new PendingLoad { Name = sceneName, Mode = mode, Operation = new AsyncOperation(), IsAsync = true };
@@ -176,7 +174,6 @@ namespace UnityEngine.SceneManagement
 				s_building = null;
 				Lifecycle.EndHold();
 			}
-			scene.m_isLoaded = true;
 			if (sceneLoaded != null)
 			{
 				try
@@ -205,7 +202,6 @@ namespace UnityEngine.SceneManagement
 					Lifecycle.DestroyNow(go);
 				}
 			}
-			scene.m_isLoaded = false;
 			s_loaded.Remove(scene);
 			if (s_active == scene)
 			{
