@@ -281,4 +281,75 @@ public class JobsEconomyTests : IDisposable
 		Assert.Equal(1000, game.GetPlayerData().GetCurrency(ECurrencyType.Soft));
 		Assert.Equal(revives, game.GetConsumables().Get(EConsumable.Revive).GetCount());
 	}
+
+	/// <summary>
+	/// The inventory list's entry that shows the item.
+	/// </summary>
+	private static InventoryItemListEntry EntryOf(Component screen, InventoryItem item)
+	{
+		return Array.Find(screen.GetComponentsInChildren<InventoryItemListEntry>(), entry => entry.GetItem() == item);
+	}
+
+	[Fact]
+	public void WargearItemsAreComparedAndEquippedAndOneScrappedForOre()
+	{
+		GameData game = GameStart.NewGame();
+		PlayTo(game, "RS03");
+		LoadFrontEnd(game);
+		InventoryItem[] helms = { NewHelm(), NewHelm(), NewHelm() };
+		Array.ForEach(helms, helm => game.GetInventory().AddItem(helm));
+		UIActions.GetInstance().GoToScreen("Wargear");
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Wargear"), 120));
+		UIScreen_Wargear wargear = UIScreen_Wargear.GetInstance();
+
+		wargear.OnSlotButtonPressed(ItemSlot.Helm);
+		for (int i = 0; i < 2; i++)
+		{
+			EntryOf(wargear, helms[i]).OnPressed();
+			Assert.Equal(helms[i], GetField<WargearItemInfoPanel>(wargear, "ComparisonItemPanel").GetShownItem());
+			wargear.UI_EquipButtonPressed();
+			EngineLoop.Run(60);
+			Assert.True(helms[i].IsEquipped());
+		}
+		int ore = game.GetPlayerData().GetCurrency(ECurrencyType.Soft);
+		EntryOf(wargear, helms[2]).OnScrapStarted();
+		EntryOf(wargear, helms[2]).OnScrap();
+		EngineLoop.Run(60);
+
+		Assert.DoesNotContain(helms[2], game.GetInventory().GetAllItems());
+		Assert.True(game.GetPlayerData().GetCurrency(ECurrencyType.Soft) > ore);
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Soft, game.GetPlayerData().GetCurrency(ECurrencyType.Soft)),
+			UICurrencyBar.GetInstance().m_softCurrencyValue.text);
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void InventoryCapWarningIsShownInsteadOfTheSupplyRunAtTheCap()
+	{
+		GameData game = GameStart.NewGame();
+		PlayTo(game, "RS03");
+		LoadFrontEnd(game);
+		while (game.GetInventory().GetLimitStatus() < Inventory.LimitStatus.AtCap)
+		{
+			game.GetInventory().AddItem(NewHelm());
+		}
+
+		// Home's supply run button.
+		UIActions.GetInstance().GoToScreenWithInventoryLimitCheck("SupplyRun");
+		EngineLoop.Run(10);
+
+		PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
+		Assert.Equal("DialogDef_InventoryCap_AtCap", dialog.m_definition.name);
+		Assert.True(GameStart.IsActive(PTUIScreenManager.HOME_SCREEN_ID));
+		Assert.Empty(m_errors);
+	}
+
+	private static void PlayTo(GameData game, string last)
+	{
+		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03", "HB01", "HB02" })
+		{
+			game.GetLevelByID(level).GetChallenge("Story").UpdateHighScore(1000, 1);
+			if (level == last) break;
+		}
+	}
 }
