@@ -50,9 +50,9 @@ public class JobsEconomyTests : IDisposable
 		}
 	}
 
-	private static InventoryItem NewHelm()
+	private static InventoryItem NewHelm(ItemQuality quality = ItemQuality.Common)
 	{
-		InventoryItem helm = new InventoryItem(ItemSlot.Helm, ItemQuality.Common, 1);
+		InventoryItem helm = new InventoryItem(ItemSlot.Helm, quality, 1);
 		helm.SetSubType(ItemSubType.Helm);
 		return helm;
 	}
@@ -341,6 +341,60 @@ public class JobsEconomyTests : IDisposable
 		PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
 		Assert.Equal("DialogDef_InventoryCap_AtCap", dialog.m_definition.name);
 		Assert.True(GameStart.IsActive(PTUIScreenManager.HOME_SCREEN_ID));
+		Assert.Empty(m_errors);
+	}
+
+	/// <summary>
+	/// The forge's upgrades page, a helm in the player's inventory selected on it.
+	/// </summary>
+	private static Crafting_UpgradesArea SelectForUpgrade(GameData game, InventoryItem helm)
+	{
+		PlayTo(game, "HB01");
+		LoadFrontEnd(game);
+		// The day's reward, offered at Home, is left for later.
+		EngineLoop.Run(10);
+		Assert.IsType<UIDialog_DailyRewards>(PTUIDialogManager.GetActiveDialog()).Close();
+		game.GetInventory().AddItem(helm);
+		UIScreen_Crafting.SetEntryMode(CraftingScreenMode.Upgrading);
+		UIActions.GetInstance().GoToScreen("Crafting");
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Crafting"), 120));
+		EntryOf(UIScreen_Crafting.GetInstance(), helm).OnPressed();
+		return GetField<Crafting_UpgradesArea>(UIScreen_Crafting.GetInstance(), "m_upgradesArea");
+	}
+
+	[Fact]
+	public void ItemIsUpgradedAtTheForgeForTheOreItsButtonShows()
+	{
+		GameData game = GameStart.NewGame();
+		InventoryItem helm = NewHelm(ItemQuality.Reinforced);
+		Crafting_UpgradesArea upgrades = SelectForUpgrade(game, helm);
+		int cost = helm.CalcUpgradeCost();
+		game.GetPlayerData().AddCurrency(cost, ECurrencyType.Soft);
+		Assert.Contains(GameText.GetCurrencyString(ECurrencyType.Soft, cost), GetField<DrateLinMeshPro>(upgrades, "m_upgradeButtonText").text);
+
+		upgrades.UpgradeItem();
+		EngineLoop.Run(300);
+
+		Assert.Equal(1, helm.GetNumUpgrades());
+		Assert.Equal(0, game.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+		Assert.Equal("Upgraded", GetField<object>(upgrades, "m_state").ToString());
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void UpgradeIsRefusedWhenThePlayerIsShortOfOre()
+	{
+		GameData game = GameStart.NewGame();
+		InventoryItem helm = NewHelm(ItemQuality.Reinforced);
+		Crafting_UpgradesArea upgrades = SelectForUpgrade(game, helm);
+		game.GetPlayerData().AddCurrency(helm.CalcUpgradeCost() - 1, ECurrencyType.Soft);
+
+		upgrades.UpgradeItem();
+		EngineLoop.Run(10);
+
+		Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().GetType().Name);
+		Assert.Equal(0, helm.GetNumUpgrades());
+		Assert.Equal(helm.CalcUpgradeCost() - 1, game.GetPlayerData().GetCurrency(ECurrencyType.Soft));
 		Assert.Empty(m_errors);
 	}
 
