@@ -398,6 +398,31 @@ public class JobsEconomyTests : IDisposable
 		Assert.Empty(m_errors);
 	}
 
+	[Fact]
+	public void HardCurrencyCrateIsBoughtOnceChapterTwoIsOpenAndOpensIntoItsRewards()
+	{
+		GameData game = GameStart.NewGame();
+		LoadFrontEnd(game);
+		GameDataUnlocking.UnlockChapter(2);
+		UIScreen_SupplyDrop screen = EnterSupplyDrops(game);
+		// Browsing starts on the last crate offered, the one priced in hard currency.
+		PremiumCrate crate = SupplyDrop.GetAvailableCrates()[1];
+		Assert.Equal(ECurrencyType.Hard, crate.CurrencyType);
+		int rewards = CountCrateRewards(game);
+		game.GetPlayerData().AddCurrency(crate.PremiumPacks[0].Cost, ECurrencyType.Hard);
+
+		screen.BuyPackX1();
+		EngineLoop.Run(10);
+		// The spend of hard currency is confirmed.
+		Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).PushButtonA();
+		Assert.True(EngineLoop.RunUntil(() => SalvageDone(), 600));
+
+		Assert.Equal(0, game.GetPlayerData().GetCurrency(ECurrencyType.Hard));
+		Assert.Equal(rewards + crate.NumberRewards, CountCrateRewards(game));
+		Assert.Equal(0, game.GetInventory().GetNumCrates());
+		Assert.Empty(m_errors);
+	}
+
 	private static void PlayTo(GameData game, string last)
 	{
 		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03", "HB01", "HB02" })
