@@ -423,6 +423,28 @@ public class JobsEconomyTests : IDisposable
 		Assert.Empty(m_errors);
 	}
 
+	[Fact]
+	public void SupplyRunTeamIsSentAndComesBackWithItsReward()
+	{
+		GameData game = GameStart.NewGame();
+		PlayTo(game, "RS03");
+		LoadFrontEnd(game);
+		int items = game.GetInventory().GetAllItems().Count;
+		// Home's supply run button.
+		UIActions.GetInstance().GoToScreenWithInventoryLimitCheck("SupplyRun");
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("SupplyRun"), 120));
+
+		UIScreen_SupplyRun.GetInstance().SendFreeSalvageTeam();
+		Assert.True(EngineLoop.RunUntil(() => SalvageDone(), 600));
+		UIScreen_OpenSalvage.GetInstance().ContinueButtonPressed();
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("SupplyRun"), 120));
+
+		Assert.Equal(items + 1, game.GetInventory().GetAllItems().Count);
+		Assert.Equal(0, game.GetRewardSystem().GetNumPendingRewards());
+		Assert.False(SupplyRun.IsFreeSalvageAvailable());
+		Assert.Empty(m_errors);
+	}
+
 	private static void PlayTo(GameData game, string last)
 	{
 		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03", "HB01", "HB02" })
