@@ -5,10 +5,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Three jobs of the economy, each from the screen handler that starts it down to the player's
-/// data: forging an item on the forge screen and collecting it, buying a supply drop crate and
-/// opening it on the salvage screen, and buying a pack priced in ore from the consumables shop.
-/// Each runs in the scenes of the start's scene table.
+/// Jobs of the economy, each from the screen handler that starts it down to the player's data:
+/// forging an item on the forge screen and collecting it, upgrading one there, buying a supply
+/// drop crate (with ore or hard currency) and opening it on the salvage screen, buying a pack
+/// priced in ore from the consumables shop, equipping and scrapping wargear, the inventory cap's
+/// warning, and sending a supply run. Each runs in the scenes of the start's scene table.
 /// </summary>
 [Collection("Engine")]
 public class JobsEconomyTests : IDisposable
@@ -84,14 +85,23 @@ public class JobsEconomyTests : IDisposable
 	}
 
 	/// <summary>
+	/// The campaign's missions played in order, up to and including the last one named.
+	/// </summary>
+	private static void PlayTo(GameData game, string last)
+	{
+		string[] levels = { "FD01", "RS01", "RS02", "RS03", "HB01" };
+		for (int i = 0; i <= Array.IndexOf(levels, last); i++)
+		{
+			game.GetLevelByID(levels[i]).GetChallenge("Story").UpdateHighScore(1000, 1);
+		}
+	}
+
+	/// <summary>
 	/// Opens the supply drops screen with the first crate (bought with ore) unlocked.
 	/// </summary>
 	private static UIScreen_SupplyDrop EnterSupplyDrops(GameData game)
 	{
-		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03" })
-		{
-			game.GetLevelByID(level).GetChallenge("Story").UpdateHighScore(1000, 1);
-		}
+		PlayTo(game, "RS03");
 		PTUIScreenManager.ActivateScreen("SupplyDrops");
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("SupplyDrops"), 120));
 		EngineLoop.Run(2);
@@ -443,14 +453,5 @@ public class JobsEconomyTests : IDisposable
 		Assert.Equal(0, game.GetRewardSystem().GetNumPendingRewards());
 		Assert.False(SupplyRun.IsFreeSalvageAvailable());
 		Assert.Empty(m_errors);
-	}
-
-	private static void PlayTo(GameData game, string last)
-	{
-		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03", "HB01", "HB02" })
-		{
-			game.GetLevelByID(level).GetChallenge("Story").UpdateHighScore(1000, 1);
-			if (level == last) break;
-		}
 	}
 }
