@@ -1,4 +1,4 @@
-// Stand-in for the UTNotifications plug-in: the device shows no notifications and sends no push registration, so no callback is ever raised.
+// Stand-in for the UTNotifications plug-in: what the game schedules is kept in memory (not shown: the device shows no notifications); no push registration is sent and no callback is ever raised.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +8,8 @@ namespace UTNotifications
 	{
 		private static Manager s_instance = new Manager();
 
+		private List<ScheduledNotification> m_scheduled = new List<ScheduledNotification>();
+
 #pragma warning disable 0067
 		public event Action<ReceivedNotification> OnNotificationClicked;
 		public event Action<string, string> OnSendRegistrationId;
@@ -16,6 +18,14 @@ namespace UTNotifications
 		public static Manager Instance
 		{
 			get { return s_instance; }
+		}
+
+		/// <summary>
+		/// The notifications scheduled and not cancelled, oldest first; scheduling an id again replaces the earlier one.
+		/// </summary>
+		public IReadOnlyList<ScheduledNotification> Scheduled
+		{
+			get { return m_scheduled; }
 		}
 
 		public bool Initialize(bool willHandleReceivedNotifications, int startId, bool incrementalId)
@@ -29,10 +39,13 @@ namespace UTNotifications
 
 		public void ScheduleNotification(int triggerInSeconds, string title, string text, int id, IDictionary<string, string> userData, string notificationProfile, int badgeNumber)
 		{
+			CancelNotification(id);
+			m_scheduled.Add(new ScheduledNotification(id, triggerInSeconds, title, text));
 		}
 
 		public void CancelNotification(int id)
 		{
+			m_scheduled.RemoveAll(notification => notification.Id == id);
 		}
 	}
 }

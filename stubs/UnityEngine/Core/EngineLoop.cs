@@ -56,13 +56,7 @@ namespace UnityEngine
 				if (Application.s_quitRequested && !s_quitSent)
 				{
 					s_quitSent = true;
-					foreach (MonoBehaviour mb in s_behaviours.ToArray())
-					{
-						if (!mb.m_destroyed && mb.m_awoken)
-						{
-							Lifecycle.Call(mb, Lifecycle.Get(mb.GetType()).OnApplicationQuit);
-						}
-					}
+					SendToWoken(m => m.OnApplicationQuit);
 				}
 				Compact();
 			}
@@ -72,6 +66,15 @@ namespace UnityEngine
 				s_inEndOfFrame = false;
 				Time.Advance();
 			}
+		}
+
+		/// <summary>
+		/// The app going to the background (true) or coming back (false), as the device reports it between frames:
+		/// OnApplicationPause(paused) to every component that has woken.
+		/// </summary>
+		public static void SendApplicationPause(bool paused)
+		{
+			SendToWoken(m => m.OnApplicationPause, paused);
 		}
 
 		/// <summary>Runs this many frames.</summary>
@@ -159,6 +162,17 @@ namespace UnityEngine
 					{
 						Lifecycle.Call(mb, method);
 					}
+				}
+			}
+		}
+
+		static void SendToWoken(Func<Lifecycle.Messages, MethodInfo> select, params object[] args)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				if (!mb.m_destroyed && mb.m_awoken)
+				{
+					Lifecycle.Call(mb, select(Lifecycle.Get(mb.GetType())), args);
 				}
 			}
 		}

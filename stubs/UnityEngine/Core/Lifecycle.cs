@@ -24,6 +24,7 @@ namespace UnityEngine
 			public MethodInfo OnDisable;
 			public MethodInfo OnDestroy;
 			public MethodInfo OnApplicationQuit;
+			public MethodInfo OnApplicationPause;
 		}
 
 		const BindingFlags k_declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -48,6 +49,7 @@ namespace UnityEngine
 				m.OnDisable = FindMethod(type, "OnDisable", 0);
 				m.OnDestroy = FindMethod(type, "OnDestroy", 0);
 				m.OnApplicationQuit = FindMethod(type, "OnApplicationQuit", 0);
+				m.OnApplicationPause = FindMethod(type, "OnApplicationPause", 1);
 				s_messages[type] = m;
 			}
 			return m;
