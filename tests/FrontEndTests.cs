@@ -257,6 +257,33 @@ public class FrontEndTests : IDisposable
 	}
 
 	[Fact]
+	public void EachVIPBenefitsDetailsAreShownFromTheVIPScreen()
+	{
+		GameData game = GameStart.NewGame();
+		game.GetPlayerData().SetDoneNameEntry();
+		List<string> errors = GameStart.LoggedErrors();
+		GameStart.FrontEnd();
+		UIActions.GetInstance().GoToScreen("VIP");
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("VIP"), 300));
+		UIScreen_VIP vip = (UIScreen_VIP)PTUIScreenManager.GetInstance().GetCurrentScreen();
+
+		// The six benefits of the VIP screen's lists: loot, currency, repair, crafting, patrols, special.
+		for (int benefit = 0; benefit < 6; benefit++)
+		{
+			vip.ShowBenefitDetailsDialog(benefit);
+			Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_VIPBenefit, 60));
+			UIDialog_VIPBenefit dialog = (UIDialog_VIPBenefit)PTUIDialogManager.GetActiveDialog();
+			string details = GetField<DrateLinMeshPro>(dialog, "m_descriptionText").text;
+			Assert.Equal(GameText.Get("STR_VIP_BENEFIT_DESC_" + (benefit + 1)), details);
+			Assert.NotEqual("[MISSING!]", details);
+			Assert.Same(GetField<Sprite[]>(dialog, "m_sprites")[benefit], GetField<UnityEngine.UI.Image>(dialog, "m_icon").sprite);
+			dialog.Close();
+			Assert.True(EngineLoop.RunUntil(() => !PTUIDialogManager.IsDialogActiveOrQueued(), 60));
+		}
+		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
+
+	[Fact]
 	public void ItemComparisonGivesTheStatDifferences()
 	{
 		GameStart.NewGame();
