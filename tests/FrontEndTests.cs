@@ -13,8 +13,8 @@ using Xunit;
 /// <summary>
 /// The front end's screens and their parts (issue 9), driven as the game drives them: every front
 /// end screen that ScreenGroups registers, entered by name in the front end that the start's scene
-/// table builds (those that show what the game's server sent, on its answers); the daily reward dialog that DailyRewards opens over Home; the wargear item
-/// comparison; and the knight's name entry.
+/// table builds (those that show what the game's server sent, on its answers); the daily reward that DailyRewards offers over Home, claimed
+/// a day after another; each VIP benefit's details; the wargear item comparison; and the knight's name entry.
 /// </summary>
 [Collection("Engine")]
 public class FrontEndTests : IDisposable
@@ -33,23 +33,11 @@ public class FrontEndTests : IDisposable
 		GameStart.Restart();
 	}
 
-	private static T AddChild<T>(Transform parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
-	}
-
 	private static T LoadSceneWith<T>() where T : Component
 	{
 		SceneManager.RegisterScene(k_groupScene, typeof(T));
 		EngineLoop.LoadFirstScene(k_groupScene);
 		return UnityEngine.Object.FindObjectOfType<T>();
-	}
-
-	private static void SetField(object target, Type owner, string field, object value)
-	{
-		owner.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	private static T GetField<T>(object target, string field)
@@ -210,50 +198,43 @@ public class FrontEndTests : IDisposable
 	}
 
 	[Fact]
-	public void DailyRewardsDialogShowsTodaysRewardOnHome()
+	public void TodaysDailyRewardIsClaimedOnHomeAndADayLaterTheNext()
 	{
 		GameData game = GameStart.NewGame();
 		// Daily rewards open with the campaign's second mission.
 		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
 		game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
 		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
-		Assert.True(game.IsFeatureUnlocked(GameData.FeatureAccess.DailyRewards));
-		// Yesterday's reward was taken; the next query is due.
-		game.GetPlayerData().DR_SetLastRewardIndex_Reg(1);
+		game.GetPlayerData().SetDoneNameEntry();
+		GameDataPlayer player = game.GetPlayerData();
+		List<string> errors = GameStart.LoggedErrors();
+		GameStart.FrontEnd();
 
-		UIDialog_DailyRewards dialog = null;
-		DailyRewards dailyRewards = null;
-		SceneManager.RegisterScene(k_groupScene, () =>
-		{
-			GameObject root = new GameObject(k_groupScene);
-			root.AddComponent<PTUIScreenGroup>();
-			AddChild<PTUIScreen>(root.transform, "Home").ScreenName = "Home";
-			dialog = AddChild<UIDialog_DailyRewards>(root.transform, "UIDialog_DailyRewards");
-			dialog.gameObject.SetActive(false);
+		// Day 1: valour medals; day 2: the patrol reward's 150 ore.
+		ClaimDailyReward("1", () => player.GetCurrency(ECurrencyType.ValourMedal) == 5);
+		Assert.Equal(1, player.DR_GetLastRewardIndex_Reg());
+		// A day later the player comes back to Home.
+		DailyRewards.GetInstance().DEV_AdditionalHours = 24;
+		UIActions.GetInstance().GoToScreen("Quests");
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Quests"), 300));
+		PTUIScreenManager.GoBackToPreviousScreen(PTUIScreenActivate.Normal);
+		ClaimDailyReward("2", () => player.GetCurrency(ECurrencyType.Soft) == 150);
+		Assert.Equal(2, player.DR_GetLastRewardIndex_Reg());
+		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
 
-			dailyRewards = new GameObject("DailyRewards").AddComponent<DailyRewards>();
-			List<PTDailyRewardsList.DailyRewardInfo> days = new List<PTDailyRewardsList.DailyRewardInfo>
-			{
-				new PTDailyRewardsList.DailyRewardInfo() { RewardID = "Free_Valor_Medals" },
-				new PTDailyRewardsList.DailyRewardInfo() { RewardID = "Patrol_Reward" },
-			};
-			SetField(dailyRewards, typeof(PTDailyRewardsManager), "m_starterWeekRewardsList", new PTDailyRewardsList(days));
-		});
-		EngineLoop.LoadFirstScene(k_groupScene);
-		PTUIScreenManager.ActivateScreen("Home", PTUIScreenActivate.SkipFadeIn);
-		Assert.True(EngineLoop.RunUntil(() => PTUIScreenManager.GetInstance().GetCurrentScreen()?.GetState() == PTUIScreenState.Active, 30));
-
-		dailyRewards.OnHitTriggerPoint();
-		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() == dialog, 30));
-
-		Assert.True(dialog.IsPopulated);
-		Assert.Equal("2", GetField<DrateLinMeshPro>(dialog, "m_dayText").text);
-		UIRewardView todaysReward = GetField<UIRewardView>(dialog, "m_todaysReward");
-		Assert.True(todaysReward.gameObject.activeSelf);
-		Assert.True(todaysReward.m_currencyGroup.activeSelf);
-		// Day 2's reward: the patrol reward's 150 ore.
-		Assert.Contains("150", todaysReward.m_currencyText.text);
-		Assert.True(GetField<PTUIScreenButton>(dialog, "m_claimButton").interactable);
+	/// <summary>The daily reward dialog that DailyRewards opens over Home, claimed, its reward opened on the salvage screen and back Home.</summary>
+	private static void ClaimDailyReward(string day, Func<bool> rewarded)
+	{
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Home") && PTUIDialogManager.GetActiveDialog() is UIDialog_DailyRewards, 300));
+		UIDialog_DailyRewards dialog = (UIDialog_DailyRewards)PTUIDialogManager.GetActiveDialog();
+		Assert.Equal(day, GetField<DrateLinMeshPro>(dialog, "m_dayText").text);
+		Assert.True(GetField<UIRewardView>(dialog, "m_todaysReward").gameObject.activeSelf);
+		dialog.OnClaimPressed();
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("OpenSalvage") && !PTUIDialogManager.IsDialogActiveOrQueued(), 600));
+		Assert.True(rewarded());
+		UIScreen_OpenSalvage.GetInstance().ContinueButtonPressed();
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Home"), 300));
 	}
 
 	[Fact]
