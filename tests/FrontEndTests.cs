@@ -237,16 +237,22 @@ public class FrontEndTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Home"), 300));
 	}
 
+	/// <summary>The front end of the start's scene table for the game in memory, gone from Home to the screen as its button goes.</summary>
+	private static T GoFromHome<T>(string screenName) where T : PTUIScreen
+	{
+		GameStart.FrontEnd();
+		UIActions.GetInstance().GoToScreen(screenName);
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive(screenName), 300));
+		return (T)PTUIScreenManager.GetInstance().GetCurrentScreen();
+	}
+
 	[Fact]
 	public void EachVIPBenefitsDetailsAreShownFromTheVIPScreen()
 	{
 		GameData game = GameStart.NewGame();
 		game.GetPlayerData().SetDoneNameEntry();
 		List<string> errors = GameStart.LoggedErrors();
-		GameStart.FrontEnd();
-		UIActions.GetInstance().GoToScreen("VIP");
-		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("VIP"), 300));
-		UIScreen_VIP vip = (UIScreen_VIP)PTUIScreenManager.GetInstance().GetCurrentScreen();
+		UIScreen_VIP vip = GoFromHome<UIScreen_VIP>("VIP");
 
 		// The six benefits of the VIP screen's lists: loot, currency, repair, crafting, patrols, special.
 		for (int benefit = 0; benefit < 6; benefit++)
@@ -261,6 +267,31 @@ public class FrontEndTests : IDisposable
 			dialog.Close();
 			Assert.True(EngineLoop.RunUntil(() => !PTUIDialogManager.IsDialogActiveOrQueued(), 60));
 		}
+		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
+
+	[Fact]
+	public void TheShopPageListsItsCategoriesAndLeadsToAPackPage()
+	{
+		GameData game = GameStart.NewGame();
+		game.GetPlayerData().SetDoneNameEntry();
+		List<string> errors = GameStart.LoggedErrors();
+		UIScreen_Shop shop = GoFromHome<UIScreen_Shop>(PTUIScreenManager.SHOP_SCREEN_ID);
+
+		// The supply drops (not yet open) and five kinds of pack. Offline the store lists no products, so only the packs
+		// bought with gold, the boosts, are on sale.
+		UIShopCategory[] categories = shop.GetComponentsInChildren<UIShopCategory>();
+		Assert.Equal(6, categories.Length);
+		Assert.True(categories[0].IsSupplyDrops);
+		UIShopCategory boosts = Assert.Single(categories, category => category.CategoryIsActive);
+		Assert.Equal(FB_IAPItem.IAPType.Boost, boosts.CompoundItemFilter);
+
+		boosts.GetComponent<PTUIScreenButton>().onClick.Invoke();
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive(PTUIScreenManager.SHOP_DETAILS_SCREEN_ID), 300));
+		UIShopPanel[] packs = PTUIScreenManager.GetInstance().GetCurrentScreen().GetComponentsInChildren<UIShopPanel>();
+		List<FB_IAPItem> onSale = game.IAPCollection.GetCurrentAvailableIAPList(FB_IAPItem.IAPType.Boost);
+		Assert.Equal(10, packs.Length);
+		Assert.Equal(onSale.Select(pack => GameText.Get(pack.PackName)), packs.Select(pack => GetField<DrateLinMeshPro>(pack, "m_nameText").text));
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
 	}
 
