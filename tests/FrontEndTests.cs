@@ -296,6 +296,26 @@ public class FrontEndTests : IDisposable
 	}
 
 	[Fact]
+	public void AnOfferedDealIsShownOnTheDealScreenWithALastChanceOnLeaving()
+	{
+		GameStart.NewGame().GetPlayerData().SetDoneNameEntry();
+		List<string> errors = GameStart.LoggedErrors();
+		// The shop's deal offered a last time, as the game offers a deal whose time is up.
+		UIScreen_Deal.SetLastChanceDeal((FB_IAPItem)PTIAPs.GetInstance().GetItem("pack_deal_vigil"));
+		UIScreen_Deal screen = GoFromHome<UIScreen_Deal>("Deal");
+		Assert.Equal("Last chance to buy", GetField<DrateLinMeshPro>(screen, "m_title").text);
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, 100), GetField<DrateLinMeshPro>(screen, "m_currency").text);
+		Assert.Equal("1 <#a56cff>MASTERWORK </color>ITEM", GetField<DrateLinMeshPro>(screen, "m_itemsCount").text);
+		Assert.Single(GetField<GameObject[]>(screen, "m_itemIcons"));
+
+		screen.ExitDealScreen();
+		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_LastChanceDeal, 60));
+		// The pack's helm, drawn on a copy of the item template (offline the store gives no title or price).
+		Assert.Single(GetField<GameObject[]>(PTUIDialogManager.GetActiveDialog(), "m_itemIcons"));
+		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
+
+	[Fact]
 	public void ItemComparisonGivesTheStatDifferences()
 	{
 		GameStart.NewGame();
