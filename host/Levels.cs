@@ -186,6 +186,24 @@ public static class Levels
 		UIChild<UICurrencySpew>(group, "UICurrencySpew");
 	}
 
+	/// <summary>
+	/// The screen before a mission: a panel for each blessing the player can switch on, and its copy of the loading
+	/// screen's content, which a restarted mission shows already half off (the loading screen is gone by then).
+	/// </summary>
+	public static void PreMission(UIScreen_PreMission preMission)
+	{
+		preMission.m_LoadingScreenContent = UIChild<LoadingScreenContent>(preMission.transform, "LoadingScreenContent");
+		preMission.m_LoadingScreenContent.gameObject.AddComponent<Animation>().AddClip(new AnimationClip(), "LoadingScreen_TransitionHalfOff");
+		UIChild<RectTransform>(preMission.m_LoadingScreenContent.transform, "ContinueButtonGroup");
+		Wire(preMission.m_LoadingScreenContent, "m_isRestartMissionInstance", true);
+		preMission.m_ConsumablePanels = new UIConsumablePanel[(int)EConsumable.NUM_CONSUMABLES - 1];
+		for (int i = 0; i < preMission.m_ConsumablePanels.Length; i++)
+		{
+			preMission.m_ConsumablePanels[i] = UIChild<UIConsumablePanel>(preMission.transform, "ConsumablePanel" + i);
+			preMission.m_ConsumablePanels[i].m_consumableType = EConsumable.BoostXP + i;
+		}
+	}
+
 	/// <summary>A template that pools and copies are made from, hidden as templates are.</summary>
 	private static T Hidden<T>(T component) where T : Component
 	{
