@@ -173,6 +173,12 @@ public static class Levels
 		hud.m_FloatingTextTemplate = Hidden(UIChild<HUDFloatingText>(hud.transform, "FloatingTextTemplate"));
 		hud.m_LockedTargetTemplate = Hidden(UIChild<HUDLockedTarget>(hud.transform, "LockedTargetTemplate"));
 		hud.m_CombatTextTemplate = Hidden(UIChild<HUDCombatText>(hud.transform, "CombatTextTemplate"));
+		// The in-game UI's sound bank, which the HUD loads: the loop that a results total counts up to (its
+		// "InGameUI_" sounds that the code holds on to).
+		PTAudioBank inGameUI = ScriptableObject.CreateInstance<PTAudioBank>();
+		inGameUI.m_AudioBankName = "InGameUI";
+		inGameUI.m_Sounds.Add(new PTSoundEffect { ID = "Popup_Total_Loop", Sounds = new[] { new AudioClip() } });
+		Wire(hud.gameObject.AddComponent<AudioBankSetup>(), "m_audioBanks", new[] { inGameUI });
 	}
 
 	/// <summary>
@@ -202,6 +208,67 @@ public static class Levels
 			preMission.m_ConsumablePanels[i] = UIChild<UIConsumablePanel>(preMission.transform, "ConsumablePanel" + i);
 			preMission.m_ConsumablePanels[i].m_consumableType = EConsumable.BoostXP + i;
 		}
+	}
+
+	/// <summary>
+	/// The results of a mission won, under the currency bar: the lines of score, XP and ore and their totals, which its tween sequence brings
+	/// in, the three medals that fill to the stars won (a patrol's rank and medal instead, a special mission's
+	/// picture alone), the colours of the time bonus and the images of the patrol ranks.
+	/// </summary>
+	public static void ResultsScreen(UIScreen_ResultsScreen results)
+	{
+		Transform screen = results.transform;
+		Wire(results, "UsesCurrencyBar", true);
+		results.m_baseScoreTweener = UIChild<ScoreLineTweener>(screen, "BaseScore");
+		results.m_timeBonusTweener = UIChild<ScoreLineTweener>(screen, "TimeBonus");
+		results.m_healthBonusTweener = UIChild<ScoreLineTweener>(screen, "HealthBonus");
+		results.m_killsTweener = UIChild<ScoreLineTweener>(screen, "Kills");
+		results.m_totalScoreTweener = Total(screen, "TotalScore", EScoreFormat.Score);
+		results.m_missionXPTweener = UIChild<ScoreLineTweener>(screen, "MissionXP");
+		results.m_killXPTweener = UIChild<ScoreLineTweener>(screen, "KillXP");
+		results.m_totalXPTweener = Total(screen, "TotalXP", EScoreFormat.XP);
+		results.m_medalRewardTweener = UIChild<ScoreLineTweener>(screen, "MedalReward");
+		results.m_salvagedOreTweener = UIChild<ScoreLineTweener>(screen, "SalvagedOre");
+		results.m_totalOreTweener = Total(screen, "TotalOre", EScoreFormat.SoftCurr);
+		results.m_totalOreTweener.m_currencySpew = true;
+		results.m_medalTweener = UIChild<ResultsScreenMedalTweener>(screen, "Medals");
+		results.m_medalTweener.m_medals = UIChildren<ResultsScreenMedal>(results.m_medalTweener.transform, "Medal", 3);
+		results.m_patrolRankTweener = UIChild<ResultsScreenPatrolMedalTweener>(screen, "PatrolRank");
+		results.m_patrolMedalTweener = UIChild<ResultsScreenPatrolMedalTweener>(screen, "PatrolMedal");
+		PTTweener[] lines = { results.m_baseScoreTweener, results.m_timeBonusTweener, results.m_healthBonusTweener, results.m_killsTweener,
+			results.m_totalScoreTweener, results.m_missionXPTweener, results.m_killXPTweener, results.m_totalXPTweener, results.m_medalRewardTweener,
+			results.m_salvagedOreTweener, results.m_totalOreTweener };
+		results.m_MissionTweenSequencer = Sequence(screen, "MissionSequence", lines, results.m_medalTweener);
+		results.m_PatrolTweenSequencer = Sequence(screen, "PatrolSequence", lines, results.m_patrolRankTweener, results.m_patrolMedalTweener);
+		results.m_SpecialTweenSequencer = Sequence(screen, "SpecialSequence", lines);
+		results.m_timeBonusColors = new[] { Color.green, Color.yellow, Color.red };
+		results.m_rankImageList = new Sprite[System.Enum.GetValues(typeof(PatrolRank)).Length];
+	}
+
+	/// <summary>The level-up screen, under the currency bar: its XP bar's group and its rewards' group, which it fades in in turn.</summary>
+	public static void LevelUp(UIScreen_LevelUp levelUp)
+	{
+		Wire(levelUp, "UsesCurrencyBar", true);
+		levelUp.m_barGroupTweener = UIChild<CanvasGroup>(levelUp.transform, "BarGroup").gameObject.AddComponent<PTTweenAlpha>();
+		levelUp.m_rewardsGroupTweener = UIChild<CanvasGroup>(levelUp.transform, "RewardsGroup").gameObject.AddComponent<PTTweenAlpha>();
+	}
+
+	/// <summary>A total that counts up to its value in the format given.</summary>
+	private static ScoreTotalTweener Total(Transform parent, string name, EScoreFormat format)
+	{
+		ScoreTotalTweener total = UIChild<ScoreTotalTweener>(parent, name);
+		total.m_ScoreFormat = format;
+		return total;
+	}
+
+	/// <summary>A sequence that plays these tweeners one after another.</summary>
+	private static PTTweenSequencer Sequence(Transform parent, string name, PTTweener[] tweeners, params PTTweener[] more)
+	{
+		PTTweenSequencer sequence = UIChild<PTTweenSequencer>(parent, name);
+		List<PTTweener> all = new List<PTTweener>(tweeners);
+		all.AddRange(more);
+		sequence.m_tweenerSequence = all.ConvertAll(tweener => new PTTweenSequenceEntry { tweener = tweener }).ToArray();
+		return sequence;
 	}
 
 	/// <summary>A template that pools and copies are made from, hidden as templates are.</summary>

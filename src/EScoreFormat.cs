@@ -2,5 +2,7 @@ public enum EScoreFormat
 {
 	XP,
 	SoftCurr,
-	ValourMedal
+	ValourMedal,
+	/// <summary>A plain number, as a score is shown (ScoreTotalTweener's format for any other value).</summary>
+	Score
 }
