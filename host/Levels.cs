@@ -193,8 +193,9 @@ public static class Levels
 	}
 
 	/// <summary>
-	/// The screen before a mission: a panel for each blessing the player can switch on, and its copy of the loading
-	/// screen's content, which a restarted mission shows already half off (the loading screen is gone by then).
+	/// The screen before a mission: a panel for each consumable the player takes into it (the revive and the four
+	/// blessings), whose button opens the shop of its packs, and the screen's copy of the loading screen's content,
+	/// which a restarted mission shows already half off (the loading screen is gone by then).
 	/// </summary>
 	public static void PreMission(UIScreen_PreMission preMission)
 	{
@@ -202,11 +203,13 @@ public static class Levels
 		preMission.m_LoadingScreenContent.gameObject.AddComponent<Animation>().AddClip(new AnimationClip(), "LoadingScreen_TransitionHalfOff");
 		UIChild<RectTransform>(preMission.m_LoadingScreenContent.transform, "ContinueButtonGroup");
 		Wire(preMission.m_LoadingScreenContent, "m_isRestartMissionInstance", true);
-		preMission.m_ConsumablePanels = new UIConsumablePanel[(int)EConsumable.NUM_CONSUMABLES - 1];
+		preMission.m_ConsumablePanels = UIChildren<UIConsumablePanel>(preMission.transform, "ConsumablePanel", (int)EConsumable.NUM_CONSUMABLES);
 		for (int i = 0; i < preMission.m_ConsumablePanels.Length; i++)
 		{
-			preMission.m_ConsumablePanels[i] = UIChild<UIConsumablePanel>(preMission.transform, "ConsumablePanel" + i);
-			preMission.m_ConsumablePanels[i].m_consumableType = EConsumable.BoostXP + i;
+			UIConsumablePanel panel = preMission.m_ConsumablePanels[i];
+			panel.m_consumableType = (EConsumable)i;
+			panel.m_button = UIChild<PTUIScreenButton>(panel.transform, "Button");
+			panel.m_button.onClick.AddListener(panel.IconTapped);
 		}
 	}
 

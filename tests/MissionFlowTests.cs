@@ -36,17 +36,22 @@ public class MissionFlowTests : IDisposable
 		return game;
 	}
 
-	/// <summary>From Home, the campaign map's button of the level, then its details screen.</summary>
-	private static void OpenMissionDetails(string levelID)
+	/// <summary>
+	/// From Home, the campaign map (on the level's chapter, as a screen that picks the mission opens it), the level's
+	/// button, then its details screen's ready button: the level loads and opens on the pre-mission screen.
+	/// </summary>
+	private static void Launch(string levelID)
 	{
 		GameStart.FrontEnd();
+		UIScreen_CampaignMap.SelectMissionBeforeEnter(levelID, false);
 		PTUIScreenManager.ActivateScreen("CampaignMap");
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("CampaignMap"), 300));
 		Array.Find(UIScreen_CampaignMap.GetInstance().GetComponentsInChildren<UICampaignMissionButton>(), button => button.GetID() == levelID).SelectThisMission();
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("MissionDetails"), 300));
+		UIActions_Missions.GetInstance().EnterMission();
+		WaitForPreMission();
 	}
 
-	/// <summary>The level loads and opens on the pre-mission screen.</summary>
 	private static void WaitForPreMission()
 	{
 		Assert.True(EngineLoop.RunUntil(() => Game.GetInstance() != null && Game.GetInstance().GetState() == Game.EState.PreMission && GameStart.IsActive("PreMission"), 600));
@@ -59,12 +64,10 @@ public class MissionFlowTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Game.GetInstance().GetState() == Game.EState.Active, 300));
 	}
 
-	/// <summary>From the details' ready button through PreMission into play, with the enemies the knight kills on its way.</summary>
+	/// <summary>From the map through PreMission into play, with the enemies the knight kills on its way.</summary>
 	private static void Play(string levelID, string enemy, int kills)
 	{
-		OpenMissionDetails(levelID);
-		UIActions_Missions.GetInstance().EnterMission();
-		WaitForPreMission();
+		Launch(levelID);
 		ContinueIntoPlay();
 		for (int i = 0; i < kills; i++)
 		{
@@ -165,6 +168,37 @@ public class MissionFlowTests : IDisposable
 		Assert.Equal(LevelOutcome.Failure, Game.GetInstance().GetLevelManager().GetLevelOutcome());
 		Assert.Equal(0, ScoreData.GetInstance().GetResults().m_stars);
 		Assert.Equal(0, GameData.GetInstance().GetLevelByID("RS01").GetChallenge("Story").GetBestStars());
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void AReviveBoughtFromItsPreMissionPanelIsSwitchedOnUsedInTheMissionAndTakenFromTheStock()
+	{
+		GameData game = NewPlayer("RS01", "RS02", "RS03");
+		game.GetPlayerData().AddCurrency(5000, ECurrencyType.Soft);
+		GameDataConsumable revives = game.GetConsumables().Get(EConsumable.Revive);
+		List<string> errors = GameStart.LoggedErrors();
+		Launch("HB01");
+		UIConsumablePanel panel = UIScreen_PreMission.GetInstance().m_ConsumablePanels[(int)EConsumable.Revive];
+		Assert.True(revives.IsToggledOn());
+
+		// The panel's button opens the packs of revives; the first is bought with ore.
+		panel.m_button.onClick.Invoke();
+		UIDialog_InsufficientConsumables shop = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetActiveDialog();
+		UIShopPanel firstPack = GetField<UIShopPanel>(shop, "m_panel01");
+		FB_IAPItem pack = firstPack.GetIAPItem();
+		shop.Purchase(firstPack);
+		EngineLoop.Run(10);
+		shop.CloseWithoutMakingPurchase();
+		int stock = 1 + pack.Revives;
+		Assert.Equal(stock, revives.GetCount());
+		Assert.Equal(stock.ToString(), panel.m_counter.text);
+		Assert.Equal(5000 - pack.InGameCurrencyCost, game.GetPlayerData().GetCurrency(ECurrencyType.Soft));
+
+		ContinueIntoPlay();
+		Assert.True(game.GetConsumables().IsCurrentlyActive(EConsumable.Revive));
+		Assert.Equal(stock - 1, revives.GetCount());
+		Assert.False(game.GetConsumables().IsCurrentlyActive(EConsumable.BoostXP));
 		Assert.Empty(errors);
 	}
 }
