@@ -550,7 +550,8 @@ public class GameDataPlayer
 
 	/// <summary>
 	/// A mission may start while the integrity is at or above the minimum (MH); the callback then
-	/// runs. Below it the start is refused until the knight has repaired.
+	/// runs. Below it the repair dialog offers to repair the knight, and the callback runs once it
+	/// has.
 	/// </summary>
 	public void DoIntegrityCheckForMissionStart(OnIntegrityCheckOKDelegate onIntegrityOK)
 	{
@@ -559,6 +560,29 @@ public class GameDataPlayer
 		{
 			onIntegrityOK();
 		}
+		else
+		{
+			UIDialog_RepairKnight dialog = (UIDialog_RepairKnight)PTUIDialogManager.GetListedDialog("UIDialog_RepairKnight");
+			dialog.SetOnRepaired(onIntegrityOK);
+			PTUIDialogManager.QueueDialog(dialog, PTUIDialogManager.BackgroundMode.Blur);
+		}
+	}
+
+	/// <summary>
+	/// The gold that repairs the knight whole: RCPPP for each percentage point missing, at least
+	/// RCMin.
+	/// </summary>
+	public int GetRepairCost()
+	{
+		SI values = CoreValues.Get().StrInt;
+		float points = (1.0f - m_structuralIntegrity) * 100.0f;
+		return Mathf.Max(values.RCMin, Mathf.CeilToInt(points * values.RCPPP));
+	}
+
+	public void RepairStructuralIntegrity()
+	{
+		m_structuralIntegrity = 1.0f;
+		GameData.GetInstance().RequestSaveGame();
 	}
 	#endregion
 

@@ -201,4 +201,70 @@ public class MissionFlowTests : IDisposable
 		Assert.False(game.GetConsumables().IsCurrentlyActive(EConsumable.BoostXP));
 		Assert.Empty(errors);
 	}
+
+	[Fact]
+	public void AKnightBelowTheMinimumIntegrityGetsTheRepairDialogRefusedWhenShortRepairedForGoldThenTheMissionStarts()
+	{
+		GameDataPlayer player = NewPlayer("RS01", "RS02", "RS03").GetPlayerData();
+		List<string> errors = GameStart.LoggedErrors();
+		Play("HB01", "ChaosMarine", 0);
+		WaitForScreen("ResultsScreen");
+		UIScreen_ResultsScreen results = (UIScreen_ResultsScreen)PTUIScreenManager.GetInstance().GetCurrentScreen();
+		Assert.True(EngineLoop.RunUntil(() => results.m_continueButton.IsInteractable(), 600));
+		// Missions lost with no health left wore the knight down to nothing.
+		for (int i = 0; i < 4; i++)
+		{
+			player.ReduceStructuralIntegrity(0.0f);
+		}
+		Assert.False(player.IsStructuralIntegrityAboveMinimumAllowed());
+		int cost = player.GetRepairCost();
+		int gold = player.GetCurrency(ECurrencyType.Hard);
+		Assert.Equal(100 * CoreValues.Get().StrInt.RCPPP, cost);
+		Assert.True(gold < cost);
+
+		results.RestartButtonPressed();
+		UIDialog_RepairKnight repair = Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog());
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, cost), GetField<DrateLinMeshPro>(repair, "m_costText").text);
+		repair.RepairButtonPressed();
+		EngineLoop.Run(10);
+		PTUIDialogBase insufficient = PTUIDialogManager.GetActiveDialog();
+		Assert.Equal("UIDialog_InsufficientCurrency", insufficient.GetType().Name);
+		insufficient.Close();
+		EngineLoop.Run(10);
+		Assert.False(player.IsStructuralIntegrityAboveMinimumAllowed());
+		Assert.Equal(Game.EState.Results, Game.GetInstance().GetState());
+
+		// With the gold (as a pack bought in the shop gives it), the repair is confirmed and the mission restarts.
+		player.AddCurrency(cost, ECurrencyType.Hard);
+		results.RestartButtonPressed();
+		Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog()).RepairButtonPressed();
+		EngineLoop.Run(10);
+		Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).PushButtonA();
+		Assert.Equal(1.0f, player.GetStructuralIntegrity());
+		Assert.Equal(gold, player.GetCurrency(ECurrencyType.Hard));
+		WaitForPreMission();
+		Assert.Equal("HB01", GameData.GetInstance().GetSelectedLevel().GetID());
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void TheCurrencyBarsIntegrityMeterOpensTheRepairDialogWhichRepairsTheKnightForGoldAtAnyIntegrity()
+	{
+		GameDataPlayer player = NewPlayer("RS01", "RS02", "RS03").GetPlayerData();
+		player.ReduceStructuralIntegrity(0.0f);
+		player.AddCurrency(100, ECurrencyType.Hard);
+		List<string> errors = GameStart.LoggedErrors();
+		GameStart.FrontEnd();
+		int cost = player.GetRepairCost();
+		Assert.True(player.IsStructuralIntegrityAboveMinimumAllowed() && cost > CoreValues.Get().StrInt.RCMin);
+
+		UICurrencyBar.GetInstance().m_IntegrityButton.onClick.Invoke();
+		Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog()).RepairButtonPressed();
+		EngineLoop.Run(10);
+		Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).PushButtonA();
+
+		Assert.Equal(1.0f, player.GetStructuralIntegrity());
+		Assert.Equal(100 - cost, player.GetCurrency(ECurrencyType.Hard));
+		Assert.Empty(errors);
+	}
 }
