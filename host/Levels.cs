@@ -173,8 +173,8 @@ public static class Levels
 		hud.m_FloatingTextTemplate = Hidden(UIChild<HUDFloatingText>(hud.transform, "FloatingTextTemplate"));
 		hud.m_LockedTargetTemplate = Hidden(UIChild<HUDLockedTarget>(hud.transform, "LockedTargetTemplate"));
 		hud.m_CombatTextTemplate = Hidden(UIChild<HUDCombatText>(hud.transform, "CombatTextTemplate"));
-		// The in-game UI's sound bank, which the HUD loads: the loop that a results total counts up to (its
-		// "InGameUI_" sounds that the code holds on to).
+		// The in-game UI's sound bank ("InGameUI_" sounds), which the HUD loads: the loop that a results total plays
+		// while it counts up, whose source the code holds on to.
 		PTAudioBank inGameUI = ScriptableObject.CreateInstance<PTAudioBank>();
 		inGameUI.m_AudioBankName = "InGameUI";
 		inGameUI.m_Sounds.Add(new PTSoundEffect { ID = "Popup_Total_Loop", Sounds = new[] { new AudioClip() } });
@@ -214,9 +214,9 @@ public static class Levels
 	}
 
 	/// <summary>
-	/// The results of a mission won, under the currency bar: the lines of score, XP and ore and their totals, which its tween sequence brings
-	/// in, the three medals that fill to the stars won (a patrol's rank and medal instead, a special mission's
-	/// picture alone), the colours of the time bonus and the images of the patrol ranks.
+	/// The results of a mission won, under the currency bar: the lines of score, XP and ore and their totals, which
+	/// its tween sequence brings in, the three medals that fill to the stars won (a patrol's rank and medal instead, a
+	/// special mission's picture alone), the colours of the time bonus and the images of the patrol ranks.
 	/// </summary>
 	public static void ResultsScreen(UIScreen_ResultsScreen results)
 	{
@@ -264,7 +264,7 @@ public static class Levels
 		return total;
 	}
 
-	/// <summary>A sequence that plays these tweeners one after another.</summary>
+	/// <summary>A sequence that starts these tweeners in order.</summary>
 	private static PTTweenSequencer Sequence(Transform parent, string name, PTTweener[] tweeners, params PTTweener[] more)
 	{
 		PTTweenSequencer sequence = UIChild<PTTweenSequencer>(parent, name);
