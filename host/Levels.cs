@@ -21,6 +21,7 @@ public static class Levels
 		Level("RS", false, "Story", "Speed", "Survivor", "Survival");
 		Level("HB", false, "Story", "Speed");
 		Level("RS_Patrol", true, "Patrol");
+		Level("HB_Patrol", true, "Patrol");
 
 		// The knight of each model (KnightModel.GetPlayerPrefabPath): the bodies differ in their art alone.
 		Resources.RegisterPrefab(KnightModel.GetPlayerPrefabPath(KnightModel.MeshType.ImperialKnight), Player);
@@ -41,9 +42,17 @@ public static class Levels
 			Child<UnitHighlightManager>(game.transform, "UnitHighlightManager");
 			if (patrol)
 			{
-				new GameObject("PatrolManager").AddComponent<PatrolManager>();
+				Patrol(env);
 			}
 		});
+		if (patrol)
+		{
+			// Each patrol section's environment: the module that the section takes in once it has loaded.
+			foreach (string section in s_patrolSections)
+			{
+				SceneManager.RegisterScene(env + "_" + section, () => new GameObject("Module").tag = "PatrolModule");
+			}
+		}
 		foreach (string gameplay in gameplays)
 		{
 			string id = gameplay;
@@ -60,6 +69,39 @@ public static class Levels
 				Actions(root.StartGameSpline.GetControlPoint(2), new LevelAction_Camera { CameraName = "WideCamera", BlendTime = 1.0f, DefaultConfig = wide });
 			});
 		}
+	}
+
+	/// <summary>The sections of a patrol: its start, the middle sections it draws from, its end.</summary>
+	private static readonly string[] s_patrolSections = { "Start", "MiddleA", "MiddleB", "End" };
+
+	/// <summary>
+	/// A patrol environment's manager with its section prefabs (blank: no spawners, no art), each in an environment
+	/// scene of its own; the enemy defs are blank.
+	/// </summary>
+	private static void Patrol(string env)
+	{
+		PatrolManager patrolMgr = new GameObject("PatrolManager").AddComponent<PatrolManager>();
+		GameObject[] sections = System.Array.ConvertAll(s_patrolSections, section => PatrolSection(patrolMgr.transform, env + "_" + section));
+		Wire(patrolMgr, "m_startSectionPrefabs", new List<GameObject> { sections[0] });
+		Wire(patrolMgr, "m_sectionPrefabs", new List<GameObject> { sections[1], sections[2] });
+		Wire(patrolMgr, "m_endSectionPrefabs2", new List<PatrolModule> { new PatrolModule { m_moduleObject = sections[3] } });
+	}
+
+	/// <summary>
+	/// A patrol section prefab: one gameplay variant, its spline (two control points) with the markers where it
+	/// joins the section before it and the one after, facing along it.
+	/// </summary>
+	private static GameObject PatrolSection(Transform parent, string envScene)
+	{
+		PatrolSection section = Hidden(Child<PatrolSection>(parent, envScene));
+		Wire(section, "m_environmentScene", envScene);
+		PatrolGamePlay gameplay = Child<PatrolGamePlay>(section.transform, "Gameplay");
+		gameplay.StartSpline = Spline(gameplay.transform, envScene + "_Spline", 2);
+		gameplay.EntranceMarker = Node(gameplay.transform, "EntranceMarker").gameObject;
+		gameplay.ExitMarker = Node(gameplay.transform, "ExitMarker").gameObject;
+		gameplay.ExitMarker.transform.localPosition = new Vector3(0.0f, 0.0f, gameplay.StartSpline.GetTotalLength());
+		section.m_gameplayVariants.Add(gameplay);
+		return section.gameObject;
 	}
 
 	/// <summary>
