@@ -18,7 +18,7 @@ public static class Levels
 	public static void Register()
 	{
 		Level("FD", false, "Story");
-		Level("RS", false, "Story", "Speed", "Survivor", "Survival");
+		Level("RS", false, "Story", "Speed", "Survivor", "Survival", "V1_Tutorial", "V1_Duel");
 		Level("HB", false, "Story", "Speed");
 		Level("RS_Patrol", true, "Patrol");
 
@@ -26,6 +26,10 @@ public static class Levels
 		Resources.RegisterPrefab(KnightModel.GetPlayerPrefabPath(KnightModel.MeshType.ImperialKnight), Player);
 		Resources.RegisterPrefab(KnightModel.GetPlayerPrefabPath(KnightModel.MeshType.ChaosKnight), Player);
 		Resources.RegisterPrefab(KnightModel.GetPlayerPrefabPath(KnightModel.MeshType.QuestorisKnight), Player);
+		// The multiplayer opponent's knight of each model (KnightModel.GetNPCPrefabPath).
+		Resources.RegisterPrefab(KnightModel.GetNPCPrefabPath(KnightModel.MeshType.ImperialKnight), NPCKnight);
+		Resources.RegisterPrefab(KnightModel.GetNPCPrefabPath(KnightModel.MeshType.ChaosKnight), NPCKnight);
+		Resources.RegisterPrefab(KnightModel.GetNPCPrefabPath(KnightModel.MeshType.QuestorisKnight), NPCKnight);
 	}
 
 	private static void Level(string env, bool patrol, params string[] gameplays)
@@ -124,6 +128,7 @@ public static class Levels
 	{
 		GameObject root = new GameObject("Player", typeof(Rigidbody), typeof(Animator), typeof(WalkRootMotion), typeof(Animation), typeof(FootstepAudio), typeof(MeleePlayer));
 		Player player = root.AddComponent<Player>();
+		player.Faction = FactionType.DarkAngel;
 		Transform hips = Node(root.transform, "Hips");
 		root.GetComponent<FootstepAudio>().m_Feet = new[] { Node(hips, "LeftFoot").gameObject, Node(hips, "RightFoot").gameObject };
 		Transform upperBody = Node(hips, "UpperBody");
@@ -146,6 +151,14 @@ public static class Levels
 		player.m_CameraAnimator = cameraPos.transform.parent.gameObject.AddComponent<PlayerCameraAnimator>();
 		player.m_CameraAnimator.m_CameraPosObj = cameraPos;
 		player.m_CameraAnimator.m_Animation = cameraPos.transform.parent.gameObject.AddComponent<Animation>();
+		return root;
+	}
+
+	/// <summary>The multiplayer opponent's knight: the large enemy that the opponent's wargear arms.</summary>
+	private static GameObject NPCKnight()
+	{
+		GameObject root = new GameObject("NPCKnight", typeof(Animator), typeof(BehaviourHandlerWaypointMovement));
+		root.AddComponent<NPCKnight>();
 		return root;
 	}
 

@@ -83,10 +83,9 @@ public class FrontEndTests : IDisposable
 	/// key of the request it answers): the events on now, three multiplayer opponents and another knight's profile, each
 	/// handed to the GameSparks handler of its request as the server's reply is.
 	/// </summary>
-	private static void ReceiveServerAnswers(GameData game, [CallerFilePath] string here = null)
+	internal static void ReceiveServerAnswers(GameData game)
 	{
-		Dictionary<string, object> answers = (Dictionary<string, object>)DeltaDNA.MiniJSON.Json.Deserialize(
-			File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "Data", "ServerAnswers.json")));
+		Dictionary<string, object> answers = ServerAnswers();
 		foreach (Dictionary<string, object> opponent in (List<object>)ScriptData(answers, "GetMultiplayerOpponentList")["OpponentList"])
 		{
 			opponent["knightState"] = RivalKnight(game, "Sir " + opponent["playerID"], Convert.ToInt32(opponent["KnightLevel"]));
@@ -101,6 +100,12 @@ public class FrontEndTests : IDisposable
 			Delegate.CreateDelegate(typeof(Action<List<MultiplayerOpponentData>>), game.GetMultiplayerData(), "OnOpponentListReceived"));
 		// The screen that asked for the profile hands it on to the profile screen.
 		Answer("OnKnightProfileReceived", "m_onProfileRecievedCallback", answers["RequestKnightProfile"], (Action<KnightProfile>)UIScreen_KnightProfile.SetKnightProfile);
+	}
+
+	/// <summary>The server's answers (tests/Data/ServerAnswers.json), by the event key of the request each answers.</summary>
+	internal static Dictionary<string, object> ServerAnswers([CallerFilePath] string here = null)
+	{
+		return (Dictionary<string, object>)DeltaDNA.MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "Data", "ServerAnswers.json")));
 	}
 
 	private static Dictionary<string, object> ScriptData(Dictionary<string, object> answers, string eventKey)
@@ -119,13 +124,13 @@ public class FrontEndTests : IDisposable
 	}
 
 	/// <summary>The server's answer to the request whose reply goes to this callback, given to the request's handler.</summary>
-	private static void Answer(string handler, string callbackField, object answer, Delegate callback)
+	internal static void Answer(string handler, string callbackField, object answer, Delegate callback)
 	{
 		GSManager gameSparks = GSManager.GetInstance();
 		typeof(GSManager).GetField(callbackField, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gameSparks, callback);
 		LogEventResponse response = new LogEventResponse();
 		typeof(GSTypedResponse).GetMethod("SetData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(response, new object[] { new GSData((Dictionary<string, object>)answer) });
-		typeof(GSManager).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gameSparks, new object[] { response });
+		typeof(GSManager).GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(gameSparks, new object[] { response });
 	}
 
 	[Fact]
