@@ -8,7 +8,8 @@ using Xunit;
 /// <summary>
 /// The multiplayer event's jobs as a player meets them, from Home of the start's front end with the server's replies
 /// handed to the game's own handlers: opponents shown and one chosen, Deploy into the first match's level, the
-/// match against the opponent's knight to its results, and a later match's challenge picked at random.
+/// match against the opponent's knight to its results, a later match's challenge picked at random; and the token
+/// collections: the event's token count on EventDetails and the Styrix collection's dialog.
 /// </summary>
 [Collection("Engine")]
 public class JobsMultiplayerTests : IDisposable
@@ -131,6 +132,44 @@ public class JobsMultiplayerTests : IDisposable
 
 		Assert.Equal("V1_Duel", game.GetSelectedChallenge().GetID());
 		Assert.Equal("RS - V1_Duel", UnityEngine.Object.FindObjectOfType<GameplayRoot>().gameObject.scene.name);
+		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
+
+	[Fact]
+	public void EventDetailsShowsTheTokenCollectionsCount()
+	{
+		GameData game = HomeWithServerAnswers();
+		// A player who has claimed a valour chest, with two of the event's tokens won.
+		game.GetPlayerData().HasClaimedAValorChest = true;
+		PTCollectablesManager.Instance.OnCollectTokens(PTCollectablesManager.KnownTokenTypes.ChaosKnight.ToString(), 2);
+		List<string> errors = GameStart.LoggedErrors();
+
+		((UIScreen_Home)PTUIScreenManager.GetInstance().GetCurrentScreen()).OnMultiplayerBtnPressed();
+		Assert.True(EngineLoop.RunUntil(() => PTUIScreenManager.GetInstance().GetCurrentScreen().GetName() == "EventDetails", 300));
+
+		PTUIScreen details = PTUIScreenManager.GetInstance().GetCurrentScreen();
+		PTCollectableCounter counter = GetField<PTCollectableCounter>(details, "m_tokens_counterWidget");
+		Assert.True(counter.gameObject.activeSelf);
+		Assert.Equal("2/15", GetField<TMPro.TextMeshProUGUI>(counter, "m_countText").text);
+		Assert.True(GetField<GameObject>(details, "m_tokens_valorTooltip_root").activeSelf);
+		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
+
+	[Fact]
+	public void StyrixCollectionsDialogOpensOnHomeWhenItsTokensAreCollected()
+	{
+		GameData game = GameStart.NewGame();
+		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
+		game.GetPlayerData().SetDoneNameEntry();
+		List<string> errors = GameStart.LoggedErrors();
+		// The twelve tokens of the collection, as the rewards that hold them give them when opened.
+		PTCollectablesManager.Instance.OnCollectTokens(PTCollectablesManager.KnownTokenTypes.QuestorisKnight_S.ToString(), 12);
+
+		GameStart.FrontEnd();
+
+		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() != null, 300));
+		Assert.Equal("UIDialog_CollectionEvent_Styrix", PTUIDialogManager.GetActiveDialog().name);
+		Assert.True(game.GetUnlockDefs().GetUnlockDef("premiumlivery_47").m_isUnlocked);
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
 	}
 }
