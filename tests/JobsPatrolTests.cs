@@ -86,8 +86,8 @@ public class JobsPatrolTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Game.GetInstance().GetState() == Game.EState.Results, 1500));
 		ScoreDataResults results = ScoreData.GetInstance().GetResults();
 
-		// The results screen in its patrol layout, its sequence played through.
-		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("ResultsScreen"), 300));
+		// The results screen in its patrol layout (after the crates the patrol won, if any), its sequence played through.
+		MissionFlowTests.WaitForScreen("ResultsScreen");
 		UIScreen_ResultsScreen screen = (UIScreen_ResultsScreen)PTUIScreenManager.GetInstance().GetCurrentScreen();
 		Assert.True(EngineLoop.RunUntil(() => screen.m_continueButton.IsInteractable(), 600));
 		Assert.True(screen.m_patrolMedalPanel.activeSelf && !screen.m_missionMedalPanel.activeSelf);

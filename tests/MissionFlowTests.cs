@@ -81,7 +81,7 @@ public class MissionFlowTests : IDisposable
 	/// The mission's end brings up this screen, after the crate screen when the mission won crates and the level-up
 	/// screen when it levelled the knight up, each led on by its continue button.
 	/// </summary>
-	private static void WaitForScreen(string screenName)
+	internal static void WaitForScreen(string screenName)
 	{
 		PTUIScreenButton openCrates = GetField<PTUIScreenButton>(UIScreen_OpenSalvage.GetInstance(), "m_continueButton");
 		while (!GameStart.IsActive(screenName))
