@@ -223,7 +223,7 @@ public class JobsServicesTests : IDisposable
 	}
 
 	[Fact]
-	public void DevMenuShowsTheFrameRateAndOpensTheSeededPatrolDialog()
+	public void DevMenuShowsTheFrameRateAndTouchesAndOpensTheSeededPatrolDialog()
 	{
 		BootToHome();
 		UIScreen_DevMenu devMenu = GoToScreen<UIScreen_DevMenu>("DevMenu");
@@ -231,6 +231,8 @@ public class JobsServicesTests : IDisposable
 		devMenu.ToggleShowFPS();
 		Assert.True(GameData.GetInstance().ShowFPS);
 		Assert.True(SceneUtil.FindChildGameObjectRecursive(GameObject.Find("[Global]"), "Debug_PerformanceCanvas").activeSelf);
+		devMenu.ShowTouchesToggle();
+		Assert.True(SceneUtil.FindChildGameObjectRecursive(GameObject.Find("[Global]"), "Debug_MultiTouchDisplay").activeSelf);
 		devMenu.OpenPatrolSeedTestDialogBtnPressed();
 
 		Assert.IsType<UIDialog_DEVSeededPatrolTest>(PTUIDialogManager.GetActiveDialog());
