@@ -334,7 +334,7 @@ public class JobsEconomyTests : IDisposable
 	}
 
 	[Fact]
-	public void InventoryCapWarningIsShownInsteadOfTheSupplyRunAtTheCap()
+	public void InventoryCapWarningIsShownInsteadOfTheSupplyRunAtTheCapAndScrapsTheWorstItems()
 	{
 		GameData game = GameStart.NewGame();
 		PlayTo(game, "RS03");
@@ -351,6 +351,11 @@ public class JobsEconomyTests : IDisposable
 		PTUIDefaultDialog dialog = Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
 		Assert.Equal("DialogDef_InventoryCap_AtCap", dialog.m_definition.name);
 		Assert.True(GameStart.IsActive(PTUIScreenManager.HOME_SCREEN_ID));
+
+		// Its scrap button scraps the worst items until the inventory is back under its first limit.
+		Assert.True(dialog.m_buttonA.activeSelf);
+		dialog.PushButtonA();
+		Assert.Equal(Inventory.LimitStatus.OK, game.GetInventory().GetLimitStatus());
 		Assert.Empty(m_errors);
 	}
 
