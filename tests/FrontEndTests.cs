@@ -40,11 +40,6 @@ public class FrontEndTests : IDisposable
 		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
-	private static T GetField<T>(object target, string field)
-	{
-		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
 	/// <summary>
 	/// The screen names that ScreenGroups registers for the front end: every group but the
 	/// in-game ones (on the Menus layer only).
@@ -143,7 +138,7 @@ public class FrontEndTests : IDisposable
 			{
 				PTUIScreenManager.ActivateScreen("EventsOverview");
 				Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("EventsOverview"), 300));
-				GetField<List<EventOverviewPanel>>(manager.GetCurrentScreen(), "m_eventPanels")[0].OnPressed();
+				GameStart.GetField<List<EventOverviewPanel>>(manager.GetCurrentScreen(), "m_eventPanels")[0].OnPressed();
 			}
 			else if (screenName == "MissionDetails")
 			{
@@ -172,7 +167,7 @@ public class FrontEndTests : IDisposable
 			// The event's screens show the event the server sent (offline, as here, they then go back home at once).
 			if (screenName == "EventDetails" || screenName == "EventRewards")
 			{
-				Assert.Equal("DAILY TRIAL", GetField<DrateLinMeshPro>(manager.GetCurrentScreen(), screenName == "EventDetails" ? "m_eventTitle" : "m_title").text);
+				Assert.Equal("DAILY TRIAL", GameStart.GetField<DrateLinMeshPro>(manager.GetCurrentScreen(), screenName == "EventDetails" ? "m_eventTitle" : "m_title").text);
 			}
 			// A screen with nothing to show (no sale, deal or store offer offline) goes back where it came from.
 			Assert.True(EngineLoop.RunUntil(() => manager.GetCurrentScreen().GetState() == PTUIScreenState.Active, 300), screenName + " did not settle");
@@ -181,23 +176,23 @@ public class FrontEndTests : IDisposable
 			if (screenName == "ViewKnight")
 			{
 				KnightProfileBasicInfo info = manager.GetCurrentScreen().GetComponentInChildren<KnightProfileBasicInfo>();
-				Assert.Equal("Sir Gareth", GetField<DrateLinMeshPro>(info, "m_knightName").text);
-				Assert.Equal(game.GetPlayerData().GetCurrentLevel().ToString(), GetField<DrateLinMeshPro>(info, "m_level").text);
+				Assert.Equal("Sir Gareth", GameStart.GetField<DrateLinMeshPro>(info, "m_knightName").text);
+				Assert.Equal(game.GetPlayerData().GetCurrentLevel().ToString(), GameStart.GetField<DrateLinMeshPro>(info, "m_level").text);
 			}
 			else if (screenName == "KnightProfile")
 			{
 				// Another knight's: the account's name, the knight's level and the record from the server.
-				KnightProfileBasicInfo info = GetField<KnightProfileBasicInfo>(manager.GetCurrentScreen(), "m_strangerInfo");
-				Assert.Equal("Kay", GetField<DrateLinMeshPro>(info, "m_knightName").text);
-				Assert.Equal("4", GetField<DrateLinMeshPro>(info, "m_level").text);
-				KnightProfileStatsPanel stats = GetField<KnightProfileStatsPanel>(manager.GetCurrentScreen(), "m_statsPanel");
-				Assert.StartsWith("4 / 6\n", GetField<DrateLinMeshPro>(stats, "m_recordValues").text);
+				KnightProfileBasicInfo info = GameStart.GetField<KnightProfileBasicInfo>(manager.GetCurrentScreen(), "m_strangerInfo");
+				Assert.Equal("Kay", GameStart.GetField<DrateLinMeshPro>(info, "m_knightName").text);
+				Assert.Equal("4", GameStart.GetField<DrateLinMeshPro>(info, "m_level").text);
+				KnightProfileStatsPanel stats = GameStart.GetField<KnightProfileStatsPanel>(manager.GetCurrentScreen(), "m_statsPanel");
+				Assert.StartsWith("4 / 6\n", GameStart.GetField<DrateLinMeshPro>(stats, "m_recordValues").text);
 			}
 			else if (screenName == "Multiplayer_SelectOpponent")
 			{
 				// The opponents the server found, the most rank points to win first.
-				MultiplayerOpponentDataView[] opponents = GetField<MultiplayerOpponentDataView[]>(manager.GetCurrentScreen(), "m_opponentViews");
-				Assert.Equal(new[] { "Sir Lamorak", "Sir Kay", "Sir Bors" }, opponents.Select(view => GetField<DrateLinMeshPro>(view, "m_displayNameField").text));
+				MultiplayerOpponentDataView[] opponents = GameStart.GetField<MultiplayerOpponentDataView[]>(manager.GetCurrentScreen(), "m_opponentViews");
+				Assert.Equal(new[] { "Sir Lamorak", "Sir Kay", "Sir Bors" }, opponents.Select(view => GameStart.GetField<DrateLinMeshPro>(view, "m_displayNameField").text));
 			}
 		}
 	}
@@ -233,8 +228,8 @@ public class FrontEndTests : IDisposable
 	{
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Home") && PTUIDialogManager.GetActiveDialog() is UIDialog_DailyRewards, 300));
 		UIDialog_DailyRewards dialog = (UIDialog_DailyRewards)PTUIDialogManager.GetActiveDialog();
-		Assert.Equal(day, GetField<DrateLinMeshPro>(dialog, "m_dayText").text);
-		Assert.True(GetField<UIRewardView>(dialog, "m_todaysReward").gameObject.activeSelf);
+		Assert.Equal(day, GameStart.GetField<DrateLinMeshPro>(dialog, "m_dayText").text);
+		Assert.True(GameStart.GetField<UIRewardView>(dialog, "m_todaysReward").gameObject.activeSelf);
 		dialog.OnClaimPressed();
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("OpenSalvage") && !PTUIDialogManager.IsDialogActiveOrQueued(), 600));
 		Assert.True(rewarded());
@@ -265,10 +260,10 @@ public class FrontEndTests : IDisposable
 			vip.ShowBenefitDetailsDialog(benefit);
 			Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_VIPBenefit, 60));
 			UIDialog_VIPBenefit dialog = (UIDialog_VIPBenefit)PTUIDialogManager.GetActiveDialog();
-			string details = GetField<DrateLinMeshPro>(dialog, "m_descriptionText").text;
+			string details = GameStart.GetField<DrateLinMeshPro>(dialog, "m_descriptionText").text;
 			Assert.Equal(GameText.Get("STR_VIP_BENEFIT_DESC_" + (benefit + 1)), details);
 			Assert.NotEqual("[MISSING!]", details);
-			Assert.Same(GetField<Sprite[]>(dialog, "m_sprites")[benefit], GetField<UnityEngine.UI.Image>(dialog, "m_icon").sprite);
+			Assert.Same(GameStart.GetField<Sprite[]>(dialog, "m_sprites")[benefit], GameStart.GetField<UnityEngine.UI.Image>(dialog, "m_icon").sprite);
 			dialog.Close();
 			Assert.True(EngineLoop.RunUntil(() => !PTUIDialogManager.IsDialogActiveOrQueued(), 60));
 		}
@@ -296,7 +291,7 @@ public class FrontEndTests : IDisposable
 		UIShopPanel[] packs = PTUIScreenManager.GetInstance().GetCurrentScreen().GetComponentsInChildren<UIShopPanel>();
 		List<FB_IAPItem> onSale = game.IAPCollection.GetCurrentAvailableIAPList(FB_IAPItem.IAPType.Boost);
 		Assert.Equal(10, packs.Length);
-		Assert.Equal(onSale.Select(pack => GameText.Get(pack.PackName)), packs.Select(pack => GetField<DrateLinMeshPro>(pack, "m_nameText").text));
+		Assert.Equal(onSale.Select(pack => GameText.Get(pack.PackName)), packs.Select(pack => GameStart.GetField<DrateLinMeshPro>(pack, "m_nameText").text));
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
 	}
 
@@ -308,15 +303,15 @@ public class FrontEndTests : IDisposable
 		// The shop's deal offered a last time, as the game offers a deal whose time is up.
 		UIScreen_Deal.SetLastChanceDeal((FB_IAPItem)PTIAPs.GetInstance().GetItem("pack_deal_vigil"));
 		UIScreen_Deal screen = GoFromHome<UIScreen_Deal>("Deal");
-		Assert.Equal("Last chance to buy", GetField<DrateLinMeshPro>(screen, "m_title").text);
-		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, 100), GetField<DrateLinMeshPro>(screen, "m_currency").text);
-		Assert.Equal("1 <#a56cff>MASTERWORK </color>ITEM", GetField<DrateLinMeshPro>(screen, "m_itemsCount").text);
-		Assert.Single(GetField<GameObject[]>(screen, "m_itemIcons"));
+		Assert.Equal("Last chance to buy", GameStart.GetField<DrateLinMeshPro>(screen, "m_title").text);
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, 100), GameStart.GetField<DrateLinMeshPro>(screen, "m_currency").text);
+		Assert.Equal("1 <#a56cff>MASTERWORK </color>ITEM", GameStart.GetField<DrateLinMeshPro>(screen, "m_itemsCount").text);
+		Assert.Single(GameStart.GetField<GameObject[]>(screen, "m_itemIcons"));
 
 		screen.ExitDealScreen();
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_LastChanceDeal, 60));
 		// The pack's helm, drawn on a copy of the item template (offline the store gives no title or price).
-		Assert.Single(GetField<GameObject[]>(PTUIDialogManager.GetActiveDialog(), "m_itemIcons"));
+		Assert.Single(GameStart.GetField<GameObject[]>(PTUIDialogManager.GetActiveDialog(), "m_itemIcons"));
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
 	}
 
@@ -354,11 +349,11 @@ public class FrontEndTests : IDisposable
 
 		Assert.False(nameInput.SubmitName("   "));
 		Assert.Equal(defaultName, player.GetKnightName());
-		Assert.True(GetField<GameObject>(nameInput, "m_blankNameMessage").activeSelf);
+		Assert.True(GameStart.GetField<GameObject>(nameInput, "m_blankNameMessage").activeSelf);
 
 		Assert.True(nameInput.SubmitName("  Sir Gareth "));
 		Assert.Equal("Sir Gareth", player.GetKnightName());
-		Assert.Equal("Sir Gareth", GetField<DrateLinMeshPro>(nameInput, "m_nameText").text);
-		Assert.False(GetField<GameObject>(nameInput, "m_blankNameMessage").activeSelf);
+		Assert.Equal("Sir Gareth", GameStart.GetField<DrateLinMeshPro>(nameInput, "m_nameText").text);
+		Assert.False(GameStart.GetField<GameObject>(nameInput, "m_blankNameMessage").activeSelf);
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -39,18 +38,6 @@ public class JobsEconomyTests : IDisposable
 		GameStart.Restart();
 	}
 
-	private static T GetField<T>(object target, string name)
-	{
-		for (Type t = target.GetType(); ; t = t.BaseType)
-		{
-			FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return (T)field.GetValue(target);
-			}
-		}
-	}
-
 	private static InventoryItem NewHelm(ItemQuality quality = ItemQuality.Common)
 	{
 		InventoryItem helm = new InventoryItem(ItemSlot.Helm, quality, 1);
@@ -71,7 +58,7 @@ public class JobsEconomyTests : IDisposable
 	private static bool SalvageDone()
 	{
 		UIScreen_OpenSalvage salvage = UIScreen_OpenSalvage.GetInstance();
-		return GameStart.IsActive("OpenSalvage") && GetField<PTUIScreenButton>(salvage, "m_continueButton").IsInteractable();
+		return GameStart.IsActive("OpenSalvage") && GameStart.GetField<PTUIScreenButton>(salvage, "m_continueButton").IsInteractable();
 	}
 
 	/// <summary>
@@ -123,14 +110,14 @@ public class JobsEconomyTests : IDisposable
 		UIActions.GetInstance().GoToScreen("Crafting");
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Crafting"), 120));
 		UIScreen_Crafting crafting = UIScreen_Crafting.GetInstance();
-		Crafting_UnlockedPipeline pipeline = GetField<Crafting_UnlockedPipeline>(crafting, "m_unlockedPipeline");
+		Crafting_UnlockedPipeline pipeline = GameStart.GetField<Crafting_UnlockedPipeline>(crafting, "m_unlockedPipeline");
 		crafting.GoToPipeline(0, ItemSubType.Helm);
 		// Each helm is dragged from the forge's item list into the pipeline.
 		foreach (InventoryItem ingredient in ingredients)
 		{
 			crafting.PutItemIntoCraftingSlot(Array.Find(crafting.GetComponentsInChildren<InventoryItemListEntry>(), entry => entry.GetItem() == ingredient));
 		}
-		int cost = GetField<CraftingRecipe.Parameters>(pipeline, "m_craftingParameters").m_softCost;
+		int cost = GameStart.GetField<CraftingRecipe.Parameters>(pipeline, "m_craftingParameters").m_softCost;
 		pipeline.BeginCrafting(false);
 		EngineLoop.Step();
 
@@ -248,7 +235,7 @@ public class JobsEconomyTests : IDisposable
 	/// </summary>
 	private static UIShopPanel GetFirstPack()
 	{
-		return GetField<UIShopPanel>(PTUIDialogManager.GetListedDialog("UIDialog_InsufficientConsumables"), "m_panel01");
+		return GameStart.GetField<UIShopPanel>(PTUIDialogManager.GetListedDialog("UIDialog_InsufficientConsumables"), "m_panel01");
 	}
 
 	[Fact]
@@ -316,7 +303,7 @@ public class JobsEconomyTests : IDisposable
 		for (int i = 0; i < 2; i++)
 		{
 			EntryOf(wargear, helms[i]).OnPressed();
-			Assert.Equal(helms[i], GetField<WargearItemInfoPanel>(wargear, "ComparisonItemPanel").GetShownItem());
+			Assert.Equal(helms[i], GameStart.GetField<WargearItemInfoPanel>(wargear, "ComparisonItemPanel").GetShownItem());
 			wargear.UI_EquipButtonPressed();
 			EngineLoop.Run(60);
 			Assert.True(helms[i].IsEquipped());
@@ -374,7 +361,7 @@ public class JobsEconomyTests : IDisposable
 		UIActions.GetInstance().GoToScreen("Crafting");
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Crafting"), 120));
 		EntryOf(UIScreen_Crafting.GetInstance(), helm).OnPressed();
-		return GetField<Crafting_UpgradesArea>(UIScreen_Crafting.GetInstance(), "m_upgradesArea");
+		return GameStart.GetField<Crafting_UpgradesArea>(UIScreen_Crafting.GetInstance(), "m_upgradesArea");
 	}
 
 	[Fact]
@@ -385,14 +372,14 @@ public class JobsEconomyTests : IDisposable
 		Crafting_UpgradesArea upgrades = SelectForUpgrade(game, helm);
 		int cost = helm.CalcUpgradeCost();
 		game.GetPlayerData().AddCurrency(cost, ECurrencyType.Soft);
-		Assert.Contains(GameText.GetCurrencyString(ECurrencyType.Soft, cost), GetField<DrateLinMeshPro>(upgrades, "m_upgradeButtonText").text);
+		Assert.Contains(GameText.GetCurrencyString(ECurrencyType.Soft, cost), GameStart.GetField<DrateLinMeshPro>(upgrades, "m_upgradeButtonText").text);
 
 		upgrades.UpgradeItem();
 		EngineLoop.Run(300);
 
 		Assert.Equal(1, helm.GetNumUpgrades());
 		Assert.Equal(0, game.GetPlayerData().GetCurrency(ECurrencyType.Soft));
-		Assert.Equal("Upgraded", GetField<object>(upgrades, "m_state").ToString());
+		Assert.Equal("Upgraded", GameStart.GetField<object>(upgrades, "m_state").ToString());
 		Assert.Empty(m_errors);
 	}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,11 +21,6 @@ public class JobsMultiplayerTests : IDisposable
 	public void Dispose()
 	{
 		GameStart.Restart();
-	}
-
-	private static T GetField<T>(object target, string field)
-	{
-		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
 	/// <summary>A player past the campaign (multiplayer opens with HB02), at Home, with the server's replies received.</summary>
@@ -65,7 +59,7 @@ public class JobsMultiplayerTests : IDisposable
 		screen.SelectOpponent(opponent);
 		lift.AnimationFinished(1);
 		lift.AnimationFinished(2);
-		MultiplayerOpponentData chosen = GetField<MultiplayerOpponentDataView[]>(screen, "m_opponentViews")[opponent].GetOpponentData();
+		MultiplayerOpponentData chosen = GameStart.GetField<MultiplayerOpponentDataView[]>(screen, "m_opponentViews")[opponent].GetOpponentData();
 		Assert.Same(chosen.GetOpponentKnightState(), WargearManagers.Get(KnightInstance.Opponent).GetKnightState());
 		screen.OnDeployBtnPressed();
 		Assert.True(EngineLoop.RunUntil(() => Game.GetInstance() != null && Game.GetInstance().GetState() == Game.EState.Active, 900));
@@ -78,8 +72,8 @@ public class JobsMultiplayerTests : IDisposable
 		GameData game = HomeWithServerAnswers();
 		List<string> errors = GameStart.LoggedErrors();
 		UIScreen_Multiplayer_SelectOpponent screen = SelectOpponentScreen();
-		MultiplayerOpponentDataView[] cards = GetField<MultiplayerOpponentDataView[]>(screen, "m_opponentViews");
-		Assert.Equal(new[] { "Sir Kay", "Sir Bors" }, cards.Skip(1).Select(card => GetField<DrateLinMeshPro>(card, "m_displayNameField").text));
+		MultiplayerOpponentDataView[] cards = GameStart.GetField<MultiplayerOpponentDataView[]>(screen, "m_opponentViews");
+		Assert.Equal(new[] { "Sir Kay", "Sir Bors" }, cards.Skip(1).Select(card => GameStart.GetField<DrateLinMeshPro>(card, "m_displayNameField").text));
 
 		MultiplayerOpponentData chosen = Deploy(screen, 2);
 
@@ -114,8 +108,8 @@ public class JobsMultiplayerTests : IDisposable
 
 		PTUIScreen results = PTUIScreenManager.GetInstance().GetCurrentScreen();
 		Assert.Equal(1, game.GetStatTracker().GetValue("MultiplayerBattlesLost"));
-		Assert.Equal("-8", GetField<DrateLinMeshPro>(results, "m_rankPointsChangeValue").text);
-		Assert.Equal("112", GetField<DrateLinMeshPro>(results, "m_rankPointsTotal").text);
+		Assert.Equal("-8", GameStart.GetField<DrateLinMeshPro>(results, "m_rankPointsChangeValue").text);
+		Assert.Equal("112", GameStart.GetField<DrateLinMeshPro>(results, "m_rankPointsTotal").text);
 		Assert.Equal(medals + 3, game.GetPlayerData().GetCurrency(ECurrencyType.ValourMedal));
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
 	}
@@ -148,10 +142,10 @@ public class JobsMultiplayerTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => PTUIScreenManager.GetInstance().GetCurrentScreen().GetName() == "EventDetails", 300));
 
 		PTUIScreen details = PTUIScreenManager.GetInstance().GetCurrentScreen();
-		PTCollectableCounter counter = GetField<PTCollectableCounter>(details, "m_tokens_counterWidget");
+		PTCollectableCounter counter = GameStart.GetField<PTCollectableCounter>(details, "m_tokens_counterWidget");
 		Assert.True(counter.gameObject.activeSelf);
-		Assert.Equal("2/15", GetField<TMPro.TextMeshProUGUI>(counter, "m_countText").text);
-		Assert.True(GetField<GameObject>(details, "m_tokens_valorTooltip_root").activeSelf);
+		Assert.Equal("2/15", GameStart.GetField<TMPro.TextMeshProUGUI>(counter, "m_countText").text);
+		Assert.True(GameStart.GetField<GameObject>(details, "m_tokens_valorTooltip_root").activeSelf);
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
 	}
 

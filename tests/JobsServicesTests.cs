@@ -33,11 +33,6 @@ public class JobsServicesTests : IDisposable
 		GameStart.Restart();
 	}
 
-	private static T GetField<T>(object target, string name)
-	{
-		return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
 	/// <summary>
 	/// A named knight's game, its prologue done, booted from the first scene to Home.
 	/// </summary>
@@ -176,10 +171,10 @@ public class JobsServicesTests : IDisposable
 		EUserVisualQualityLevels before = PerformanceManager.UserQualityLevel;
 		bool down = before != EUserVisualQualityLevels.Low;
 
-		GetField<PTUIScreenButton>(panel, down ? "Btn_reduceQualityLevel" : "Btn_increaseQualityLevel").onClick.Invoke();
+		GameStart.GetField<PTUIScreenButton>(panel, down ? "Btn_reduceQualityLevel" : "Btn_increaseQualityLevel").onClick.Invoke();
 		EUserVisualQualityLevels stepped = before + (down ? -1 : 1);
 		Assert.Equal(stepped, PerformanceManager.UserQualityLevel);
-		Assert.Equal(GameText.Get("STR_QUALITY_" + stepped.ToString().ToUpper()), GetField<DrateLinMeshPro>(panel, "Txt_QualityLevel").text);
+		Assert.Equal(GameText.Get("STR_QUALITY_" + stepped.ToString().ToUpper()), GameStart.GetField<DrateLinMeshPro>(panel, "Txt_QualityLevel").text);
 		// Leaving the settings saves them; the next start reads the level back.
 		GoToScreen<UIScreen_Home>(PTUIScreenManager.HOME_SCREEN_ID);
 		GameStart.Restart();
@@ -207,12 +202,12 @@ public class JobsServicesTests : IDisposable
 		}
 		UIScreen_Quests quests = GoToScreen<UIScreen_Quests>("Quests");
 
-		quests.GetComponentsInChildren<UIQuestPanel>().First(panel => GetField<QuestSlot>(panel, "m_slot") == daily).GoToScreen();
+		quests.GetComponentsInChildren<UIQuestPanel>().First(panel => GameStart.GetField<QuestSlot>(panel, "m_slot") == daily).GoToScreen();
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Codex"), 300));
 		UIScreen_Codex codex = (UIScreen_Codex)PTUIScreenManager.GetInstance().GetCurrentScreen();
-		List<UICodexEntry> entries = GetField<GameObject>(codex, "m_codexEntryParent").GetComponentsInChildren<UICodexEntry>(true).Skip(1).ToList();
-		Assert.Equal(new[] { "Knights", "Wargear", "Orks" }, entries.Select(entry => GetField<DrateLinMeshPro>(entry, "m_text").text));
-		DrateLinMeshPro content = GetField<DrateLinMeshPro>(codex, "m_contentText");
+		List<UICodexEntry> entries = GameStart.GetField<GameObject>(codex, "m_codexEntryParent").GetComponentsInChildren<UICodexEntry>(true).Skip(1).ToList();
+		Assert.Equal(new[] { "Knights", "Wargear", "Orks" }, entries.Select(entry => GameStart.GetField<DrateLinMeshPro>(entry, "m_text").text));
+		DrateLinMeshPro content = GameStart.GetField<DrateLinMeshPro>(codex, "m_contentText");
 		Assert.StartsWith("Towering war machines", content.text);
 		Assert.False(daily.GetQuest().IsCompleted());
 

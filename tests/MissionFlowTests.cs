@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -83,7 +82,7 @@ public class MissionFlowTests : IDisposable
 	/// </summary>
 	internal static void WaitForScreen(string screenName)
 	{
-		PTUIScreenButton openCrates = GetField<PTUIScreenButton>(UIScreen_OpenSalvage.GetInstance(), "m_continueButton");
+		PTUIScreenButton openCrates = GameStart.GetField<PTUIScreenButton>(UIScreen_OpenSalvage.GetInstance(), "m_continueButton");
 		while (!GameStart.IsActive(screenName))
 		{
 			Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive(screenName) || (GameStart.IsActive("OpenSalvage") && openCrates.IsInteractable())
@@ -98,11 +97,6 @@ public class MissionFlowTests : IDisposable
 			}
 			EngineLoop.Step();
 		}
-	}
-
-	private static T GetField<T>(object target, string field)
-	{
-		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
 	[Theory]
@@ -185,7 +179,7 @@ public class MissionFlowTests : IDisposable
 		// The panel's button opens the packs of revives; the first is bought with ore.
 		panel.m_button.onClick.Invoke();
 		UIDialog_InsufficientConsumables shop = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetActiveDialog();
-		UIShopPanel firstPack = GetField<UIShopPanel>(shop, "m_panel01");
+		UIShopPanel firstPack = GameStart.GetField<UIShopPanel>(shop, "m_panel01");
 		FB_IAPItem pack = firstPack.GetIAPItem();
 		shop.Purchase(firstPack);
 		EngineLoop.Run(10);
@@ -224,7 +218,7 @@ public class MissionFlowTests : IDisposable
 
 		results.RestartButtonPressed();
 		UIDialog_RepairKnight repair = Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog());
-		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, cost), GetField<DrateLinMeshPro>(repair, "m_costText").text);
+		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, cost), GameStart.GetField<DrateLinMeshPro>(repair, "m_costText").text);
 		repair.RepairButtonPressed();
 		EngineLoop.Run(10);
 		PTUIDialogBase insufficient = PTUIDialogManager.GetActiveDialog();
