@@ -12,7 +12,7 @@ namespace UnityEngine
 	/// Loads assets from the Resources folder beside the running assembly (AppContext.BaseDirectory/Resources). A
 	/// .xml/.txt/.json/.bytes file becomes a TextAsset. A ScriptableObject comes from a .asset file holding JSON,
 	/// {"class": "&lt;class name&gt;", "fields": {"&lt;serialized field&gt;": value, ...}}: the instance gets those fields
-	/// (strings, numbers, bools, arrays and lists of those, structs such as a colour and
+	/// (strings, numbers, enums as their numbers, bools, arrays and lists of those, structs such as a colour and
 	/// [Serializable] classes as JSON objects of their fields; {} for an engine object, e.g. a material, gives a
 	/// blank one, as missing art), then Awake and OnEnable, as Unity deserializes an asset before waking it.
 	/// A prefab comes from the code that the start registered for its path (<see cref="RegisterPrefab"/>). Anything
@@ -214,6 +214,10 @@ namespace UnityEngine
 			if (type.IsPrimitive)
 			{
 				return Convert.ChangeType(value.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
+			}
+			if (type.IsEnum)
+			{
+				return Enum.ToObject(type, value.GetInt64());
 			}
 			if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
 			{
