@@ -37,6 +37,7 @@ public class JobsPatrolTests : IDisposable
 		}
 		game.GetPlayerData().SetDoneNameEntry();
 		game.GetPlayerData().SetKnightName("Sir Gareth");
+		game.InterventionsDisabled = true; // the tutorial's popups, which a player this far on has seen, kept out of the way
 		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
 		return (GameDataPatrol)game.GetLevelByID("PL01").GetChallenge(0);
 	}

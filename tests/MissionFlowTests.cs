@@ -32,6 +32,7 @@ public class MissionFlowTests : IDisposable
 		}
 		game.GetPlayerData().SetDoneNameEntry();
 		game.GetPlayerData().SetKnightName("Sir Gareth");
+		game.InterventionsDisabled = true; // the tutorial's popups, which a player this far on has seen, kept out of the way
 		return game;
 	}
 
