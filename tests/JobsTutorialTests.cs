@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The tutorial's steps from the intervention data, in the start's scene table: the first-run popup over name entry,
+/// which holds the name's field back until it is closed; the campaign map's intros, objectives then patrols.
+/// </summary>
+[Collection("Engine")]
+public class JobsTutorialTests : IDisposable
+{
+	private readonly List<string> m_errors;
+
+	public JobsTutorialTests()
+	{
+		GameStart.FreshSave("jobs-tutorial-tests");
+		m_errors = GameStart.LoggedErrors();
+	}
+
+	public void Dispose()
+	{
+		GameStart.Restart();
+	}
+
+	/// <summary>Runs frames until the story popup is open, and returns the words it shows.</summary>
+	private static string PopupWords()
+	{
+		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_StoryPopup, 300));
+		return PTUIDialogManager.GetActiveDialog().GetComponentInChildren<TextMeshProUGUI>().text;
+	}
+
+	/// <summary>The popup's button, then frames until it has gone.</summary>
+	private static void ClosePopup()
+	{
+		PTUIDialogManager.GetActiveDialog().transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+		Assert.True(EngineLoop.RunUntil(() => !PTUIDialogManager.IsDialogActive(), 300));
+	}
+
+	[Fact]
+	public void AfterThePrologueTheFirstRunPopupOpensOverNameEntryAndOnceClosedTheNameCanBeEntered()
+	{
+		PrologueSave.Write(null);
+		GameStart.Restart();
+		Assert.True(GameStart.Boot(() => GameStart.IsActive("EnterName"), 600));
+		UIScreen_EnterName enterName = UnityEngine.Object.FindObjectOfType<UIScreen_EnterName>();
+		GameObject hidden = enterName.transform.Find("HiddenElements").gameObject;
+
+		Assert.Equal(DrateLin.Get("TextBlock_Main", "STR_TUT_UJ01WELCOME_01", false), PopupWords());
+		Assert.False(hidden.activeSelf);
+		ClosePopup();
+		EngineLoop.Step();
+
+		Assert.True(hidden.activeSelf);
+		Assert.True(hidden.GetComponentInChildren<KnightNameInput>().SubmitName("Sir Gareth"));
+		Assert.Equal("Sir Gareth", GameData.GetInstance().GetPlayerData().GetKnightName());
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void TheMapShowsTheObjectivesIntroThenThePatrolsIntroOnceTheyUnlock()
+	{
+		GameData game = GameStart.NewGame();
+		foreach (string levelID in new[] { "FD01", "RS01", "RS02", "RS03" })
+		{
+			game.GetLevelByID(levelID).GetChallenge("Story").UpdateHighScore(1000, 3);
+		}
+		game.GetPlayerData().SetDoneNameEntry();
+		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
+		Assert.True(game.IsFeatureUnlocked(GameData.FeatureAccess.Patrols));
+		GameStart.FrontEnd();
+
+		PTUIScreenManager.ActivateScreen("CampaignMap");
+		Assert.Equal(DrateLin.Get("TextBlock_Main", "STR_TUT_UJ05OBJECTIVES_01", false), PopupWords());
+		ClosePopup();
+		// Next time on the map, the patrols: the intro, then, turned to the patrols, what they are.
+		PTUIScreenManager.ActivateScreen("Home");
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Home"), 300));
+		PTUIScreenManager.ActivateScreen("CampaignMap");
+		Assert.Equal(DrateLin.Get("TextBlock_Main", "STR_TUT_UJ06PATROLS_01", false), PopupWords());
+		ClosePopup();
+		UIScreen_CampaignMap.GetInstance().TogglePatrols();
+		Assert.Equal(DrateLin.Get("TextBlock_Main", "STR_TUT_UJ06PATROLS_02", false), PopupWords());
+
+		PTUIIInterventionData data = PTInterventionSystem.GetInterventionData();
+		Assert.All(new[] { "UJ05Objectives_01", "UJ06Patrols_01", "UJ06Patrols_02" }, step => Assert.True(data.GetIntervention(step).IsCompleted()));
+		Assert.Empty(m_errors);
+	}
+}
