@@ -775,7 +775,7 @@ public class UIScreen_Wargear : UIFrontEndScreen, IInventoryItemListParent
 		// m_selected is already null here, so this call returns at once. The panels are redrawn by
 		// the Refresh above instead.
 		UpdateItemSelection();
-		PTInterventionSystem.Refresh();
+		Intervention.SetWargearItemEquipped();
 	}
 
 	/// <summary>

@@ -7,7 +7,8 @@ using Xunit;
 
 /// <summary>
 /// The tutorial's steps from the intervention data, in the start's scene table: the first-run popup over name entry,
-/// which holds the name's field back until it is closed; the campaign map's intros, objectives then patrols.
+/// which holds the name's field back until it is closed; the campaign map's intros, objectives then patrols; the
+/// Wargear screen's equip steps, the shield's and then the gatling's, each once the item is equipped.
 /// </summary>
 [Collection("Engine")]
 public class JobsTutorialTests : IDisposable
@@ -86,6 +87,41 @@ public class JobsTutorialTests : IDisposable
 
 		PTUIIInterventionData data = PTInterventionSystem.GetInterventionData();
 		Assert.All(new[] { "UJ05Objectives_01", "UJ06Patrols_01", "UJ06Patrols_02" }, step => Assert.True(data.GetIntervention(step).IsCompleted()));
+		Assert.Empty(m_errors);
+	}
+
+	[Fact]
+	public void EquippingTheShieldAndThenTheGatlingOnWargearEachShowsItsStep()
+	{
+		GameData game = GameStart.NewGame();
+		foreach (string levelID in new[] { "FD01", "RS01" })
+		{
+			game.GetLevelByID(levelID).GetChallenge("Story").UpdateHighScore(1000, 1);
+		}
+		game.GetPlayerData().SetDoneNameEntry();
+		InventoryItem shield = new InventoryItem(ItemSlot.Shield, ItemQuality.Superior, 3);
+		shield.SetSubType(ItemSubType.Shield);
+		InventoryItem gatling = new InventoryItem(ItemSlot.Weapon_Cannon, ItemQuality.Superior, 3);
+		gatling.SetSubType(ItemSubType.GatlingCannon);
+		game.GetInventory().AddItem(shield);
+		game.GetInventory().AddItem(gatling);
+		GameStart.FrontEnd();
+		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_DailyRewards, 300));
+		PTUIDialogManager.GetActiveDialog().Close();
+		UIActions.GetInstance().GoToScreen("Wargear");
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Wargear"), 120));
+		UIScreen_Wargear wargear = UIScreen_Wargear.GetInstance();
+
+		foreach (InventoryItem item in new[] { shield, gatling })
+		{
+			wargear.OnSlotButtonPressed(item.GetSlot());
+			Array.Find(wargear.GetComponentsInChildren<InventoryItemListEntry>(), entry => entry.GetItem() == item).OnPressed();
+			Assert.Null(PTUIDialogManager.GetActiveDialog());
+			wargear.UI_EquipButtonPressed();
+			Assert.Equal(DrateLin.Get("TextBlock_Main", item == shield ? "STR_TUT_UJ02EQUIPSHIELD_06" : "STR_TUT_UJ02AEQUIPGATLING_03", false), PopupWords());
+			ClosePopup();
+		}
+		Assert.True(PTInterventionSystem.GetInterventionData().GetIntervention("UJ02AEquipGatling_03").IsCompleted());
 		Assert.Empty(m_errors);
 	}
 }
