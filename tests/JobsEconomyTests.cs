@@ -223,6 +223,7 @@ public class JobsEconomyTests : IDisposable
 	/// </summary>
 	private static UIScreen_FailureScreen LoadReviveShop()
 	{
+		GameData.GetInstance().GetPlayerData().SetDoneNameEntry(); // a player in a mission has named the knight
 		Scenes.Register();
 		EngineLoop.LoadFirstScene("Global");
 		PTUIScreenManager.LoadScreenGroups(PTUIScreenManager.UIScreenLayers.Menus);
