@@ -24,8 +24,6 @@ public class FrontEndTests : IDisposable
 	public FrontEndTests()
 	{
 		GameStart.FreshSave("frontend-tests");
-		// Dialogs queued by an earlier test (their objects now gone) would hold up the ones here.
-		((System.Collections.IList)typeof(PTUIDialogManager).GetField("s_queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 	}
 
 	public void Dispose()

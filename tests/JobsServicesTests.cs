@@ -23,8 +23,6 @@ public class JobsServicesTests : IDisposable
 	public JobsServicesTests()
 	{
 		GameStart.FreshSave("jobs-services-tests");
-		// Dialogs queued by an earlier test (their objects now gone) would hold up the ones here.
-		((System.Collections.IList)typeof(PTUIDialogManager).GetField("s_queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		m_errors = GameStart.LoggedErrors();
 	}
 
