@@ -9,6 +9,9 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) { AddDelegate(call); }
 		public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
 
+		/// <summary>A listener as a scene file wires it (a persistent call), for the start's scene tables.</summary>
+		public void AddPersistentListener(UnityAction call) { AddPersistentDelegate(call); }
+
 		public void Invoke()
 		{
 			foreach (Delegate call in Listeners())
