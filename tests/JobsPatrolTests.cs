@@ -28,7 +28,7 @@ public class JobsPatrolTests : IDisposable
 	/// A named knight who has cleared the first chapter, which opens the second and with it the patrols; the first
 	/// patrol as the game holds it.
 	/// </summary>
-	private static GameDataPatrol NewPatrolPlayer()
+	internal static GameDataPatrol NewPatrolPlayer()
 	{
 		GameData game = GameStart.NewGame();
 		foreach (string levelID in new[] { "FD01", "RS01", "RS02", "RS03" })
@@ -43,7 +43,7 @@ public class JobsPatrolTests : IDisposable
 	}
 
 	/// <summary>From Home, the campaign map turned to its patrols, and the press of the first patrol's button.</summary>
-	private static void SelectPatrolOnTheMap()
+	internal static void SelectPatrolOnTheMap()
 	{
 		GameStart.FrontEnd();
 		PTUIScreenManager.ActivateScreen("CampaignMap");
