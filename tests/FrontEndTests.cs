@@ -228,7 +228,7 @@ public class FrontEndTests : IDisposable
 		UIDialog_DailyRewards dialog = (UIDialog_DailyRewards)PTUIDialogManager.GetActiveDialog();
 		Assert.Equal(day, GameStart.GetField<DrateLinMeshPro>(dialog, "m_dayText").text);
 		Assert.True(GameStart.GetField<UIRewardView>(dialog, "m_todaysReward").gameObject.activeSelf);
-		dialog.OnClaimPressed();
+		GameStart.Click(dialog, "ClaimButton");
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("OpenSalvage") && !PTUIDialogManager.IsDialogActiveOrQueued(), 600));
 		Assert.True(rewarded());
 		UIScreen_OpenSalvage.GetInstance().ContinueButtonPressed();
@@ -262,7 +262,7 @@ public class FrontEndTests : IDisposable
 			Assert.Equal(GameText.Get("STR_VIP_BENEFIT_DESC_" + (benefit + 1)), details);
 			Assert.NotEqual("[MISSING!]", details);
 			Assert.Same(GameStart.GetField<Sprite[]>(dialog, "m_sprites")[benefit], GameStart.GetField<UnityEngine.UI.Image>(dialog, "m_icon").sprite);
-			dialog.Close();
+			GameStart.Click(dialog, "CloseButton");
 			Assert.True(EngineLoop.RunUntil(() => !PTUIDialogManager.IsDialogActiveOrQueued(), 60));
 		}
 		Assert.True(errors.Count == 0, string.Join("; ", errors));

@@ -66,7 +66,7 @@ public class JobsCustomiseTests : IDisposable
 		screen.FinishedButtonPressed();
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() != null, 60));
 		Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().name);
-		PTUIDialogManager.GetActiveDialog().Close();
+		GameStart.Click(PTUIDialogManager.GetActiveDialog(), "CloseButton");
 		Assert.False(game.GetUnlockDefs().IsDefUnlocked("color_trim_dark_bronze"));
 
 		// Leaving the tab takes back the locked trim. The liveries: the customisable one and the premium ones.
@@ -79,7 +79,8 @@ public class JobsCustomiseTests : IDisposable
 		screen.ToggleLiveriesButtonPressed();
 
 		screen.RandomizeKnight();
-		screen.ConfirmRandomizeKnight();
+		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is PTUIDefaultDialog, 60));
+		GameStart.Click(((PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog()).m_buttonA);
 		Assert.NotEqual("dark_bronze", knight.CurrentTrimColor);
 		screen.FinishedButtonPressed();
 		Assert.Equal(knight.CurrentEmblem, game.GetMainKnightState().CurrentEmblem);
@@ -101,7 +102,7 @@ public class JobsCustomiseTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_GenericRewardsPending, 300));
 		// The anniversary's emblem, which the server's event gives (offline here), awarded alongside.
 		game.GetRewardSystem().CreateRewardInstance("GS_Emblem58", string.Empty, 0).Award(ItemCrateType.Bonus);
-		((UIDialog_GenericRewardsPending)PTUIDialogManager.GetActiveDialog()).OnPressedAcceptReward();
+		GameStart.Click(PTUIDialogManager.GetActiveDialog(), "AcceptButton");
 		PTUIScreenButton openCrates = GameStart.GetField<PTUIScreenButton>(UIScreen_OpenSalvage.GetInstance(), "m_continueButton");
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("OpenSalvage") && openCrates.IsInteractable(), 600));
 		UIScreen_OpenSalvage.GetInstance().ContinueButtonPressed();

@@ -48,7 +48,7 @@ public class JobsDialogsTests : IDisposable
 	{
 		Array.Find(UIScreen_CampaignMap.GetInstance().GetComponentsInChildren<UICampaignMissionButton>(), button => button.GetID() == "PL01").SelectThisMission();
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_PatrolRescan, 60));
-		((UIDialog_PatrolRescan)PTUIDialogManager.GetActiveDialog()).OnPurchasePressed();
+		GameStart.Click(PTUIDialogManager.GetActiveDialog(), "PurchaseButton");
 		return Asks("Confirm purchase", "Buy", "Cancel");
 	}
 

@@ -250,7 +250,7 @@ public class JobsEconomyTests : IDisposable
 		failureScreen.GoToShop(EConsumable.Revive);
 		UIDialog_InsufficientConsumables dialog = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetActiveDialog();
 		FB_IAPItem pack = GetFirstPack().GetIAPItem();
-		dialog.Purchase(GetFirstPack());
+		GameStart.Click(dialog, "Panel01/BuyButton");
 		EngineLoop.Run(10);
 
 		Assert.True(pack.InGamePurchase);
@@ -271,8 +271,8 @@ public class JobsEconomyTests : IDisposable
 		failureScreen.GoToShop(EConsumable.Revive);
 		UIDialog_InsufficientConsumables dialog = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetActiveDialog();
 		Assert.True(GetFirstPack().GetIAPItem().InGameCurrencyCost > 1000);
-		dialog.Purchase(GetFirstPack());
-		dialog.CloseWithoutMakingPurchase();
+		GameStart.Click(dialog, "Panel01/BuyButton");
+		GameStart.Click(dialog, "CloseButton");
 		EngineLoop.Run(10);
 
 		Assert.Equal("UIDialog_InsufficientCurrency", PTUIDialogManager.GetActiveDialog().GetType().Name);
@@ -341,8 +341,7 @@ public class JobsEconomyTests : IDisposable
 		Assert.True(GameStart.IsActive(PTUIScreenManager.HOME_SCREEN_ID));
 
 		// Its scrap button scraps the worst items until the inventory is back under its first limit.
-		Assert.True(dialog.m_buttonA.activeSelf);
-		dialog.PushButtonA();
+		GameStart.Click(dialog.m_buttonA);
 		Assert.Equal(Inventory.LimitStatus.OK, game.GetInventory().GetLimitStatus());
 		Assert.Empty(m_errors);
 	}
@@ -356,7 +355,7 @@ public class JobsEconomyTests : IDisposable
 		LoadFrontEnd(game);
 		// The day's reward, offered at Home, is left for later.
 		EngineLoop.Run(10);
-		Assert.IsType<UIDialog_DailyRewards>(PTUIDialogManager.GetActiveDialog()).Close();
+		GameStart.Click(Assert.IsType<UIDialog_DailyRewards>(PTUIDialogManager.GetActiveDialog()), "CloseButton");
 		game.GetInventory().AddItem(helm);
 		UIScreen_Crafting.SetEntryMode(CraftingScreenMode.Upgrading);
 		UIActions.GetInstance().GoToScreen("Crafting");
@@ -417,7 +416,7 @@ public class JobsEconomyTests : IDisposable
 		screen.BuyPackX1();
 		EngineLoop.Run(10);
 		// The spend of hard currency is confirmed.
-		Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).PushButtonA();
+		GameStart.Click(Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).m_buttonA);
 		Assert.True(EngineLoop.RunUntil(() => SalvageDone(), 600));
 
 		Assert.Equal(0, game.GetPlayerData().GetCurrency(ECurrencyType.Hard));

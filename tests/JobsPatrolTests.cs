@@ -122,9 +122,9 @@ public class JobsPatrolTests : IDisposable
 		UIDialog_PatrolRescan dialog = OpenRescanDialog(patrol);
 
 		// Its buy button, then the spend's confirmation.
-		dialog.OnPurchasePressed();
+		GameStart.Click(dialog, "PurchaseButton");
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is PTUIDefaultDialog, 60));
-		((PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog()).PushButtonA();
+		GameStart.Click(((PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog()).m_buttonA);
 		EngineLoop.Step();
 
 		Assert.True(patrol.HasRecharged());
@@ -136,11 +136,11 @@ public class JobsPatrolTests : IDisposable
 	public void RescanShortOfHardCurrencyOffersPacksAndLeavesThePatrolRecharging()
 	{
 		GameDataPatrol patrol = NewPatrolPlayer();
-		OpenRescanDialog(patrol).OnPurchasePressed();
+		GameStart.Click(OpenRescanDialog(patrol), "PurchaseButton");
 
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() != null && PTUIDialogManager.GetActiveDialog().name == "UIDialog_InsufficientCurrency", 60));
 		// Closed without buying.
-		PTUIDialogManager.GetActiveDialog().Close();
+		GameStart.Click(PTUIDialogManager.GetActiveDialog(), "CloseButton");
 		Assert.True(EngineLoop.RunUntil(() => !PTUIDialogManager.IsDialogActiveOrQueued(), 60));
 		Assert.False(patrol.HasRecharged());
 		Assert.Empty(m_errors);

@@ -70,7 +70,7 @@ public class JobsServicesTests : IDisposable
 		home.InviteFBFriends();
 		PTUIDefaultDialog dialog = Assert.IsAssignableFrom<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog());
 		Assert.Same(PTUIDialogManager.GetListedDialogDef("DialogDef_NoConnectionToFacebook"), dialog.m_definition);
-		dialog.PushButtonA();
+		GameStart.Click(dialog.m_buttonA);
 		// Achievements, leaderboards and sign-in offline: nothing opens and the player stays signed out.
 		UIActions_GameServices.GetInstance().EnterAchievements();
 		UIActions_GameServices.GetInstance().EnterLeaderboards();
@@ -145,17 +145,17 @@ public class JobsServicesTests : IDisposable
 		PTRating.ShowRatingDialog();
 		PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetListedDialog("UIDialog_ReviewGame");
 		Assert.Same(dialog, PTUIDialogManager.GetActiveDialog());
-		dialog.PushButtonB();
+		GameStart.Click(dialog.m_buttonB);
 		Assert.Equal(1, settings.PlayerDeclinedToRateGameCount);
 		Assert.Equal(0, settings.MissionCompletedCountSinceLastReviewGameDialogPrompted);
 		Assert.False(settings.PlayerDeclinedToRateGameForever);
 
 		PTRating.ShowRatingDialog();
-		dialog.PushButtonC();
+		GameStart.Click(dialog.m_buttonC);
 		Assert.True(settings.PlayerDeclinedToRateGameForever);
 
 		PTRating.ShowRatingDialog();
-		dialog.PushButtonA();
+		GameStart.Click(dialog.m_buttonA);
 		Assert.True(settings.PlayerHasRatedGameBefore);
 		Assert.False(PTUIDialogManager.IsDialogActiveOrQueued());
 		Assert.Empty(m_errors);

@@ -107,7 +107,7 @@ public class JobsTutorialTests : IDisposable
 		game.GetInventory().AddItem(gatling);
 		GameStart.FrontEnd();
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_DailyRewards, 300));
-		PTUIDialogManager.GetActiveDialog().Close();
+		GameStart.Click(PTUIDialogManager.GetActiveDialog(), "CloseButton");
 		UIActions.GetInstance().GoToScreen("Wargear");
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Wargear"), 120));
 		UIScreen_Wargear wargear = UIScreen_Wargear.GetInstance();

@@ -182,9 +182,9 @@ public class MissionFlowTests : IDisposable
 		UIDialog_InsufficientConsumables shop = (UIDialog_InsufficientConsumables)PTUIDialogManager.GetActiveDialog();
 		UIShopPanel firstPack = GameStart.GetField<UIShopPanel>(shop, "m_panel01");
 		FB_IAPItem pack = firstPack.GetIAPItem();
-		shop.Purchase(firstPack);
+		GameStart.Click(firstPack, "BuyButton");
 		EngineLoop.Run(10);
-		shop.CloseWithoutMakingPurchase();
+		GameStart.Click(shop, "CloseButton");
 		int stock = 1 + pack.Revives;
 		Assert.Equal(stock, revives.GetCount());
 		Assert.Equal(stock.ToString(), panel.m_counter.text);
@@ -220,11 +220,11 @@ public class MissionFlowTests : IDisposable
 		results.RestartButtonPressed();
 		UIDialog_RepairKnight repair = Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog());
 		Assert.Equal(GameText.GetCurrencyString(ECurrencyType.Hard, cost), GameStart.GetField<DrateLinMeshPro>(repair, "m_costText").text);
-		repair.RepairButtonPressed();
+		GameStart.Click(repair, "RepairButton");
 		EngineLoop.Run(10);
 		PTUIDialogBase insufficient = PTUIDialogManager.GetActiveDialog();
 		Assert.Equal("UIDialog_InsufficientCurrency", insufficient.GetType().Name);
-		insufficient.Close();
+		GameStart.Click(insufficient, "CloseButton");
 		EngineLoop.Run(10);
 		Assert.False(player.IsStructuralIntegrityAboveMinimumAllowed());
 		Assert.Equal(Game.EState.Results, Game.GetInstance().GetState());
@@ -232,9 +232,9 @@ public class MissionFlowTests : IDisposable
 		// With the gold (as a pack bought in the shop gives it), the repair is confirmed and the mission restarts.
 		player.AddCurrency(cost, ECurrencyType.Hard);
 		results.RestartButtonPressed();
-		Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog()).RepairButtonPressed();
+		GameStart.Click(Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog()), "RepairButton");
 		EngineLoop.Run(10);
-		Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).PushButtonA();
+		GameStart.Click(Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).m_buttonA);
 		Assert.Equal(1.0f, player.GetStructuralIntegrity());
 		Assert.Equal(gold, player.GetCurrency(ECurrencyType.Hard));
 		WaitForPreMission();
@@ -254,9 +254,9 @@ public class MissionFlowTests : IDisposable
 		Assert.True(player.IsStructuralIntegrityAboveMinimumAllowed() && cost > CoreValues.Get().StrInt.RCMin);
 
 		UICurrencyBar.GetInstance().m_IntegrityButton.onClick.Invoke();
-		Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog()).RepairButtonPressed();
+		GameStart.Click(Assert.IsType<UIDialog_RepairKnight>(PTUIDialogManager.GetActiveDialog()), "RepairButton");
 		EngineLoop.Run(10);
-		Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).PushButtonA();
+		GameStart.Click(Assert.IsType<PTUIDefaultDialog>(PTUIDialogManager.GetActiveDialog()).m_buttonA);
 
 		Assert.Equal(1.0f, player.GetStructuralIntegrity());
 		Assert.Equal(100 - cost, player.GetCurrency(ECurrencyType.Hard));
