@@ -73,7 +73,7 @@ public class JobsCustomiseTests : IDisposable
 		screen.ToggleLiveriesButtonPressed();
 		Assert.Equal("retributor_gold", knight.CurrentTrimColor);
 		List<WargearLiveryData> liveries = GameStart.GetField<List<WargearLiveryData>>(screen.m_liveryList, "m_liveries");
-		Assert.Equal(new[] { "LP1", "LP45", "LP47", "LP7", "custom001" }, liveries.Select(livery => livery.m_id).OrderBy(id => id, StringComparer.Ordinal));
+		Assert.Equal(new[] { "LP1", "LP44", "LP45", "LP47", "LP7", "custom001" }, liveries.Select(livery => livery.m_id).OrderBy(id => id, StringComparer.Ordinal));
 		screen.m_liveryList.OnItemSelected(screen.m_liveryList.GeLivEntryIndexByID("LP7"));
 		Assert.Equal("LP7", knight.CurrentSpecialLivery);
 		screen.ToggleLiveriesButtonPressed();
