@@ -4,8 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The collection event of the supply drops, in the scenes of the start's scene table: its dialog's instructions, the
-/// tokens that gold drops bought on the SupplyDrops screen award, and its reward claimed once all are collected.
+/// The collection event of the supply drops, in the scenes of the start's scene table: its card on Home's carousel, which
+/// opens its dialog with the instructions, the tokens that gold drops bought on the SupplyDrops screen award, and its
+/// reward claimed once all are collected.
 /// </summary>
 [Collection("Engine")]
 public class JobsCollectionTests : IDisposable
@@ -35,7 +36,18 @@ public class JobsCollectionTests : IDisposable
 		GameData game = GameStart.NewGame();
 		game.GetPlayerData().SetDoneNameEntry();
 		game.GetPlayerData().SetKnightName("Sir Test");
+		// A player who has bought a first supply drop, to whom Home recommends the collection.
+		game.GetPlayerData().SetPurchasedFirstPremiumCrate(true);
 		GameStart.FrontEnd();
+
+		// Home's carousel comes round to the collection's card; its button opens the dialog, which shows its
+		// instructions with the total to collect.
+		RecommendedQuestorisKnight card = UIScreen_Home.GetInstance().GetComponentsInChildren<RecommendedQuestorisKnight>(true)[0];
+		Assert.True(EngineLoop.RunUntil(() => card.gameObject.activeInHierarchy, 1500));
+		card.transform.Find("Button").GetComponent<UINavButton>().onClick.Invoke();
+		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_CollectionCampaign, 60));
+		UIDialog_CollectionCampaign dialog = (UIDialog_CollectionCampaign)PTUIDialogManager.GetActiveDialog();
+		Assert.Equal("UIDialog_CollectionEvent_Styrix", dialog.name);
 		// The gold crate, Superior, opens with the second chapter, after the first chapter's missions.
 		foreach (string level in new[] { "FD01", "RS01", "RS02", "RS03" })
 		{
@@ -43,13 +55,6 @@ public class JobsCollectionTests : IDisposable
 		}
 		GameDataUnlocking.UnlockChapter(2);
 		GameDataSimpleCollectionsManager collections = game.GetSimpleCollectionsData();
-
-		// What Home's collection card does, refreshed and then pressed: the dialog shows its instructions with the total to collect.
-		collections.RefreshCollectableTokens();
-		GameDataSimpleCollectionsManager.ShowCollectionCampaignDialog(GameDataSimpleCollectionsManager.SimpleCampaignType.QuestorisKnight_S);
-		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() is UIDialog_CollectionCampaign, 60));
-		UIDialog_CollectionCampaign dialog = (UIDialog_CollectionCampaign)PTUIDialogManager.GetActiveDialog();
-		Assert.Equal("UIDialog_CollectionEvent_Styrix", dialog.name);
 		Assert.Equal(string.Format(GameText.Get("STR_COLLECTION_STYRIX_INSTRUCTIONS"), 12), GameStart.GetField<DrateLinMeshPro>(dialog, "m_instructionsText").text);
 		Assert.Contains("12", GameStart.GetField<DrateLinMeshPro>(dialog, "m_instructionsText").text);
 
