@@ -24,12 +24,6 @@ public class JobsCollectionTests : IDisposable
 		GameStart.Restart();
 	}
 
-	/// <summary>Clicks the button that the component holds in the field.</summary>
-	private static void Click(object owner, string field)
-	{
-		GameStart.GetField<GameObject>(owner, field).GetComponent<UINavButton>().onClick.Invoke();
-	}
-
 	[Fact]
 	public void StyrixTokensFromGoldSupplyDropsCompleteTheCollectionWhoseClaimUnlocksTheLivery()
 	{
@@ -59,7 +53,7 @@ public class JobsCollectionTests : IDisposable
 		Assert.Contains("12", GameStart.GetField<DrateLinMeshPro>(dialog, "m_instructionsText").text);
 
 		// Its button to the supply drops; there, gold drops are bought until their tokens complete the collection.
-		Click(dialog, "m_supplyDropButton");
+		GameStart.Click(GameStart.GetField<GameObject>(dialog, "m_supplyDropButton"));
 		PTCollectableCampaign campaign = collections.CurrentCollectableCampaign(GameDataSimpleCollectionsManager.SimpleCampaignType.QuestorisKnight_S);
 		for (int drops = 0; collections.HasCollectables(GameDataSimpleCollectionsManager.SimpleCampaignType.QuestorisKnight_S); drops++)
 		{
@@ -85,7 +79,7 @@ public class JobsCollectionTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() == dialog, 300));
 		Assert.True(campaign.IsComplete);
 		Assert.True(GameStart.GetField<GameObject>(dialog, "m_equipNowButton").activeSelf);
-		Click(dialog, "m_equipNowButton");
+		GameStart.Click(GameStart.GetField<GameObject>(dialog, "m_equipNowButton"));
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Customise"), 300));
 		Assert.True(game.GetUnlockDefs().IsDefUnlocked("premiumlivery_47"));
 		Assert.True(campaign.Rewarded);

@@ -30,7 +30,7 @@ public class JobsDialogAnswersTests : IDisposable
 		PTUIDefaultDialog dialog = (PTUIDefaultDialog)PTUIDialogManager.GetActiveDialog();
 		Assert.Equal(title, dialog.m_title.StringID);
 		Assert.True(dialog.m_buttonA.activeSelf && dialog.m_buttonB.activeSelf && !dialog.m_buttonC.activeSelf);
-		dialog.m_buttonA.GetComponent<UINavButton>().onClick.Invoke();
+		GameStart.Click(dialog.m_buttonA);
 	}
 
 	[Fact]

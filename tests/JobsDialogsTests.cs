@@ -39,7 +39,7 @@ public class JobsDialogsTests : IDisposable
 	/// <summary>The dialog's button clicked, as the player does.</summary>
 	private static void Click(GameObject button)
 	{
-		button.GetComponent<UINavButton>().onClick.Invoke();
+		GameStart.Click(button);
 		EngineLoop.Step();
 	}
 

@@ -60,7 +60,7 @@ public class JobsValourCratesTests : IDisposable
 		Assert.Equal(SingleCrateScreen.ValourCrates, UIScreen_SupplyRun.GetCurrentMode());
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Home") && PTUIDialogManager.GetActiveDialog() is UIDialog_CollectionCampaign, 600));
 		UIDialog_CollectionCampaign collection = (UIDialog_CollectionCampaign)PTUIDialogManager.GetActiveDialog();
-		Press(collection, "m_backButtonInfoPanel");
+		GameStart.Click(GameStart.GetField<GameObject>(collection, "m_backButtonInfoPanel"));
 		PTUIScreenManager.ActivateScreen(PTUIScreenManager.SALVAGE_RUN_SCREEN_ID);
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("SupplyRun") && !PTUIDialogManager.IsDialogActiveOrQueued(), 300));
 
@@ -103,20 +103,12 @@ public class JobsValourCratesTests : IDisposable
 		PTCollectablesManager.Instance.OnCollectTokens(PTCollectablesManager.KnownTokenTypes.ChaosKnight.ToString(), tokens.TotalCollectables - 1);
 		GameStart.GetField<Button>(GameStart.GetField<PTCollectableCounter>(PTUIScreenManager.GetInstance().GetCurrentScreen(), "m_tokensCounter"), "m_button").onClick.Invoke();
 		Assert.True(EngineLoop.RunUntil(() => PTUIDialogManager.GetActiveDialog() == collection, 300));
-		Press(collection, "m_equipNowButton");
+		GameStart.Click(GameStart.GetField<GameObject>(collection, "m_equipNowButton"));
 
 		Assert.True(tokens.Rewarded);
 		Assert.True(game.GetUnlockDefs().IsDefUnlocked(GameDataMultiplayer.k_unlockedLiveryName));
 		// Customise opens on the livery, put on the knight.
 		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Customise") && game.GetActiveKnightState().CurrentSpecialLivery == "LP44", 300));
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
-	}
-
-	/// <summary>A button that the dialog shows, clicked.</summary>
-	private static void Press(UIDialog_CollectionCampaign dialog, string button)
-	{
-		GameObject shown = GameStart.GetField<GameObject>(dialog, button);
-		Assert.True(shown.activeInHierarchy);
-		shown.GetComponent<UINavButton>().Press();
 	}
 }
