@@ -114,6 +114,9 @@ public class AttackableLargeEnemy : AttackableWaypointNPC
         // the reused instance.
         this.SetSmokeState(true);
         this.HideObjectsOnDeath(false);
+
+        // Clear the death behaviour chosen by the previous death.
+        this.m_bDissolveOnDeath = false;
 }
 
     public override void OnSpawn (Spawner sp)
