@@ -452,7 +452,7 @@ public class AttackableObject : PTPoolable
 		
 		// Apply damage vs objective - Must be applied before current HP as it's the delta between the two that 
 		// are converted into percentKilled
-		ApplyObjectiveDamage( atk.Damage );
+		ApplyObjectiveDamage( atk.Damage * itemEffectDamageMod );
 		
 		// Take Damage	
 		m_fCurrentHP -= atk.Damage * itemEffectDamageMod ;
