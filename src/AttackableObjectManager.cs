@@ -209,9 +209,9 @@ public class AttackableObjectManager
 						//We need some damage even at the tip of the radius or people that just graze the edge will not get any damage.
 						float fFalloffRadius = atk.BlastRadius * atk.FalloffPercentage;
 						// Example: radius 10, falloff 0.5 gives full damage out to 5; at 7.5 the
-						// scale is 1 - (7.5 - 5) / 5 = 0.5. A FalloffPercentage of 0 divides by
-						// zero here.
-						if( distance > fFalloffRadius )
+						// scale is 1 - (7.5 - 5) / 5 = 0.5. A FalloffPercentage of 0 gives full
+						// damage across the whole radius.
+						if( distance > atk.BlastRadius - fFalloffRadius )
 						{
 							//scale the damage by how far the player is from the centre of the blast as a percentage.
 							float damageScale = 1 - ( ( distance - ( atk.BlastRadius - fFalloffRadius ) ) / fFalloffRadius );
