@@ -37,9 +37,13 @@ public class AttackableObjectMaterials
 	{
 		if( forceReinit )
 		{
+			// Put the original shared materials back on the renderers and release the old copies.
+			UseSharedMaterials();
+			for (int i = 0; i < m_InstancedMaterials.Count; i++)
+			{
+				Object.Destroy( m_InstancedMaterials[i] );
+			}
 			m_Initialised = false;
-			// Cleared without restoring the renderers, so renderers still holding copies keep
-			// them.
 			m_UsingInstancedMaterials = false;
 		}
 		
@@ -132,13 +136,13 @@ public class AttackableObjectMaterials
 			for (int i = 0; i < m_Renderers.Length; i++)
 			{
 				Renderer renderer = m_Renderers[i];
-				if (renderer != null)
+				if (renderer != null && i < m_OriginalMtls.Length && m_OriginalMtls[i] != null)
 				{
 					Material[]	originalMtls = m_OriginalMtls[i];
 					
 					// Replace the shared material instance on the renderer with our instanced versions 
 					// of those materials
-                    Material[] mtls = renderer.materials;
+                    Material[] mtls = renderer.sharedMaterials;
                     for (int j = 0; j < mtls.Length; j++)
                     {
 						if (originalMtls[ j ] != null)
