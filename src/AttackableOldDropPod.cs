@@ -27,6 +27,7 @@ public class AttackableOldDropPod : AttackableObject
     private float                 m_fFallTimer;
     private float                 m_fFallRate;
     private Vector3               m_vLandingPos;
+    private bool                  m_bLandingPosStored;
     private float                 m_fSpawnDelay;
     private const float           k_fTimeBeforeFullDespawn   = 10.0f;
     private Animation             m_Animation;
@@ -80,9 +81,14 @@ public class AttackableOldDropPod : AttackableObject
         // With FallTime 2.0 the rate is 0.5 per second, so a 250-unit drop descends 125 units per
         // second.
         m_fFallRate     = 1.0f / FallTime;
-        // The authored local position of RenderableRoot is taken as the landing spot. The fall
-        // only offsets its y.
-        m_vLandingPos   = RenderableRoot.transform.localPosition;
+        // The authored local position of RenderableRoot is taken once as the landing spot, and the
+        // root is put back there for each life. The fall only offsets its y.
+        if( !m_bLandingPosStored )
+        {
+            m_vLandingPos        = RenderableRoot.transform.localPosition;
+            m_bLandingPosStored  = true;
+        }
+        RenderableRoot.transform.localPosition = m_vLandingPos;
 		  
         this.ResetDoorAnim();
         this.RenderableRoot.SetActive( true );        
