@@ -13,9 +13,9 @@ public class AudioListenerAssistant : MonoBehaviour {
 
     public void Attach( Transform t = null )
     {
-        // Unparenting first makes local position and rotation equal world values, placing the
-        // listener at the scene origin.
-        transform.SetParent(null);
+        // Parenting to the given transform first makes local position and rotation relative to it,
+        // placing the listener at its origin, or at the scene origin when none is given.
+        transform.SetParent(t);
         transform.localPosition = Vector3.zero;
         transform.localRotation = Quaternion.identity;
     }
