@@ -1334,7 +1334,7 @@ public class BackEnd : MonoBehaviour, PTIBackEnd
 	/// <param name="OnKnightProfileReceivedCallback">On knight profile received callback.</param>
 	public bool RequestKnightProfile (string playerId, System.Action<bool> OnKnightProfileReceivedCallback = null)
 	{
-		if (m_gameSparks.IsLoggedIn())
+		if (m_gameSparks != null && m_gameSparks.IsLoggedIn())
 		{
 			m_downloadedProfileState = KnightProfileState.Waiting;
 			m_onKnightProfileReceivedCallb = OnKnightProfileReceivedCallback;
