@@ -123,7 +123,7 @@ public class BehaviourHandlerAttack : BehaviourHandlerBase
 	protected virtual void Update_Attacking()
 	{
 		// Weapon things..			
-		if (m_bWeaponActive && Weapon.IsReady())
+		if (m_bWeaponActive && null != Weapon && Weapon.IsReady())
 		{
 			SelectTarget();
 
