@@ -11,7 +11,7 @@ public class BehaviourHandlerTurretAttack : BehaviourHandlerAttack
 	};
 
 	public GameObject YRotNode, XRotNode;						// The node that will rotate on the Y axis when tracking the target, the node it rotates on Y needs to be a child of 
-	public float		XRotMin = 20f, XRotMax = 20f;			// This allows up/down limiting				
+	public float		XRotMin = -20f, XRotMax = 20f;			// This allows up/down limiting				
 	public float		YRotMin = -180f, YRotMax = 180f;		// This allows left/right limiting
 	public float		TrackingRate;			// How fast this turret turns 
 	public bool			StopWhenAttack;			// If this is set, then the vehicle will come to a stop when attacking
