@@ -293,14 +293,17 @@ public class BehaviourHandlerWaypointMovement : BehaviourHandlerBase
 			Quaternion vQuaternLook  	= Quaternion.LookRotation(vPath);
 
 			// Lerp the rotation of the wheels
-			Vector3 wheelLookAlong = Vector3.Lerp(m_lastFrameOrientatedWheelEuler, vQuaternLook.eulerAngles, 0.2f);
+			Vector3 targetLookEuler = vQuaternLook.eulerAngles;
+			Vector3 wheelLookAlong = new Vector3(Mathf.LerpAngle(m_lastFrameOrientatedWheelEuler.x, targetLookEuler.x, 0.2f),
+			                                     Mathf.LerpAngle(m_lastFrameOrientatedWheelEuler.y, targetLookEuler.y, 0.2f),
+			                                     Mathf.LerpAngle(m_lastFrameOrientatedWheelEuler.z, targetLookEuler.z, 0.2f));
 
 			// Clamp the wheel directions so that they never go >45 degrees toward or away from the model.
-			if(transform.rotation.eulerAngles.y - wheelLookAlong.y > 45)
+			if(Mathf.DeltaAngle(wheelLookAlong.y, transform.rotation.eulerAngles.y) > 45)
 			{
 				wheelLookAlong.y = transform.rotation.eulerAngles.y - 45;
 			}
-			if(transform.rotation.eulerAngles.y - wheelLookAlong.y < -45)
+			if(Mathf.DeltaAngle(wheelLookAlong.y, transform.rotation.eulerAngles.y) < -45)
 			{
 				wheelLookAlong.y = transform.rotation.eulerAngles.y - -45;
 			}

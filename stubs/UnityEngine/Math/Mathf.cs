@@ -96,6 +96,15 @@ namespace UnityEngine
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = (target - current) % 360f;
+			if (delta < 0f) delta += 360f;
+			return delta > 180f ? delta - 360f : delta;
+		}
+
+		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
+
 		public static float InverseLerp(float a, float b, float value)
 		{
 			if (a != b)
