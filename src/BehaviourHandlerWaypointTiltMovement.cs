@@ -198,6 +198,8 @@ public class BehaviourHandlerWaypointTiltMovement : BehaviourHandlerWaypointMove
 	
 	private void Update_ForkRotation()
 	{
+		if(m_forkTransform == null)
+			return;
 		float forkRot = -Mathf.Max(Mathf.Min(m_turnAmount * 0.8f, c_forkMaxRotationY), -20.0f );
 		float forkMaxInd = Mathf.Min(c_forkMaxRotationY-Mathf.Abs(forkRot),m_additionalForkRotation.y);
 		m_forkTransform.rotation = m_zRotationTransform.rotation * Quaternion.Euler(new Vector3(0,forkRot,0)) * Quaternion.Euler(new Vector3(0, forkMaxInd,0));
