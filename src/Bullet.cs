@@ -189,6 +189,7 @@ public class Bullet
 			// against 100.
 			if((m_vPos - m_vFrom).sqrMagnitude > m_range * m_range)
 			{
+				m_eState = EState.Dead;
 				return true;
 			}
 
