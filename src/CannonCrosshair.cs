@@ -58,9 +58,9 @@ public class CannonCrosshair : BaseCrosshair
             m_ReloadIndicatorR.transform.localScale = scaleCopy;
 
             Color colorCopy = m_ReloadIndicatorL.color;
-            // Multiplies the left image's current alpha, and the result is written back every
+            // Sets the left image's alpha outright, and the result is written back every
             // frame.
-            colorCopy.a *= alpha;
+            colorCopy.a = alpha;
             m_ReloadIndicatorL.color = colorCopy;
             m_ReloadIndicatorR.color = colorCopy;
         }
