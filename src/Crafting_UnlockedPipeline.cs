@@ -951,7 +951,7 @@ public class Crafting_UnlockedPipeline : MonoBehaviour
         WargearAdvisor advisor = FrontEnd.GetInstance().GetWargearAdvisor();
         InventoryItem lowestGSItem = advisor.GetLowestGearScoreEquippedItem();
 
-        CraftingTemplate[] templates = m_templatesPanel.GetComponentsInChildren<CraftingTemplate>();
+        CraftingTemplate[] templates = m_templatesPanel.GetComponentsInChildren<CraftingTemplate>(true);
         GameObject worstItem = null;
         for (int i = 0; i < templates.Length; ++i)
         {
