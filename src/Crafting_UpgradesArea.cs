@@ -254,11 +254,15 @@ public class Crafting_UpgradesArea : MonoBehaviour
                         {
                             showWarningColourOnRequirementText = false;
 
-                            // If the target is out of reach, m_upgradeCost keeps the value from an
-                            // earlier refresh while one upgrade is proposed.
+                            // If the target is out of reach, one upgrade is proposed at the
+                            // single-upgrade cost.
                             if (item.CanBeUpgradedToGearScore(currentRequirementGearScore))
                             {
                                 m_upgradeCost = item.GetCostOfUpgradingToGearScore(currentRequirementGearScore, out m_numUpgradesProposed);
+                            }
+                            else
+                            {
+                                m_upgradeCost = item.CalcUpgradeCost();
                             }
                         }
                         else
