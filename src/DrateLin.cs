@@ -99,6 +99,9 @@ public class DrateLin
 			}
 		}
 
+		if (!s_textBlocks.ContainsKey(blockID))
+			return "[MISSING!]";
+
 		// requested block must be loaded already, find the string in the block
 		string result = s_textBlocks[blockID].GetString(strID, useInputMethodVariants);
 		// A null result means no key matched. The "[MISSING!]" marker is what
