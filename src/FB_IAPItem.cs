@@ -475,14 +475,14 @@ public class FB_IAPItem : PTIAPItem
         string itemExtrasHeader = GameText.Get("STR_DEAL_DESC_EXTRA_ITEMS_HEADER");
         string extraContentLine = string.Empty;
 
-        if (Unlocks.Count > 0 && Description != null)
+        if (Unlocks != null && Unlocks.Count > 0 && Description != null)
         {
             extraContentLine = GameText.Get(Description + "_BONUS_ITEMS");
         }
 
         // Livery bonus text is added only for "chaos" packs whose single unlock is a premium
         // livery.
-        if (StoreConnectID.ToLower().Contains("chaos") && Unlocks.Count == 1)
+        if (StoreConnectID.ToLower().Contains("chaos") && Unlocks != null && Unlocks.Count == 1)
         {
             IAPUnlock firstUnlockItem = Unlocks[0];
             if (firstUnlockItem.IsLivery && firstUnlockItem.ID.ToLower().Contains("premiumlivery"))
