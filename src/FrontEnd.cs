@@ -749,6 +749,7 @@ public class FrontEnd : MonoBehaviour
         {
             m_FE3DCamera.transform.rotation = m_3DCamTarget.rotation;
             m_FE3DCamera.transform.position = m_3DCamTarget.position;
+            m_blendClipPlanes = false;
 
             if (lBlendCamera != null)
             {
