@@ -931,9 +931,9 @@ public class GSManager : MonoBehaviour
                     }
                 }
 
-                if (m_onPostScoreSuccess != null && response.BaseData.ContainsKey("score") == true)
+                if (m_onPostScoreSuccess != null && response.ScriptData.ContainsKey("score") == true)
                 {
-                    int scorePosted = response.BaseData.GetInt("score").GetValueOrDefault(0);
+                    int scorePosted = response.ScriptData.GetInt("score").GetValueOrDefault(0);
                     m_onPostScoreSuccess( scorePosted );
                 }
             }
@@ -1797,7 +1797,7 @@ public class GSManager : MonoBehaviour
 
                 foreach (var item in matchHistoryListFromScript)
                 {
-                    Dictionary<string, object> historyItemData = item as Dictionary<string, object>;
+                    IDictionary<string, object> historyItemData = (item as GSData) != null ? ((GSData)item).BaseData : null;
                     if (historyItemData != null)
                     {
                         if (historyItemData.ContainsKey("MatchVictory") && historyItemData.ContainsKey("RankPointsChange") && historyItemData.ContainsKey("OpponentID") && historyItemData.ContainsKey("OpponentName") && historyItemData.ContainsKey("OpponentLevel") && historyItemData.ContainsKey("OpponentMPRankPoints") && historyItemData.ContainsKey("OpponentGearscore") )
