@@ -18,7 +18,7 @@ namespace GalmeLor.UI
         [SerializeField] private Vector2 m_vOffset = new Vector2(64, 0);
 
         [FormerlySerializedAs("m_iCount")]
-        private int m_numCopies = 2;
+        [SerializeField] private int m_numCopies = 2;
 
         [SerializeField] private int m_iLitCount = 1;
 
