@@ -226,6 +226,7 @@ public class GameDataMultiplayer
 			if (m_MPperiodicChallenge != null && m_MPperiodicChallenge.ChallengeIndex != savedChallengeIndexForOpponentList)
 			{
 				FetchOpponentList(OnOpponentFetched, true, false);
+				m_savedChallengeIndexForOpponentList = m_MPperiodicChallenge.ChallengeIndex;
 			}
 		}
 	#endregion
