@@ -62,9 +62,8 @@ public class HUDFuryMeter : MonoBehaviour
             case ConstraintMode.KeepLessThan:
                 {
                     // With fraction 0.5 and delta 0.1 and the linked meter at 0.8, this meter is
-                    // held at or below 0.3. It can go negative when the linked meter is low,
-                    // because only the upper bound is clamped here.
-                    m_furyPercentage = Mathf.Min(1, Mathf.Min(m_furyPercentage, m_linkedFuryMeter.GetFuryPercentage() * m_contraintFraction - m_constraintDelta));
+                    // held at or below 0.3. It is clamped to 0 when the linked meter is low.
+                    m_furyPercentage = Mathf.Max(0, Mathf.Min(1, Mathf.Min(m_furyPercentage, m_linkedFuryMeter.GetFuryPercentage() * m_contraintFraction - m_constraintDelta)));
                     break;
                 }
             case ConstraintMode.KeepMoreThan:
