@@ -259,7 +259,10 @@ public class ItemGenerator
                                             pvpItemChance);
         }
 
-        generatedItem.SetNew(true);
+        if (generatedItem != null)
+        {
+            generatedItem.SetNew(true);
+        }
 
         return generatedItem;
 
