@@ -587,6 +587,12 @@ public class ItemStats
         case StatID.PVPOpponentDmgResist:
             statHeading = GameText.Get("STR_PVP_OPP_DMG_RESIST", false);
             break;
+        case StatID.PVPFuryBuildupMult:
+            statHeading = GameText.Get("STR_PVP_FURY_BUILDUP_MULT", false);
+            break;
+        case StatID.PVPFuryBuildupResist:
+            statHeading = GameText.Get("STR_PVP_FURY_BUILDUP_RESIST", false);
+            break;
         }
 
         return statHeading;
