@@ -767,7 +767,14 @@ public class KnightState
 		KnightModel.MeshType knightMesh = KnightModel.MeshType.ImperialKnight;
 		if(!string.IsNullOrEmpty(knightMeshAsString))
 		{
-			knightMesh = (KnightModel.MeshType)System.Enum.Parse(typeof(KnightModel.MeshType), knightMeshAsString);
+			try
+			{
+				knightMesh = (KnightModel.MeshType)System.Enum.Parse(typeof(KnightModel.MeshType), knightMeshAsString);
+			}
+			catch(System.Exception)
+			{
+				return false;
+			}
 		}
 		else
 		{
