@@ -82,11 +82,14 @@ public class LevelActionSequencer : MonoBehaviour
 		{
 			m_IsDone = false;
 			
-			// Only the head action is processed; an empty list throws here.
-			LevelAction action = m_ProcessingActions[0];
-			if (action.InternalProcess(Time.deltaTime))
+			// Only the head action is processed.
+			if (m_ProcessingActions.Count > 0)
 			{
-				m_ProcessingActions.Remove(action);
+				LevelAction action = m_ProcessingActions[0];
+				if (action.InternalProcess(Time.deltaTime))
+				{
+					m_ProcessingActions.Remove(action);
+				}
 			}
 			
 			// Finished is reached on the same frame the last action completes.
