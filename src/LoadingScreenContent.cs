@@ -202,7 +202,7 @@ public class LoadingScreenContent : MonoBehaviour
         // The slideshow pauses while any dialog is open.
         if (!PTUIDialogManager.IsDialogActive())
         {
-            m_prePrologueTimer -= Time.deltaTime;
+            m_prePrologueTimer -= RealTime.deltaTime;
         }
         if (m_prePrologueImage < m_prePrologueImages.Count)
         {
@@ -408,7 +408,7 @@ public class LoadingScreenContent : MonoBehaviour
       m_loadingIcon.gameObject.SetActive(true);
       // This level replaces the tip and artwork with the intro slideshow. The image stays null, so
       // LoadImage below does nothing.
-      if (currentLevel.GetID() == "FD01")
+      if (currentLevel != null && currentLevel.GetID() == "FD01")
       {
          m_tipBox.SetActive(false);
          m_missionObjectives.gameObject.SetActive(false);
@@ -433,7 +433,7 @@ public class LoadingScreenContent : MonoBehaviour
          }
          
 
-         image = currentLevel.GetImage();
+         image = currentLevel == null ? null : currentLevel.GetImage();
 
          PTMusic.GetInstance().PlayMusic(k_strLoadingMusicID,true,1.0f,1.0f,0.0f,true, 1.0f);
       }
