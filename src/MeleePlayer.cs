@@ -433,7 +433,7 @@ public class MeleePlayer : MeleeAnimator
 		}
 		this.m_fMinAnimSkip = Mathf.Lerp(this.m_afMinSkip[num], this.m_afMinSkip[num2], t);
 		this.m_fMaxAnimSkip = Mathf.Lerp(this.m_afMaxSkip[num], this.m_afMaxSkip[num2], t);
-		this.m_fMaxAnimSkip = Mathf.Min(this.m_fMinAnimSkip, this.m_fMaxAnimSkip);
+		this.m_fMaxAnimSkip = Mathf.Max(this.m_fMinAnimSkip, this.m_fMaxAnimSkip);
 		// These are read from m_MeleeDef, so it must be set before this runs.
 		this.m_fPlayerChargeDamageMultiplier = this.m_MeleeDef.m_ChargeDamageMultiplier;
 		this.m_aPlayerDamageMultipliers = this.m_MeleeDef.m_PlayerDamageMultipliers;
@@ -818,11 +818,11 @@ public class MeleePlayer : MeleeAnimator
 		// CalculateOrigins sets m_fAnimStartTime, which InitSequence consumes, so it must run
 		// first.
 		this.CalculateOrigins();
-		this.InitMelee();
-		this.InitSequence();
 		this.m_iRequestedCameraIdx = meleeEnemy.GetRequestedCameraIdx();
 		this.m_bConfinedSpace = meleeEnemy.GetConfinedSpace();
 		this.SelectCameraIndex(true, false);
+		this.InitMelee();
+		this.InitSequence();
 		this.m_bMeleeOver = false;
 		this.m_iSequenceCount = 0;
 		this.m_tapMissCount = 0;
