@@ -113,6 +113,7 @@ public class NPCWeapon : MonoBehaviour
 		// Reset on every call so a stale warning time from an earlier target never carries into
 		// this attack.
 		m_fThreatIndicatorDuration = 0;
+		m_bCanFire = false;
 		m_TargetObjRef = target;
 		m_vTargetLocalPos = vLocalPosOnTarget;
 		// Refreshed before the validity check so m_vTarget holds the latest world point for the
