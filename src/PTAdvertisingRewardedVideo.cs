@@ -67,7 +67,7 @@ public static class PTAdvertisingRewardedVideo
         s_bVideoAdRewardEarned = false;
         s_bVideoAdRewardClosed = false;
 
-		// Set before the show call. It is cleared only by the closed callback.
+		// Set before the show call. It is cleared by the closed or show-failed callback.
 		s_bVideoAdIsPlaying = true;
 
         if (s_strVideoAdProvider == "IronSource")
@@ -111,6 +111,7 @@ public static class PTAdvertisingRewardedVideo
 		IronSourceEvents.onRewardedVideoAdOpenedEvent += IronSourceRewardedVideoAdOpenedEvent;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent += IronSourceRewardedVideoAdRewardedEvent;
 		IronSourceEvents.onRewardedVideoAdClosedEvent += IronSourceRewardedVideoAdClosedEvent;
+		IronSourceEvents.onRewardedVideoAdShowFailedEvent += IronSourceRewardedVideoAdShowFailedEvent;
 		IronSourceEvents.onRewardedVideoAvailabilityChangedEvent += IronSourceVideoAvailabilityChangedEvent;
 		IronSourceEvents.onRewardedVideoAdStartedEvent += IronSourceVideoStartEvent;
 		IronSourceEvents.onRewardedVideoAdEndedEvent += IronSourceVideoEndEvent;
@@ -143,6 +144,18 @@ public static class PTAdvertisingRewardedVideo
         PTAnalytics.GetInstance().OnVideoAdvertClosed();
 
 		PTAdvertising.AdvertisementDismissed( );
+	}
+
+	/// Callback when the ad unit could not be shown
+	static void IronSourceRewardedVideoAdShowFailedEvent(IronSourceError error)
+	{
+		s_bVideoAdIsPlaying = false;
+
+		if (s_videoAdClosedDelegate != null) {
+			VideoAdClosedDelegate closedDel = s_videoAdClosedDelegate;
+			s_videoAdClosedDelegate = null;
+			closedDel ();
+		}
 	}
 
 	/// Callback when the ad availability has changed

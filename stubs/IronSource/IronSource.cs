@@ -40,10 +40,11 @@ public class IronSource
 	}
 
 	/// <summary>
-	/// The game only shows a video it was told is available, and none ever is.
+	/// No video is ever available, so showing one fails.
 	/// </summary>
 	public void showRewardedVideo(string placementName = null)
 	{
+		IronSourceEvents.OnRewardedVideoAdShowFailed(NoFill());
 	}
 
 	public void showOfferwall()

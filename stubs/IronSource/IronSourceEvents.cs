@@ -23,6 +23,7 @@ public static class IronSourceEvents
 	public static event Action onRewardedVideoAdOpenedEvent;
 	public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
 	public static event Action onRewardedVideoAdClosedEvent;
+	public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
 	public static event Action<bool> onRewardedVideoAvailabilityChangedEvent;
 	public static event Action onRewardedVideoAdStartedEvent;
 	public static event Action onRewardedVideoAdEndedEvent;
@@ -41,6 +42,14 @@ public static class IronSourceEvents
 		if (onInterstitialAdShowFailedEvent != null)
 		{
 			onInterstitialAdShowFailedEvent(error);
+		}
+	}
+
+	internal static void OnRewardedVideoAdShowFailed(IronSourceError error)
+	{
+		if (onRewardedVideoAdShowFailedEvent != null)
+		{
+			onRewardedVideoAdShowFailedEvent(error);
 		}
 	}
 
