@@ -26,7 +26,11 @@ public class PTAnalyticsAppsFlyer
 		//AppsFlyer track launch time
 		AppsFlyer.init (sdkKey);
 
+#if UNITY_IOS
+		AppsFlyer.setAppID (appID_IOS);
+#else
 		AppsFlyer.setAppID (appID_Android);
+#endif
 
 		AppsFlyer.setIsDebug (false);
 
