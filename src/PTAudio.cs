@@ -261,8 +261,8 @@ public class PTAudio : MonoBehaviour
                     // The upper bound of the int overload is exclusive, so id is always a valid
                     // index.
                     int id = UnityEngine.Random.Range(0, aSoundEffect.Sounds.Length);
-                    // A pooled source may still carry loop or playOnAwake from an earlier looping
-                    // use. Only this overload leaves those unset.
+                    // A pooled source may still carry playOnAwake from an earlier looping use.
+                    // Only this overload leaves it unset.
                     AudioSource aSource = GetSource(null);                    
                     aSource.gameObject.transform.position = vPos;
                     aSource.clip = aSoundEffect.Sounds[id];
@@ -515,7 +515,7 @@ public class PTAudio : MonoBehaviour
     }
     
     /// <summary>
-    /// Plays a raw clip with no throttle, tag or randomness. Spatial blend, doppler and loop stay
+    /// Plays a raw clip with no throttle, tag or randomness. Spatial blend and doppler stay
     /// whatever the pooled source last had.
     /// </summary>
     public void Play(AudioClip clip, Vector3 vPos, float fVol = 1f, float fMaxDistance = 200f, bool bBypassEffects = false)
@@ -720,16 +720,18 @@ public class PTAudio : MonoBehaviour
             {
                 if(!m_Sources[i].isPlaying)
                 {
-                    // Looping sources are skipped even when stopped or paused, so a paused loop is
-                    // never taken by another sound.
-                    if(!m_Sources[i].loop)
+                    // Looping sources still in the looping list are skipped even when paused, so a
+                    // paused loop is never taken by another sound.
+                    if(!m_Sources[i].loop || !m_LoopingAudioSourceList.Contains(m_Sources[i]))
                     {
+                        m_Sources[i].loop = false;
                         m_Sources[i].transform.parent = parentTransform;
                         m_Sources[i].transform.position = parentTransformPosition;
 
                         // Reuse clears the old tag link so mute changes no longer reach this
                         // source.
                         TryRemoveASFromTaggedAudioSources(m_Sources[i]);
+                        m_Sources[i].mute = false;
 
                         return m_Sources[i];
                     }
@@ -997,7 +999,7 @@ public class PTAudio : MonoBehaviour
     {
         foreach(AudioSource src in m_Sources)
         {
-            if (src.isPlaying)
+            if (src != null && src.isPlaying)
             {
                 // Tagged sources are also in m_Sources, so a playing one is added twice. Its
                 // second check sees it already paused.
@@ -1008,7 +1010,7 @@ public class PTAudio : MonoBehaviour
 
         foreach(var aTaggedAS in m_taggedAudioSources)
         {
-            if (aTaggedAS.src.isPlaying)
+            if (aTaggedAS.src != null && aTaggedAS.src.isPlaying)
             {
                 m_PausedAudio.Add(aTaggedAS.src);
                 aTaggedAS.src.Pause();
@@ -1021,7 +1023,10 @@ public class PTAudio : MonoBehaviour
         foreach(AudioSource src in m_PausedAudio)
         {
             // Sources stopped or destroyed during the pause are still in the list.
-            src.Play();
+            if (src != null)
+            {
+                src.UnPause();
+            }
         }
 
         m_PausedAudio.Clear();

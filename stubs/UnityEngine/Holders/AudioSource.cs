@@ -71,6 +71,12 @@ namespace UnityEngine
 			m_Paused = m_Playing;
 		}
 
+		public void UnPause()
+		{
+			Advance();
+			m_Paused = false;
+		}
+
 		private void Advance()
 		{
 			float now = Time.unscaledTime;
