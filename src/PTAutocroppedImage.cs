@@ -18,7 +18,7 @@ public class PTAutocroppedImage : MonoBehaviour
 		// Somebody asked for a delayed texture assign (see AssignTexture note, where it checks for a zero'd recttransform)
 		if (m_assignTexPending)
 		{
-			AssignTexture(m_rawImage.texture as Texture2D, AtlasModes.Full);
+			AssignTexture(m_sourceTexture, AtlasModes.Full);
 
 			// Out of retries?
 			if (++m_assignTexCount >= c_maxAssignAttempts)
@@ -115,13 +115,13 @@ public class PTAutocroppedImage : MonoBehaviour
 			GrabRawImageComponent();
 		}
 
+		m_assignTexPending = false;
+
 		if (texture != null)
 		{
 			m_sourceTexture = texture;
 			ApplyTexture(atlasMode);
 		}
-
-		m_assignTexPending = false;
 	}
 
 	public void RemoveTexture(bool unloadResource = true)
