@@ -253,6 +253,13 @@ public class PTCloudFileMigration
         s_filename = filename;
 
         Analytics.GetCastedInstance().RecordEvent_CloudSaveDataLoad(CurrentEnrolledPhase.ToString(), "CloudKit", false, null, -1);
+
+        if (s_onLoaded != null)
+        {
+            System.Action<bool> onLoaded = s_onLoaded;
+            s_onLoaded = null;
+            onLoaded(s_cloudData.ContainsKey(filename));
+        }
     }
 
     private static void LoadICloudDocument( string filename, System.Action<byte[]> onComplete )
