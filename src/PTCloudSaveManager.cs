@@ -293,6 +293,11 @@ public class PTCloudSaveManager : MonoBehaviour
 	{
 		PTCloudSaveKeyValueStore cloudSaveData = GameData.GetInstance().GetSaveData();
 
+		if( cloudSaveData == null )
+		{
+			return;
+		}
+
 		cloudSaveData.CheckCloudSaveIfNeedsChecking();
 
 		if( cloudSaveData.IsConflicted() == true )
@@ -374,10 +379,7 @@ public class PTCloudSaveManager : MonoBehaviour
 
 	public void StartConflictFlow()
 	{
-        if (m_saveConflictedDialog == null)
-        {
-            m_saveConflictedDialog = PTUIDialogManager.GetListedDialog( "UIDialog_SaveConflict");
-        }
+        m_saveConflictedDialog = PTUIDialogManager.GetListedDialog( "UIDialog_SaveConflict");
 
         PTUIDialogManager.QueueDialog(m_saveConflictedDialog, PTUIDialogManager.BackgroundMode.Blur, 0f);
 
@@ -388,12 +390,9 @@ public class PTCloudSaveManager : MonoBehaviour
 
 	public void StartCloudConflictFlow()
 	{
-        // Shares the cached dialog with StartConflictFlow, so whichever runs first decides which
-        // dialog both of them queue.
-        if (m_saveConflictedDialog == null)
-        {
-            m_saveConflictedDialog = PTUIDialogManager.GetListedDialog( "UIDialog_CloudSaveConflict");
-        }
+        // Shares the cached field with StartConflictFlow; each flow sets it to its own dialog, so
+        // OnCancelChoice returns to the one queued last.
+        m_saveConflictedDialog = PTUIDialogManager.GetListedDialog( "UIDialog_CloudSaveConflict");
 
         PTUIDialogManager.QueueDialog(m_saveConflictedDialog, PTUIDialogManager.BackgroundMode.Blur, 0f);
 
