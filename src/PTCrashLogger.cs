@@ -47,6 +47,18 @@ public class PTCrashLogger : MonoBehaviour
         MarkNotReadyForClose();
     }
 
+    void OnApplicationPause(bool pauseStatus)
+    {
+        if (pauseStatus)
+        {
+            OnApplicationPaused();
+        }
+        else
+        {
+            OnApplicationResume();
+        }
+    }
+
     public void OnApplicationQuit ()	{MarkReadyForClose();}
 
     // STATIC
