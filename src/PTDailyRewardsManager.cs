@@ -348,16 +348,13 @@ public abstract class PTDailyRewardsManager : MonoBehaviour
 				return;
 			}
 
-			// The index is saved before the claim call answers, so a failed or timed-out claim
-			// still counts this day as taken.
-			SaveGame_SetIndexOfLastReward(m_latestServerData.IndexOfCurrentReward);
+			// The index is saved only once the claim call answers with success.
 			m_regRewardPendingClaim = m_latestServerData.GetTodaysReward().RewardID;
 		}
 
 		m_vipRewardPendingClaim = string.Empty;
 		if (m_latestServerData.VIPRewardIsAvailable && IsPlayerVIP())
 		{
-			SaveGame_SetIndexOfLastVIPReward(m_latestServerData.IndexOfCurrentReward);
 			m_vipRewardPendingClaim = m_latestServerData.GetTodaysVIPRewardID();
 		}
 
@@ -505,6 +502,10 @@ public abstract class PTDailyRewardsManager : MonoBehaviour
 		
 		if (success)
 		{
+			if (m_regRewardPendingClaim != string.Empty)
+				SaveGame_SetIndexOfLastReward(m_latestServerData.IndexOfCurrentReward);
+			if (m_vipRewardPendingClaim != string.Empty)
+				SaveGame_SetIndexOfLastVIPReward(m_latestServerData.IndexOfCurrentReward);
 			CloseDialogAndGiveRewards(m_regRewardPendingClaim, m_vipRewardPendingClaim, m_latestServerData.IndexOfCurrentReward);
 			// Only a regular reward reschedules the reminder; a VIP-only claim leaves it
 			// unchanged.
