@@ -38,8 +38,8 @@ public class PTKeyframeAnim : MonoBehaviour {
     }
 
     /// <summary>
-    /// A reversed play starts the timer at 1.0, not at the clip duration, so it reaches the end of
-    /// a clip only when its duration is 1.
+    /// A reversed play starts the timer at the clip duration, so it begins from the end of the
+    /// clip.
     /// </summary>
     public void Play(int iClipIdx, bool bReversed = false) {
         CurrentIndex = iClipIdx;
@@ -54,7 +54,7 @@ public class PTKeyframeAnim : MonoBehaviour {
         }
         else {
             m_fDirection = -1.0f;
-            m_fTimer = 1.0f;
+            m_fTimer = m_CurrentClip.GetDuration();
         }
 
         // Applies the first frame at once, so the mesh is right before the next LateUpdate.
@@ -155,8 +155,8 @@ public class PTKeyframeAnim : MonoBehaviour {
         if (bLooping)
         {
             // Example: duration 2, 8 frames, time 5 gives 0.5 normalized, t 4.0, frame 4, lerp 0.
-            // A negative time keeps its sign under %, giving a negative index.
-            float normalizedTIme = (fTime % fDuration) / fDuration;
+            // A negative time is wrapped back into the clip range, so the index is never negative.
+            float normalizedTIme = (((fTime % fDuration) + fDuration) % fDuration) / fDuration;
             float t = normalizedTIme * iNumFrames;
             iFrameIdx = Mathf.FloorToInt(t);
             fLerp = t - iFrameIdx;
