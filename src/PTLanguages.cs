@@ -41,6 +41,7 @@ public class PTLanguages
 			// assignment above does not survive a miss.
 			s_languageDictionary.TryGetValue(sysLanguage, out outLang);
 
+#if UNITY_ANDROID && !UNITY_EDITOR
 			// Uses the Android Java bridge, so this needs an Android player.
 			using (AndroidJavaClass jcLocale = new AndroidJavaClass("java.util.Locale"))
 			{
@@ -55,6 +56,7 @@ public class PTLanguages
 					}
 				}
 			}
+#endif
 			return outLang;
 		}
 	}
