@@ -29,6 +29,7 @@ public class PTMusic : MonoBehaviour
     // Components
     private AudioSource m_aAudioSource;
 	private AudioLowPassFilter m_aAudioLowPassFilter;
+    private Coroutine m_cLowPassFilterCoroutine;
 
     public string m_sDefaultMusicID = string.Empty;
     public List<PTMusicData> m_lMusics = new List<PTMusicData>();
@@ -438,14 +439,22 @@ public class PTMusic : MonoBehaviour
 
     public void EnableLowPassFilter()
     {
-        // Not stopped before starting, so enable and disable coroutines can overlap and pull
-        // against each other.
-        StartCoroutine(EnableLowPassFilterFreq());
+        // Any running filter fade is stopped first, so enable and disable never pull against
+        // each other.
+        if (m_cLowPassFilterCoroutine != null)
+        {
+            StopCoroutine(m_cLowPassFilterCoroutine);
+        }
+        m_cLowPassFilterCoroutine = StartCoroutine(EnableLowPassFilterFreq());
     }
 
     public void DisableLowPassFilter()
     {
-        StartCoroutine(DisableLowPassFilterFreq());
+        if (m_cLowPassFilterCoroutine != null)
+        {
+            StopCoroutine(m_cLowPassFilterCoroutine);
+        }
+        m_cLowPassFilterCoroutine = StartCoroutine(DisableLowPassFilterFreq());
     }
 
     private IEnumerator EnableLowPassFilterFreq()

@@ -74,6 +74,14 @@ namespace UnityEngine
 			}
 		}
 
+		public void StopCoroutine(Coroutine routine)
+		{
+			if (routine != null && m_coroutines.Contains(routine))
+			{
+				routine.Stop();
+			}
+		}
+
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in m_coroutines.ToArray())
