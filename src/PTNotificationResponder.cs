@@ -40,7 +40,11 @@ public class PTNotificationResponder : MonoBehaviour
 				analyticsName = name;
 			}
 		}
-		PTAnalytics.GetInstance().AddAnalyticsToInfoDict(userInfoDictionary, analyticsName);
+		PTAnalytics currentAnalytics = PTAnalytics.GetInstance();
+		if (currentAnalytics != null)
+		{
+			currentAnalytics.AddAnalyticsToInfoDict(userInfoDictionary, analyticsName);
+		}
 		
 		if( userInfoDictionary != null )
 		{
