@@ -205,7 +205,7 @@ public class PTNotifications : MonoBehaviour
         {
             IDictionary unsentDataDictionary = m_unsentNotification.m_info;
             // if message and value exist in pending notification then all good cancel it
-            if (unsentDataDictionary.Contains(strKey))
+            if (unsentDataDictionary != null && strKey != null && unsentDataDictionary.Contains(strKey))
             {
                 // With no value given, a matching key alone is enough to drop the pending alert.
                 if( strValue == null || ((unsentDataDictionary[strKey]).ToString() == strValue) )
