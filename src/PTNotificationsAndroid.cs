@@ -95,7 +95,7 @@ public class PTNotificationsAndroid : PTNotifications
 			dataString = infoDict[firstKey];
 		}
 
-		int notificationId = dataString.GetHashCode();
+		int notificationId = (dataString ?? string.Empty).GetHashCode();
 		
 		// Check if the time has passed
 		TimeSpan timeDiff = fireDate - DateTime.Now;
@@ -132,7 +132,7 @@ public class PTNotificationsAndroid : PTNotifications
             dataString = strValue;
         }
         // Get notification id to cancel
-        int notificationId = dataString.GetHashCode();
+        int notificationId = (dataString ?? string.Empty).GetHashCode();
 
         EtceteraAndroid.cancelNotification(notificationId);
     }
