@@ -17,6 +17,7 @@ public class PTPhotoCapture : MonoBehaviour
 
 	private Texture2D m_capturedTexture;
 	private RenderTexture m_renderTexture;
+	private RenderTexture m_adjusted3d;
 	private RenderTexture m_bloomRT0;
 	private RenderTexture m_bloomRT1;
 
@@ -179,7 +180,10 @@ public class PTPhotoCapture : MonoBehaviour
 		GL.End();
 		GL.PopMatrix();
 
+		if (m_adjusted3d != null)
+			Destroy(m_adjusted3d);
 		var adjusted3d = new RenderTexture(m_width, m_height, 32, RenderTextureFormat.DefaultHDR);
+		m_adjusted3d = adjusted3d;
 		Graphics.SetRenderTarget(adjusted3d);
 		// m_gammaAdjust must be nonzero. The default 0.8 gives 1.25.
 		m_mtlAdjustGamma.SetFloat("_OneOverGamma", 1.0f / m_gammaAdjust);
@@ -213,6 +217,8 @@ public class PTPhotoCapture : MonoBehaviour
 			if (t != null)
 			{
 				m_capturedTexture = t;
+				Destroy(m_adjusted3d);
+				m_adjusted3d = null;
 				m_phase = Phase.Idle;
 			}
 		}
