@@ -255,7 +255,7 @@ public class PTScrollPanelHintArrows : MonoBehaviour {
         // the viewport, taking the pivot into account. For example, a pivot x of 0.5 and a width
         // of 1000 give 500.
         float contentAnchoredPosition_xForContent_left = m_scrollRect.content.pivot.x * m_lastKnownContentWidth;
-        float contentAnchoredPosition_yForContent_top = (1.0f - m_scrollRect.content.pivot.y) * m_lastKnownContentHeight;
+        float contentAnchoredPosition_yForContent_top = -(1.0f - m_scrollRect.content.pivot.y) * m_lastKnownContentHeight;
 
         float movementBuffer = c_pixelError + DeadZone;
 
