@@ -321,9 +321,9 @@ internal class PTServerSettingsParser
 		{
 			if( outObj != null )
 			{
-				// The value must be a JSON string, and it is parsed with the current culture's
+				// The value must be a JSON string, and it is parsed with the invariant culture's
 				// decimal separator.
-				return float.Parse( (string)outObj );
+				return float.Parse( (string)outObj, CultureInfo.InvariantCulture );
 			}
 		}
 		
