@@ -25,6 +25,7 @@ public class PTTweenPreview : MonoBehaviour
     }
 
     private float m_deltaTime;
+    private float m_lastRealtime;
     #pragma warning disable CS0618
 
     private bool m_bWasPlayingLastFrame = false;
@@ -39,6 +40,7 @@ public class PTTweenPreview : MonoBehaviour
 
     void OnEnable()
     {
+        m_lastRealtime = Time.realtimeSinceStartup;
         UnityEditor.EditorApplication.update += OnEditorUpdateDelegate;
     }
 
@@ -69,7 +71,8 @@ public class PTTweenPreview : MonoBehaviour
 
         // playing/paused -> rewinding
 
-        m_deltaTime = (Time.realtimeSinceStartup - Time.time);
+        m_deltaTime = (Time.realtimeSinceStartup - m_lastRealtime);
+        m_lastRealtime = Time.realtimeSinceStartup;
 
         if (m_state == State.PLAYING && Input.GetKeyDown(KeyCode.P))
         {
