@@ -229,6 +229,7 @@ public abstract class PTTweenerExtended : PTUITweener
             }
         }
         enabled = true;
+        m_waitingForReenable = false;
         InternalUpdate(0.0f);
     }
 
@@ -269,6 +270,7 @@ public abstract class PTTweenerExtended : PTUITweener
         if (!m_isInitialised) Init();
 
         m_internalTime = 0f;
+        m_waitingForReenable = false;
 
         if (m_synchedWithOther)
         {
