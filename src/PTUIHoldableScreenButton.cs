@@ -96,6 +96,7 @@ public class PTUIHoldableScreenButton : PTUIScreenButton {
         // Each new press restarts the hold from empty.
         m_expired = false;
         m_holdDuration = 0;
+        m_expiring = false;
         base.OnPointerDown(eventData);
         PlaySound(StartSound);
     }
