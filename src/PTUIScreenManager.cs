@@ -130,8 +130,11 @@ public class PTUIScreenManager : MonoBehaviour
 			{
 				if ((s_ScreenGroups[i].iUsageFlags & iUsageFlags) > 0)
 				{
-					AsyncOperation operation = SceneManager.LoadSceneAsync(s_ScreenGroups[i].strSceneName, LoadSceneMode.Additive);
-					yield return operation;
+					if (!s_ScreenGroups[i].withinAnotherScene)
+					{
+						AsyncOperation operation = SceneManager.LoadSceneAsync(s_ScreenGroups[i].strSceneName, LoadSceneMode.Additive);
+						yield return operation;
+					}
 
 					// for non-standalone scene groups that
 					// get loaded additively (i.e. IN ADDITION to
