@@ -16,7 +16,7 @@ public class PTUIScrollBasedUpdater : MonoBehaviour {
     [SerializeField]
     PTUIIndexBasedSpriteToggler[] m_spriteTogglers;
 
-    int m_index;
+    int m_index = -1;
 
     public void Reset() {
         // -1 matches no marker, so the next Update always refreshes.
