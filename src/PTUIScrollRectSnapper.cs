@@ -56,13 +56,14 @@ public class PTUIScrollRectSnapper : UIScrollRectFocus {
     int DetermineTargetSnapIndex(float normalisedPosition, float speed) {
         
         int childCount = m_gridLayout.gameObject.transform.childCount;
+        if (childCount < 2) { return 0; }
         // Rounds to the nearest of childCount - 1 intervals; with 5 children, 0.6 becomes 0.725,
         // times 4 gives 2.
         normalisedPosition += 0.5f / (childCount - 1);
         int targetIndex = Mathf.Min(childCount-1, (int)(normalisedPosition * (childCount - 1)));
-        float nominalPositionOfTargetIndex = targetIndex / (float)childCount;
+        float nominalPositionOfTargetIndex = targetIndex / (float)(childCount - 1);
 
-        if (normalisedPosition > nominalPositionOfTargetIndex) {
+        if (normalisedPosition - 0.5f / (childCount - 1) > nominalPositionOfTargetIndex) {
             // Negative speed moves toward higher indices, positive toward lower ones.
             if (speed < -m_minimumSpeed) {
                 targetIndex++;
