@@ -173,7 +173,12 @@ public class PTUTNotifications : PTNotifications
 		string sParamKeyValue = strKey;
 
 		// The id must be derived exactly as CreateNotification derives it, or the cancel does not
-		// match. strKey must be non-null.
+		// match. Without a key no plugin id can be derived, so only the base cancel runs.
+		if( sParamKeyValue == null )
+		{
+			return;
+		}
+
 		if( sParamKeyValue == "DeliveryID" )
 		{
 			if ( strValue != null )
