@@ -89,9 +89,9 @@ public class PTValueTweener
 		if(m_bounce)
 		{
 			// Bounce without loop turns at 1 and stops only on returning to 0.
-			if(m_loop)
+			if(m_loop || m_value != 0)
 				m_change = -m_change;
-			else if(m_value == 0)
+			else
 				m_change = 0;
 			
 		}
