@@ -104,9 +104,9 @@ public class PTVersionNumber
 				vn.minor = strToInt(sNumbers[1]);
 				vn.bugfix = strToInt(sNumbers[2]);
 			}
-			if (sNumber.Length > 3)
+			if (sNumbers.Count > 3)
 			{
-				vn.other = strToInt(sNumber[3]);
+				vn.other = strToInt(sNumbers[3]);
 			}
 		}
 
