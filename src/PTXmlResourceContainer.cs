@@ -96,6 +96,11 @@ public class PTXmlResourceContainer : IXmlSerializable
 	public void ReadXml(XmlReader reader) {
 
 		string rootElement = reader.Name;
+		if (reader.IsEmptyElement)
+		{
+			reader.Read();
+			return;
+		}
 		reader.Read();
 
 		while (true) {
