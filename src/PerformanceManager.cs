@@ -185,6 +185,10 @@ public class PerformanceManager
 	private static int s_currentResolutionX = 1;
 	private static int s_currentResolutionY = 1;
 
+	// Screen size captured before the first SetResolution call
+	private static int s_nativeResolutionX = 0;
+	private static int s_nativeResolutionY = 0;
+
 	// texture res settings
 	private static int s_masterTextureLimit = 0;
 	private static EUserVisualQualityLevels s_userVisualQualityLevel = EUserVisualQualityLevels.Medium;
@@ -463,15 +467,20 @@ public class PerformanceManager
 	}
 
 	/// <summary>
-	/// Scales from the current Screen size, which is the native size only until the first
-	/// SetResolution call.
+	/// Scales from the native Screen size, captured on the first call before any SetResolution
+	/// call.
 	/// </summary>
 	private static void ApplyScreenResolution()
 	{
-		int resX = Screen.width;
-		int resY = Screen.height;
-		int minResX = Screen.width / 2;
-		int minResY = Screen.height / 2;
+		if (s_nativeResolutionX == 0 || s_nativeResolutionY == 0)
+		{
+			s_nativeResolutionX = Screen.width;
+			s_nativeResolutionY = Screen.height;
+		}
+		int resX = s_nativeResolutionX;
+		int resY = s_nativeResolutionY;
+		int minResX = s_nativeResolutionX / 2;
+		int minResY = s_nativeResolutionY / 2;
 
 		// Lowest keeps at least 512 rows at the same aspect. For example, on 1280x720 half is
 		// 640x360, so it becomes 910x512.
@@ -488,10 +497,10 @@ public class PerformanceManager
 		}
 		else if (s_OutputResolution == EUserResolutionLevels.Reduced)
 		{
-			// Reduced is midway between the minimum and the current size. For example, 1920x1080
+			// Reduced is midway between the minimum and the native size. For example, 1920x1080
 			// gives 1440x810 before rounding down to a multiple of 8.
-			resX = (int)Mathf.Lerp(minResX, Screen.width, 0.5f);
-			resY = (int)Mathf.Lerp(minResY, Screen.height, 0.5f);
+			resX = (int)Mathf.Lerp(minResX, s_nativeResolutionX, 0.5f);
+			resY = (int)Mathf.Lerp(minResY, s_nativeResolutionY, 0.5f);
 		}
 
 		// if we're in any kind of reduced resolution mode, then set the resolution to a 
