@@ -150,7 +150,7 @@ public class PeriodicChallengeRewardTierBar : MonoBehaviour
 
         // Clones are placed just after the highest existing sibling, so rows keep tier order.
         int highestSiblingIdx = 0;
-        for(int i = 0; i < m_numTiers; i++)
+        for(int i = 0; i < m_tiers.Length; i++)
         {
             PeriodicChallengeRewardTierBarTier tier = m_tiers[i];       //if tier gets instantiated we need to update m_tiers, else instantiating again and again would be done. See "tier == null" case below
             PeriodicChallengeRewardGridRow rewardRow = null;
