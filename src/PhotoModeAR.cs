@@ -731,7 +731,7 @@ public class PhotoModeAR : MonoBehaviour
     {
         // Toggles the GameObject of every particle system found under the root, including the
         // root's own.
-        ParticleSystem[] particleSysArray = trans.gameObject.GetComponentsInChildren<ParticleSystem>();
+        ParticleSystem[] particleSysArray = trans.gameObject.GetComponentsInChildren<ParticleSystem>(true);
         if (particleSysArray != null && particleSysArray.Length > 0)
         {
             for (int p = 0; p < particleSysArray.Length; p++)
