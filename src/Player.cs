@@ -57,6 +57,7 @@ public class Player : AttackableObject
 	bool m_bEnableShooting = true;
 	string m_strCamBeforeMelee = string.Empty;
 	float m_fAutoCenterBodyRate;
+	bool m_bDeathPendingMeleeEnd = false;
 
 	bool m_ThreatIndicatorTapAllowed = true;
 	bool m_ShieldThreatIndicatorTapAllowed = false;
@@ -203,19 +204,23 @@ public class Player : AttackableObject
 	void Update()
 	{
         // Death is found by polling HP each frame rather than inside the damage path, so HP
-        // reaching zero from any source ends the game once. The Dead state guard stops this block
-        // from running again on later frames.
-        if( m_eState != EPlayerState.Dead && m_fCurrentHP <= 0.0f )
+        // reaching zero from any source ends the game once. The Dead state guard, or the pending
+        // flag during melee, stops this block from running again on later frames.
+        if( m_eState != EPlayerState.Dead && m_fCurrentHP <= 0.0f && !m_bDeathPendingMeleeEnd )
         {
             Game.GetInstance().GetHUD().OnGameOver();
             m_Movement.OnDeath();
-            m_eState = EPlayerState.Dead;
-            GameData.GetInstance().GetStatTracker().Increment( "PlayerDeaths", 1 );
-            // During a melee duel the melee sequence keeps camera control, so the death camera
-            // switch is left to EndMelee.
+            // During a melee duel the melee sequence keeps camera control, so the Dead state,
+            // death count and death camera switch are left to EndMelee.
             if (!IsInMeleeMode())
             {
+                m_eState = EPlayerState.Dead;
+                GameData.GetInstance().GetStatTracker().Increment( "PlayerDeaths", 1 );
                 Game.GetInstance().GetCameraManager().SwitchGameCamera("DeathCamera", 3f);
+            }
+            else
+            {
+                m_bDeathPendingMeleeEnd = true;
             }
             PTAudio.GetInstance().Play("Player_Death", transform.position, false);
 
@@ -256,7 +261,7 @@ public class Player : AttackableObject
         //  Restore health.
         var healthPercent = ItemEffects.GetInstance().GetItemEffectPercentage( EItemEffectType.HealthGainOnKill );
         if( healthPercent > 0.0f &&
-            m_eState != EPlayerState.Dead )
+            m_eState != EPlayerState.Dead && !m_bDeathPendingMeleeEnd )
         {
             var effect = ItemEffects.GetInstance().GetEffect( EItemEffectType.HealthGainOnKill );
             float duration = effect.GetDuration();
