@@ -204,7 +204,7 @@ public class PlayerGatlingCannon : PlayerCannon
 					attackable.OnAttacked(attackInfo);
 				}
 				// Plays the muzzle flash only on every third shot, starting with the first.
-				if(m_currentShotCount % 3 == 0)
+				if(m_currentShotCount % 3 == 0 && m_MuzzleFlash != null)
 				{
 					m_MuzzleFlash.Play();
 				}
