@@ -161,8 +161,9 @@ public class PlayerLightningCannon : PlayerCannon
             m_timeToNextPulse -= Time.deltaTime;
             m_lightFlickerTimer += Time.deltaTime;
 
-            // A loop rather than a test, so a long frame fires every pulse that fell due.
-            while (m_timeToNextPulse <= 0.0f)
+            // A loop rather than a test, so a long frame fires every pulse that fell due, up to the
+            // pulses left in the burst.
+            while (m_timeToNextPulse <= 0.0f && m_pulsesRemaining > 0.0f)
             {
                 // fire a pulse!
                 if (m_HeatGlow != null)
