@@ -75,6 +75,7 @@ public class PlayerMovement
 		else
 		{
 			m_bPreparingMoveOn = false;
+			m_DelayTargetSpeed = EPlayerMovementSpeed.Pause;
 			m_TargetSpeed = eSpd;
 		}
 		if (eSpd != EPlayerMovementSpeed.Pause && m_standingStillTimerEnabled)
@@ -178,7 +179,7 @@ public class PlayerMovement
 					m_fDelayTargetSpeedEnableTimer = 0f;
 				}
 			}
-			else if (m_fDelayTargetSpeedEnableTimer < m_Player.m_UnPauseDelay)
+			else
 			{
 				m_fDelayTargetSpeedEnableTimer += fTimeStep;
 				if (m_fDelayTargetSpeedEnableTimer >= m_Player.m_UnPauseDelay)
