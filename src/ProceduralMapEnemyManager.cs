@@ -32,6 +32,7 @@ public class ProceduralMapEnemyManager
     {
         m_typeCountDict.Clear();
         m_monitoredTypeList.Clear();
+        m_typeListToDespawn.Clear();
     }
 
     public void Update(float fTimeStep)
