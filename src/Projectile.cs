@@ -36,9 +36,9 @@ public class Projectile : PTPoolable
 		// level 1 used when there is no parent.
 		AttackDef.GetAttackInfo(m_AttackInfo, m_iLevel);
 		m_AttackInfo.NPCAttackID = iNPCAttackID;
-		// The parent is used without a null check here, so Launch needs a non-null parent despite
-		// the earlier guard.
-		m_AttackInfo.SourceUnitID = parent.UnitID;
+		// The source unit is only recorded when there is a parent; without one a pooled projectile
+		// keeps no source from its earlier launch.
+		m_AttackInfo.SourceUnitID = (null != parent) ? parent.UnitID : string.Empty;
 		m_AttackInfo.SourceFaction = sourceFaction;
 		if (bModifyDamage)
 		{
@@ -53,7 +53,7 @@ public class Projectile : PTPoolable
 		m_AttackInfo.Damage *= fDamageBuffFactor;
 
 		// Collide only with enemies
-		if (parent.IsFriendly() || m_AttackInfo.Source == AttackSource.NPCSporebomb || m_AttackInfo.Source == AttackSource.NPCKnight)
+		if ((null != parent && parent.IsFriendly()) || m_AttackInfo.Source == AttackSource.NPCSporebomb || m_AttackInfo.Source == AttackSource.NPCKnight)
 		{
 			m_iCollisionLayers = LayerHelper.GetLayerMaskForAttack(m_AttackInfo.Source);
 		}
