@@ -44,7 +44,8 @@ public class ProjectileBeam : Projectile
 		base.Launch(vFrom, vAt, vTargetVel, parent, vOffset, sourceFaction, iNPCAttackID, bApplyDamageMod, fDamageBuffFactor);
 
 		// Instanced material
-		m_MtlInst = new Material(Renderers[0].sharedMaterial);
+		if (m_MtlInst == null)
+			m_MtlInst = new Material(Renderers[0].sharedMaterial);
 		foreach (Renderer renderer in Renderers)
 		{
 			renderer.sharedMaterial = m_MtlInst;
