@@ -58,7 +58,8 @@ public class ProjectileLaser : Projectile
 			
 			SetVisible(true);
 			
-			m_MtlInst = new Material(Renderers[0].sharedMaterial);
+			if (m_MtlInst == null)
+				m_MtlInst = new Material(Renderers[0].sharedMaterial);
 			m_eState = EState.Active;
 			
 			// initialize the beam length / scale
@@ -197,6 +198,7 @@ public class ProjectileLaser : Projectile
 			
 			return bBlocked;
 		}
+		UpdateBeam(m_vFrom, vTo);
 		return false;
 	}
 
