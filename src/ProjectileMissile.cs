@@ -102,6 +102,7 @@ public class ProjectileMissile : Projectile
 		m_fTimeOffScreen = 0.0f;
 		m_fDespawnTimer = 0.0f;
 		m_eState = EState.Active;
+		m_fCurrentSpeed = BaseSpeed;
 		
 		if (m_AudioSrc != null && m_TrailSounds.Length > 0)
 		{
