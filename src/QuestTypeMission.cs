@@ -435,7 +435,7 @@ public class QuestTypeMission : QuestTypeBase
 
     /// <summary>
     /// This returns true only when the mission is found in an available chapter and its level is
-    /// not yet unlocked. If the ID is not found, it returns false.
+    /// unlocked. If the ID is not found, it returns false.
     /// </summary>
     private bool IsMissionValid( string missionID )
     {
@@ -456,7 +456,7 @@ public class QuestTypeMission : QuestTypeBase
                             return false;
                         }
 
-                        if ( level.GetUnlocked() )
+                        if ( !level.GetUnlocked() )
                         {
                             return false;
                         }
