@@ -1,9 +1,10 @@
 using System;
+using System.Threading;
 using UnityEngine;
 
 public class PTGameUpdate : MonoBehaviour 
 {
-	public static Action RunOnMainThread;
+	public static event Action RunOnMainThread;
 	public static Action OnUpdate;
 
 	void Update()
@@ -12,9 +13,9 @@ public class PTGameUpdate : MonoBehaviour
 		{
 			// Cleared before invoking so actions queued during the call run on the next frame
 			// rather than being lost.
-			var temp = RunOnMainThread;
-			RunOnMainThread = null;
-			temp();
+			var temp = Interlocked.Exchange(ref RunOnMainThread, null);
+			if(temp != null)
+				temp();
 		}
 
 		if(OnUpdate != null)
