@@ -43,7 +43,7 @@ public class RecommendedMissionNew : RecommendedMissionBase
         {
             GameData gd = GameData.GetInstance();
             // The chapter checked is the one after the selected mission's chapter. When no such
-            // chapter exists, chap is null and the earlier state is left as is.
+            // chapter exists, chap is null and the new mission layout is shown with no pending unlock.
             int chapterToUnlock = gd.GetChapterFromLevel(m_selectedMissionID) + 1;
             GameDataChapter chap = gd.GetChapter(chapterToUnlock);
 
@@ -67,6 +67,13 @@ public class RecommendedMissionNew : RecommendedMissionBase
 
                 m_chapterUnlockPending = isChapterUnlockPending;
                 m_chapterUnlockNumber = chapterToUnlock;
+            }
+            else
+            {
+                m_chapterUnlockRoot.SetActive(false);
+                m_newMissionRoot.SetActive(true);
+                m_activityTitle.text = GameText.Get(STR_TITLE_REC_MISSSION);
+                m_chapterUnlockPending = false;
             }
         }
 
