@@ -105,9 +105,10 @@ public class RecommendedSaleItems : PTRecommendedActivityBase
             }
         }
 
-        // When no item can be bought, the panels are left as they were.
+        // When no item can be bought, the card hides.
         if (m_displayedSaleItem == null)
         {
+            m_ControlledObject.SetActive(false);
             return;
         }
 
