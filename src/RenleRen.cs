@@ -255,7 +255,7 @@ public class RenleRen
 			string strLine = tr.ReadLine();
 			while (strLine != null)
 			{
-				if (strLine[0] != '[')
+				if (strLine.Length > 0 && strLine[0] != '[')
 				{
 					int iEquals = strLine.IndexOf('=');
 
@@ -632,6 +632,8 @@ public class RenleRen
 	private List<String> ParseStringListValue(string m_strValue)
 	{
 		List<String> strList = new List<String>();
+		if (m_strValue.Length == 0)
+			return strList;
 		string[] strArray = m_strValue.Split(c_stringListDelimiterChar);
 		for(int index=0; index<strArray.Length; index++)
 			strList.Add(strArray[index]);
