@@ -31,7 +31,7 @@ public abstract class RewardInstanceData
 
         string name = "LargeRewardSprites/" + smallSprite.name;
         
-        Sprite largeSprite = Resources.Load(name) as Sprite;
+        Sprite largeSprite = Resources.Load<Sprite>(name);
 
         return largeSprite ?? smallSprite;
     }
