@@ -39,7 +39,7 @@ public class RewardScalingTable
         float   levelDelta  = m_scalingPoints[upperIdx].m_level - m_scalingPoints[lowerIdx].m_level;
         float   localLevel  = level - m_scalingPoints[lowerIdx].m_level;
         // Above the last point, progress clamps to 1, which gives the last multiplier.
-        float   progress    = Mathf.Clamp01( localLevel / levelDelta );
+        float   progress    = ( levelDelta == 0f && localLevel == 0f ) ? 1f : Mathf.Clamp01( localLevel / levelDelta );
         float   multiplier  = Mathf.Lerp(m_scalingPoints[lowerIdx].m_multiplier, m_scalingPoints[upperIdx].m_multiplier, progress);
         int     result      = PTMath.RoundToNiceFriendlyInt(input * multiplier);
 
