@@ -540,7 +540,7 @@ public class ScoreData
                 playerData.AddCurrency( m_results.m_hardCurrencyReward, ECurrencyType.Hard );
             }
 
-            m_results.m_softCurrencyAwarded = (int)(m_results.m_softCurrencyReward + m_results.m_softCurrencySalvaged * fPatrolMultiplier );
+            m_results.m_softCurrencyAwarded = (int)(m_results.m_softCurrencyReward + m_results.m_softCurrencySalvaged );
         }
 
         // Process Challenge
