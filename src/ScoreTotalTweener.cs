@@ -156,6 +156,16 @@ public class ScoreTotalTweener : PTTweener
 			
 			}
 
+			else if(oldScale > m_ScoreValue.transform.localScale.magnitude && !m_audioDone)
+			{
+				if( m_audioSrcLoop != null )
+				{
+					PTAudio.GetInstance().StopLoopingSound( m_audioSrcLoop );
+				}
+
+				m_audioDone = true;
+			}
+
 			if( m_ScoreFormat == EScoreFormat.XP )
 			{
 				m_ScoreValue.text = string.Format( GameText.Get("STR_XPVALUE"), displayValue );
