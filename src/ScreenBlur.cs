@@ -126,7 +126,10 @@ public class ScreenBlur : MonoBehaviour
                     if (i == 0)
                     {
                         // Clear target colour and depth
-                        BlurCamera.clearFlags |= CameraClearFlags.Depth|CameraClearFlags.Color;
+                        if (BlurCamera.clearFlags == CameraClearFlags.Depth || BlurCamera.clearFlags == CameraClearFlags.Nothing)
+                        {
+                            BlurCamera.clearFlags = CameraClearFlags.SolidColor;
+                        }
                     }
                     
                     float fSaveAspect = BlurCamera.aspect;

@@ -6,6 +6,7 @@ namespace UnityEngine
 		Skybox = 1,
 		Color = 2,
 		SolidColor = 2,
-		Depth = 3
+		Depth = 3,
+		Nothing = 4
 	}
 }
