@@ -38,7 +38,7 @@ public class ServerRewardSubDialogPanel : MonoBehaviour
 		{
 			// In this mode only the first string is placed, in whichever of the two first slots
 			// can render it, and the other slot is hidden.
-			if(checkCharsAreInFont)
+			if(checkCharsAreInFont && extraStrings.Count > 0)
 			{
 				if(AreCharactersInFont(m_ExtraStrings[0].font, extraStrings[0]))
 				{
