@@ -103,6 +103,7 @@ public class SpawnSequencer : SpawnerBase
     {
         m_bKeyEventFired = true;
         KeyEventManager.GetInstance().GetListenerByID(KeyEventListenerID).MarkUnsubscribe(KeyEventID, m_KeyEventSubscriptionRef, KeyEventListenerID);
+        m_KeyEventSubscriptionRef = String.Empty;
     }
 
     public override bool ProcessSpawning()
