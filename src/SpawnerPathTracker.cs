@@ -79,7 +79,7 @@ public class SpawnerPathTracker
     public Vector3 GetPositionNextWaypointWithCommand(EWPCommand commandToFind)
     {
         System.Collections.Generic.List<SpawnerWaypoint> tmpList = m_Spawner.GetWaypoints();
-        for (int i = m_iFurthestWaypointPassed; i < tmpList.Count; i++)
+        for (int i = Mathf.Max(0, m_iFurthestWaypointPassed); i < tmpList.Count; i++)
         {
             System.Collections.Generic.List<WaypointCommand> tmpWaypCommList = tmpList[i].lWaypointCommand;
             for (int j = 0; j < tmpWaypCommList.Count; j++)
