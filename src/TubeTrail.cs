@@ -204,12 +204,17 @@ public class TubeTrail : MonoBehaviour
     void RebuildMesh()
     {
         UpdateUVs();
+        if (m_mesh != null)
+        {
+            if (Application.isPlaying) Destroy(m_mesh); else DestroyImmediate(m_mesh);
+        }
         Mesh newMesh = new Mesh();
         newMesh.vertices = m_verts.ToArray();
         newMesh.normals = m_normals.ToArray();
         newMesh.triangles = m_tris.ToArray();
         newMesh.uv = m_uvs.ToArray();
         newMesh.name = "runtime_tube";
+        m_mesh = newMesh;
         m_meshFilter.sharedMesh = newMesh;
     }
 
