@@ -180,13 +180,17 @@ public class Turret : MonoBehaviour
 					}
 				}
 
-				// If no shot was possible during the swing the turret goes straight back to Idle
-				// and starts a new pass on the next frame.
+				// If no shot was possible during the swing an enabled turret goes straight back to Idle
+				// and starts a new pass on the next frame; a disabled one recenters.
 				if(m_fTrackingTimer <= 0f)
 				{
 					if(m_bHasFired) 
 					{
 						m_eState = EState.Firing;
+					}
+					else if(!m_bEnabled)
+					{
+						BeginRecentering();
 					}
 					else
 					{
