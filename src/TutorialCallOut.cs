@@ -56,8 +56,6 @@ public class TutorialCallOut : MonoBehaviour
             return;
         }
 
-        s_current = this;
-
         m_intervention = intervention;
 
         GameObject oldTargetObject = m_targetObject;
@@ -87,6 +85,8 @@ public class TutorialCallOut : MonoBehaviour
                 {
                     m_button.onClick.AddListener(this.Close);
                 }
+
+                s_current = this;
 
                 gameObject.SetActive(true);
 
@@ -149,7 +149,7 @@ public class TutorialCallOut : MonoBehaviour
 
         if (m_targetObject != null)
         {
-            m_button = m_targetObject.GetComponent<Button>();
+            if (m_button == null) m_button = m_targetObject.GetComponent<Button>();
             if (m_button != null)
             {
                 if(!m_intervention.DragAndDrop)
