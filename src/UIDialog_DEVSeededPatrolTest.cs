@@ -215,9 +215,10 @@ public class UIDialog_DEVSeededPatrolTest : PTUIDefaultDialog
         }
         else if (m_ePatrolMode == EPatrolMode.PeriodicChallenge)
         {
-            // This request is asynchronous, but the front end is exited and the dialog closed
-            // straight away, without waiting for the reply.
+            // This request is asynchronous; the front end is exited and the dialog closed
+            // once the reply arrives and the challenge has begun.
             GetPCStateForSpecificDateAndThenStart(periodicChallengeID, seed);
+            return;
         }
 
         FrontEnd.GetInstance().ExitFE();
@@ -300,6 +301,7 @@ public class UIDialog_DEVSeededPatrolTest : PTUIDefaultDialog
         if (GameData.GetInstance().IsPeriodicChallengeActive())
         {
             FrontEnd.GetInstance().ExitFE();
+            Close();
         }
     }
 
