@@ -72,12 +72,17 @@ public class UIRewardView : MonoBehaviour {
         // reward's text.
         m_tooltipForLastDisplayedItem = string.Empty;
 
-        // The VIP token and collectable groups are not hidden here, so one of them can stay
-        // visible from an earlier reward.
+        // Every group is hidden first, so nothing stays visible from an earlier reward.
         m_itemGroup.SetActive(false);
         m_currencyGroup.SetActive(false);
         m_consumableGroup.SetActive(false);
 		m_customisationGroup.SetActive(false);
+        if (m_vipTokenGroup != null) {
+            m_vipTokenGroup.SetActive(false);
+        }
+        if (m_collectableGroup != null) {
+            m_collectableGroup.SetActive(false);
+        }
         if (m_mysteryGroup != null) {
             m_mysteryGroup.SetActive(false);
         }
