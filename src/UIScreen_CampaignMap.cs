@@ -445,6 +445,10 @@ public class UIScreen_CampaignMap : UIScreenBase_Map
 			{
 				m_inputState.CheckForTapOnMapCollider();
 			}
+			else
+			{
+				m_inputState.missionModelTapped = null;
+			}
 		}
 
 		// update dragging of map
