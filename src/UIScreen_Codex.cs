@@ -76,8 +76,8 @@ public class UIScreen_Codex : UIScreenBase_Map {
         m_progressText.text = string.Format( GameText.Get( "STR_PROGRESS_X_OF_Y" ), progress, total );
 
         // pressing first entry in the list for aesthetics
-        Transform firstChild = m_codexEntryParent.gameObject.transform.GetChild(1); // 0 is TemplateObject
-        // GetChild(1) throws when no entry is unlocked, so this null check never guards that case.
+        Transform firstChild = m_codexEntryParent.gameObject.transform.childCount > 1 ? m_codexEntryParent.gameObject.transform.GetChild(1) : null; // 0 is TemplateObject
+        // firstChild is null when no entry is unlocked, so this null check guards that case.
         if( firstChild != null )
         {
             GameObject firstChildObject = firstChild.gameObject;
