@@ -16,7 +16,7 @@ public class UIScreen_GameServices : UIFrontEndScreen
     public void LoginCallback(bool bSuccess, bool isFirstLogin)
     {
         // Only the first login is rewarded; the flag is saved so the reward is granted once.
-        if (GameData.GetInstance().GetSettings().FacebookLoginRewarded == false)
+        if (bSuccess && GameData.GetInstance().GetSettings().FacebookLoginRewarded == false)
         {
             // Hard value wins if above zero, otherwise the S value is used, but it is always
             // granted as hard currency.
