@@ -114,8 +114,8 @@ public class UIScreen_Multiplayer_SelectOpponent : UIFrontEndScreen
 	private DrateLinMeshPro m_overrideChallengeName = null;
 
 	/// <summary>
-	/// Set on every BeginEnter so the static list callback can reach the live screen; it is never
-	/// cleared here, so it can point at a screen that has left.
+	/// Set on every BeginEnter so the static list callback can reach the live screen; it is
+	/// cleared on BeginExit, so it never points at a screen that has left.
 	/// </summary>
 	private static UIScreen_Multiplayer_SelectOpponent s_instance = null;
 
@@ -277,6 +277,11 @@ public class UIScreen_Multiplayer_SelectOpponent : UIFrontEndScreen
 	public override void BeginExit(PTUIScreenActivate eScreenActivate)
 	{
 		base.BeginExit(eScreenActivate);
+
+		if (s_instance == this)
+		{
+			s_instance = null;
+		}
 
 		FreezeKnightSelection(true);
 
