@@ -287,7 +287,7 @@ public class UIScreen_OpenSalvage : UIScreen
 
         ClearList();
 
-        m_crateSceneRoot.SetActive(true);
+        m_crateSceneRoot.SetActive(false);
     }
 
     //This function handles the states inside the crate-scene, which only runs when this screen is 'activated'
