@@ -88,6 +88,7 @@ public class UIScreen_ResultsScreen : UIScreen
 			// results screen
 			m_patrolMedalPanel.SetActive(true);
 			m_missionMedalPanel.SetActive(false);
+			m_specialMedalPanel.SetActive(false);
 			m_achievedPatrolRank = m_results.m_patrolRank;
 			m_title.text = GameText.Get("STR_PATROL_COMPLETED");
 			m_missionXPlabel.text = GameText.Get("STR_PATROL_XP_EARNED");
