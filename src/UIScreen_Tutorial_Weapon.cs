@@ -166,7 +166,7 @@ public class UIScreen_Tutorial_Weapon : UIScreen
 
         if (m_AnimationActive == true && m_animCurrentlyActive == true && UseTvosRemoteSetup == false)
 		{
-			if (m_use3DTouchAlternatives == false || (UsePressureGridAnims == false || UseMouseAnims == false))
+			if (m_use3DTouchAlternatives == false || UsePressureGridAnims == false)
 			{
 				if( m_Anim != null )
 				{
