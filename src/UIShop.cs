@@ -522,6 +522,10 @@ public class UIShopPackPanel : UIShopPanel
 		// revives.
 		if (m_IAPItem.Revives > 0 && m_IAPItem.StoreConnectID != "W40kFreeBlade_Blessings_Pack")
 		{
+			if (m_revivesPanel != null)
+			{
+				m_revivesPanel.SetActive(true);
+			}
 			if ( m_revives != null )
 			{
 				m_revives.text = string.Format( GameText.Get("STR_SHOP_PACK_REVIVES"), item.Revives );
