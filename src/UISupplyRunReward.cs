@@ -91,12 +91,14 @@ public class UISupplyRunReward : MonoBehaviour
         // with centred text.
         if (displayMode == Mode.ShowRarity)
         {
-            m_rewardView.transform.SetAsLastSibling();
+            if (m_rewardView != null)
+                m_rewardView.transform.SetAsLastSibling();
             m_text.alignment = TMPro.TextAlignmentOptions.Left;
         }
         else
         {
-            m_rewardView.transform.SetAsFirstSibling();
+            if (m_rewardView != null)
+                m_rewardView.transform.SetAsFirstSibling();
             m_text.alignment = TMPro.TextAlignmentOptions.Center;
         }
     }
