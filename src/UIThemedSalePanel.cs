@@ -27,8 +27,8 @@ public class UIThemedSalePanel : MonoBehaviour
     protected IAPSale m_iapSale;
     private System.DateTime m_saleEndTime = System.DateTime.MinValue;
     /// <summary>
-    /// Starts true, so Update runs the timer even if SetUp was never called; m_saleTimer must then
-    /// be assigned.
+    /// Starts true, so Update runs the timer even if SetUp was never called, as long as
+    /// m_saleTimer is assigned.
     /// </summary>
     private bool m_updateTimer = true;
     private int m_lastTimerSeconds = int.MinValue;
@@ -96,7 +96,7 @@ public class UIThemedSalePanel : MonoBehaviour
 
     protected virtual void Update()
     {
-        if (m_updateTimer)
+        if (m_updateTimer && m_saleTimer != null)
         {
             UpdateSaleTimerString();
         }
