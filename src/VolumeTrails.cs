@@ -55,6 +55,7 @@ public class VolumeTrails : MonoBehaviour
 	{
 		if (this.isPlaying)
 		{
+			bool anyRunning = false;
 			for(int i = 0; i < m_trails.Length; ++i)
 			{	
 				// The delay timer only advances in the off branch. Each trail stays off until its
@@ -80,7 +81,7 @@ public class VolumeTrails : MonoBehaviour
 					//update the timers
 					m_trailExpandTimers[i] += Time.deltaTime;
 				
-					isPlaying = (m_trailExpandTimers[i] < m_animationTime) ? true : false;
+					anyRunning |= (m_trailExpandTimers[i] < m_animationTime) ? true : false;
 				}
 				else
 				{
@@ -89,8 +90,10 @@ public class VolumeTrails : MonoBehaviour
 					m_trails[i].GetComponent<Renderer>().material.SetVector("_CentrePos", this.transform.position );
 					
 					m_trailDelayTimers[i] += Time.deltaTime;
+					anyRunning |= (m_trailExpandTimers[i] < m_animationTime) ? true : false;
 				}
 			}
+			isPlaying = anyRunning;
 		}
 	}
 }
