@@ -700,7 +700,11 @@ public class WargearDatabase : ScriptableObject
 				return entry.gradient;
 			}
 		}
-		// If we can't find one, return the first colour gradient as a default.
+		// A palette colour that isn't cached yet returns null so that it can be built.
+		if (GetWargearColor(usage, col) != null) {
+			return null;
+		}
+		// Otherwise, return the first colour gradient as a default.
 		List<WargearColor> srcList = GetPalette(usage);
 		for( int lp = 0; lp < srcList.Count; lp++ ) {
 			// Return the first colour soon as we find one that's loaded.
