@@ -90,6 +90,10 @@ public class WargearManager : MonoBehaviour
             Material wgdbItemSlotMtl = slotMats[(int)slot];
             if (wgdbItemSlotMtl != null)
             {
+                if (m_slotState[i].m_instancedMtl != null)
+                {
+                    Destroy(m_slotState[i].m_instancedMtl);
+                }
                 m_slotState[i].m_instancedMtl = new Material(wgdbItemSlotMtl);
 
                 Texture2D initialTexture = m_texturer.GetTextureForSlot(slot);
