@@ -321,13 +321,12 @@ public class WargearTexturer
 
 			// Bump map
 			Texture2D normal_tex = GetTextureFromCache(itemData.m_NormalMapFileName);
-			// Normal and damage maps go on the ImperialKnight slot material whatever mesh the
-			// knight uses.
-			WargearDatabase.GetInstance().GetItemSlotMaterials(KnightModel.MeshType.ImperialKnight)[(int)wargearSlotState.m_slot].SetTexture("_BumpMap", normal_tex);
+			// Normal and damage maps go on the slot material for the mesh the knight uses.
+			WargearDatabase.GetInstance().GetItemSlotMaterials(knightState.KnightMesh)[(int)wargearSlotState.m_slot].SetTexture("_BumpMap", normal_tex);
 
 			// Damage Map
 			Texture2D damage_tex = GetTextureFromCache(itemData.m_DamageMapFileName);
-			WargearDatabase.GetInstance().GetItemSlotMaterials(KnightModel.MeshType.ImperialKnight)[(int)wargearSlotState.m_slot].SetTexture("_Damage", damage_tex);
+			WargearDatabase.GetInstance().GetItemSlotMaterials(knightState.KnightMesh)[(int)wargearSlotState.m_slot].SetTexture("_Damage", damage_tex);
 		}
 	}
 
