@@ -232,9 +232,9 @@ public class WeaponItemGenerator
 				// bValid is written on the shared template objects and read by the second pass
 				// below. Templates for other slots are marked invalid.
 				weaponItemGeneratorTemplate.bValid = (iLevel >= weaponItemGeneratorTemplate.iMinLevel && ItemGenerator.QualityInString(eQuality, weaponItemGeneratorTemplate.strAllowedQualities));
-				// This list ignores level and quality. A subtype can be rolled whose templates are
-				// all invalid, and the call then returns null without trying another subtype.
-				if (!list.Contains(weaponItemGeneratorTemplate.subType) && (subType == ItemSubType.None || weaponItemGeneratorTemplate.subType == subType))
+				// Only subtypes with at least one template valid for this level and quality are
+				// listed, so a rolled subtype always has a template to pick.
+				if (weaponItemGeneratorTemplate.bValid && !list.Contains(weaponItemGeneratorTemplate.subType) && (subType == ItemSubType.None || weaponItemGeneratorTemplate.subType == subType))
 				{
 					list.Add(weaponItemGeneratorTemplate.subType);
 				}
