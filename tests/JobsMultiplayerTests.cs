@@ -114,6 +114,25 @@ public class JobsMultiplayerTests : IDisposable
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
 	}
 
+	/// <summary>
+	/// Tapping the opponent's knight asks the back end for the knight's profile; offline, its session with the server
+	/// was never made, so no profile comes and the player stays on the opponent screen.
+	/// </summary>
+	[Fact]
+	public void TappingTheOpponentsKnightWhileTheBackEndIsOffStaysOnTheOpponentScreen()
+	{
+		HomeWithServerAnswers();
+		List<string> errors = GameStart.LoggedErrors();
+		UIScreen_Multiplayer_SelectOpponent screen = SelectOpponentScreen();
+		FrontEnd.GetInstance().GetNPCKnightLiftAnimator().GetComponent<PTAnimationFinishedEvent>().AnimationFinished(2);
+
+		screen.OnTapOnOpponentKnight();
+		EngineLoop.Run(30);
+
+		Assert.True(GameStart.IsActive("Multiplayer_SelectOpponent"));
+		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
+
 	[Fact]
 	public void SecondMatchPicksItsChallengeAtRandomAmongTheEventsGameplays()
 	{
