@@ -133,6 +133,36 @@ public class GameplayTests
 		Assert.Equal(EObjectiveState.Failure, unfinished.GetState());
 	}
 
+	/// <summary>
+	/// A blast of radius 10 that falls off over its outer fifth: full damage out to 8, half at 9.
+	/// </summary>
+	[Fact]
+	public void BlastDealsFullDamageInsideItsFalloffAndLessBeyond()
+	{
+		ResetLevel();
+		AttackableObject near = AddUnit("Near");
+		AttackableObject middle = AddUnit("Middle");
+		AttackableObject edge = AddUnit("Edge");
+		// Distances are measured to each unit's body centre, half its height above its pivot.
+		near.transform.position = new Vector3(2.0f, -0.5f * near.ApproxHeight, 0.0f);
+		middle.transform.position = new Vector3(4.0f, -0.5f * middle.ApproxHeight, 0.0f);
+		edge.transform.position = new Vector3(9.0f, -0.5f * edge.ApproxHeight, 0.0f);
+		EngineLoop.Step();
+		float fHP = near.GetHP();
+
+		AttackInfo blast = EnemyShot(fHP * 0.2f);
+		blast.DamageType = AttackDamageType.AOE;
+		blast.AoEPercentage = 1.0f;
+		blast.BlastRadius = 10.0f;
+		blast.FalloffPercentage = 0.2f;
+		AttackableObjectManager.ApplyDamage(blast, null);
+
+		float fFullDamage = fHP - near.GetHP();
+		Assert.True(fFullDamage > 0.0f);
+		Assert.Equal(fFullDamage, fHP - middle.GetHP(), 3);
+		Assert.Equal(fFullDamage * 0.5f, fHP - edge.GetHP(), 3);
+	}
+
 	[Fact]
 	public void ObjectiveWaitsIdleForItsStartEvent()
 	{
