@@ -279,11 +279,16 @@ public class Inventory
 	}
 
 	/// <summary>
-	/// Opens the crate: the item it holds replaces it in the inventory and is returned.
+	/// Opens the crate: the item it holds replaces it in the inventory and is returned. A crate
+	/// that makes no item (a named crate with an unknown ID) stays, and null is returned.
 	/// </summary>
 	public InventoryItem CreateItemFromCrate(InventoryItem crate)
 	{
 		InventoryItem item = GameData.GetInstance().GetItemGenerator().GenerateItemFromCrate(crate);
+		if (item == null)
+		{
+			return null;
+		}
 		int index = m_items.IndexOf(crate);
 		if (index >= 0)
 		{
