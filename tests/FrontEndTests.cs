@@ -14,7 +14,7 @@ using Xunit;
 /// The front end's screens and their parts (issue 9), driven as the game drives them: every front
 /// end screen that ScreenGroups registers, entered by name in the front end that the start's scene
 /// table builds (those that show what the game's server sent, on its answers); the daily reward that DailyRewards offers over Home, claimed
-/// a day after another; each VIP benefit's details; the wargear item comparison; and the knight's name entry.
+/// a day after another, and a claim that fails leaves the day to claim; each VIP benefit's details; the wargear item comparison; and the knight's name entry.
 /// </summary>
 [Collection("Engine")]
 public class FrontEndTests : IDisposable
@@ -219,6 +219,28 @@ public class FrontEndTests : IDisposable
 		ClaimDailyReward("2", () => player.GetCurrency(ECurrencyType.Soft) == 150);
 		Assert.Equal(2, player.DR_GetLastRewardIndex_Reg());
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
+
+	[Fact]
+	public void ADailyRewardClaimThatFailsLeavesTheDayToClaim()
+	{
+		GameData game = GameStart.NewGame();
+		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
+		game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
+		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
+		game.GetPlayerData().SetDoneNameEntry();
+		GameDataPlayer player = game.GetPlayerData();
+		GameStart.FrontEnd();
+
+		// Day 1 is offered; the claim call answers with a failure.
+		Assert.True(EngineLoop.RunUntil(() => GameStart.IsActive("Home") && PTUIDialogManager.GetActiveDialog() is UIDialog_DailyRewards, 300));
+		typeof(PTDailyRewardsManager).GetField("DEV_ServerSuccessOfflineRewards", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(DailyRewards.GetInstance(), false);
+		GameStart.Click(PTUIDialogManager.GetActiveDialog(), "ClaimButton");
+		Assert.True(EngineLoop.RunUntil(() => !GameStart.GetField<bool>(DailyRewards.GetInstance(), "m_waitingForClaimResponse"), 300));
+
+		// No reward was given, so the day is not counted as claimed.
+		Assert.Equal(0, player.GetCurrency(ECurrencyType.ValourMedal));
+		Assert.Equal(-1, player.DR_GetLastRewardIndex_Reg());
 	}
 
 	/// <summary>The daily reward dialog that DailyRewards opens over Home, claimed, its reward opened on the salvage screen and back Home.</summary>
