@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The multiplayer event's jobs as a player meets them, from Home of the start's front end with the server's replies
-/// handed to the game's own handlers: opponents shown and one chosen, Deploy into the first match's level, the
+/// handed to the game's own handlers: opponents shown and one chosen (one whose knight the game cannot read comes without it), Deploy into the first match's level, the
 /// match against the opponent's knight to its results, a later match's challenge picked at random; and the token
 /// collections: the event's token count on EventDetails and the Styrix collection's dialog.
 /// </summary>
@@ -83,6 +83,31 @@ public class JobsMultiplayerTests : IDisposable
 		Assert.Equal("V1_Tutorial", game.GetSelectedChallenge().GetID());
 		Assert.Equal("RS - V1_Tutorial", UnityEngine.Object.FindObjectOfType<GameplayRoot>().gameObject.scene.name);
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
+	}
+
+	[Fact]
+	public void AnOpponentWhoseKnightHasAnUnknownModelComesWithoutHisKnightAndTheRestAreListed()
+	{
+		GameData game = GameStart.NewGame();
+		Dictionary<string, object> answer = (Dictionary<string, object>)FrontEndTests.ServerAnswers()["GetMultiplayerOpponentList"];
+		List<object> opponents = (List<object>)((Dictionary<string, object>)answer["scriptData"])["OpponentList"];
+		string knight = game.GetMainKnightState().SerialiseAsBase64EncodedXML();
+		foreach (Dictionary<string, object> opponent in opponents)
+		{
+			opponent["knightState"] = knight;
+		}
+		// The first opponent's knight model is one this game does not know.
+		string xml = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(knight));
+		Assert.Contains("knightModelMesh=\"ImperialKnight\"", xml);
+		((Dictionary<string, object>)opponents[0])["knightState"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(xml.Replace("knightModelMesh=\"ImperialKnight\"", "knightModelMesh=\"Unknown\"")));
+
+		List<MultiplayerOpponentData> received = null;
+		GSManager.Init(null, null, null, null, null, null);
+		FrontEndTests.Answer("OnMultiplayerOppenentListReceived", "m_onMultiplayerOpponentListReceived", answer, (Action<List<MultiplayerOpponentData>>)(list => received = list));
+
+		Assert.Equal(new[] { "Bors", "Kay", "Lamorak" }, received.Select(opponent => opponent.GSPlayerID));
+		Assert.Null(received[0].GetOpponentKnightState());
+		Assert.NotNull(received[1].GetOpponentKnightState());
 	}
 
 	[Fact]
