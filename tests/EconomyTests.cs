@@ -239,6 +239,20 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void AContainerSavedWithNoResourcesAndCachedFromTheServerLoadsAndTheGameStarts()
+	{
+		string saved = PTFile.GetSavePath("EmptyCodexData.xml");
+		new PTXmlResourceContainer().Save(saved);
+		ServerFileLocalCacheManager.Create();
+		ServerFileLocalCacheManager.P_cInstance.SaveFileToLocalCache("CodexData", new MemoryStream(File.ReadAllBytes(saved)));
+
+		GameStart.NewGame();
+
+		// The data loaded on past the cached container.
+		Assert.NotNull(AdvertisingData.Get());
+	}
+
+	[Fact]
 	public void DailyRewardListGivesTodaysRewardAndWrapsAroundItsCycle()
 	{
 		List<PTDailyRewardsList.DailyRewardInfo> rewards = new List<PTDailyRewardsList.DailyRewardInfo>
