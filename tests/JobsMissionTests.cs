@@ -201,6 +201,27 @@ public class JobsMissionTests : IDisposable
 	}
 
 	[Fact]
+	public void WonProgressQuestNotYetCollectedIsStillThereCompletedAfterSaveAndLoad()
+	{
+		GameData game = StartNewGame("FD01", "RS01");
+		StartMission(game, "RS02");
+		EngineLoop.Step();
+		QuestSlot progress = game.GetQuestSystem().GetQuestSlots().Find(slot => slot.GetQuestSlotType() == EQuestSlot.Progress);
+		ScoreData.GetInstance().OnLevelEnded(true);
+		EngineLoop.Step();
+		Assert.True(progress.IsCompleted());
+
+		// The player leaves before collecting and comes back: the quest's mission is unlocked and playable.
+		game.SaveGameNow();
+		EngineLoop.Step();
+		game.LoadGame();
+		EngineLoop.Step();
+
+		Assert.Equal("Q_PROGRESS_RS02", progress.GetQuest().GetQuestDefID());
+		Assert.True(progress.IsCompleted());
+	}
+
+	[Fact]
 	public void KillQuestCountsOnlyKillsOfItsFactionUntilItsTarget()
 	{
 		GameData game = StartNewGame("FD01", "RS01");
