@@ -198,19 +198,17 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void TodaysDailyRewardIsClaimedOnHomeAndADayLaterTheNext()
 	{
-		GameData game = GameStart.NewGame();
-		// Daily rewards open with the campaign's second mission.
-		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
-		game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
-		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
-		game.GetPlayerData().SetDoneNameEntry();
+		GameData game = NewDailyRewardsPlayer();
 		GameDataPlayer player = game.GetPlayerData();
 		List<string> errors = GameStart.LoggedErrors();
 		GameStart.FrontEnd();
 
 		// Day 1: valour medals; day 2: the patrol reward's 150 ore.
-		ClaimDailyReward("1", () => player.GetCurrency(ECurrencyType.ValourMedal) == 5);
+		GameObject crateScene = GameStart.GetField<GameObject>(UIScreen_OpenSalvage.GetInstance(), "m_crateSceneRoot");
+		ClaimDailyReward("1", () => player.GetCurrency(ECurrencyType.ValourMedal) == 5 && crateScene.activeSelf);
 		Assert.Equal(1, player.DR_GetLastRewardIndex_Reg());
+		// The salvage screen, left for Home, put its 3D crate scene away.
+		Assert.False(crateScene.activeSelf);
 		// A day later the player comes back to Home.
 		DailyRewards.GetInstance().DEV_AdditionalHours = 24;
 		UIActions.GetInstance().GoToScreen("Quests");
@@ -224,11 +222,7 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void ADailyRewardClaimThatFailsLeavesTheDayToClaim()
 	{
-		GameData game = GameStart.NewGame();
-		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
-		game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
-		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
-		game.GetPlayerData().SetDoneNameEntry();
+		GameData game = NewDailyRewardsPlayer();
 		GameDataPlayer player = game.GetPlayerData();
 		GameStart.FrontEnd();
 
@@ -241,6 +235,17 @@ public class FrontEndTests : IDisposable
 		// No reward was given, so the day is not counted as claimed.
 		Assert.Equal(0, player.GetCurrency(ECurrencyType.ValourMedal));
 		Assert.Equal(-1, player.DR_GetLastRewardIndex_Reg());
+	}
+
+	/// <summary>A new game past the campaign's second mission, with which daily rewards open.</summary>
+	private static GameData NewDailyRewardsPlayer()
+	{
+		GameData game = GameStart.NewGame();
+		game.GetLevelByID("FD01").GetChallenge("Story").UpdateHighScore(1, 1);
+		game.GetLevelByID("RS01").GetChallenge("Story").UpdateHighScore(1, 1);
+		GameDataUnlocking.UpdateChapterAndLevelUnlocking();
+		game.GetPlayerData().SetDoneNameEntry();
+		return game;
 	}
 
 	/// <summary>The daily reward dialog that DailyRewards opens over Home, claimed, its reward opened on the salvage screen and back Home.</summary>
