@@ -513,7 +513,7 @@ public class UIShopPackPanel : UIShopPanel
 
 		if (m_liveryIcon != null)
 		{
-			bool isLiveryPack = m_IAPItem.Unlocks.Find( (unlock) => unlock.IsLivery ) != null;
+			bool isLiveryPack = m_IAPItem.Unlocks != null && m_IAPItem.Unlocks.Find( (unlock) => unlock.IsLivery ) != null;
 
 			m_liveryIcon.SetActive(isLiveryPack);
 		}
