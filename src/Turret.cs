@@ -14,7 +14,7 @@ public class Turret : MonoBehaviour
 		Recentering
 	}
 	
-	public float XRotMin = 20f;
+	public float XRotMin = -20f;
 	public float XRotMax = 20f;
 	
 	public float YRotMin = -180f;
