@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The start of issue 10: the game from its first scene (the host's scene table) to the ends of its boot, with
+/// The start: the game from its first scene (the host's scene table) to the ends of its boot, with
 /// the player's data loaded from the save: a fresh save goes to the prologue's level, a save whose prologue is done
 /// to the front end's Home screen, or to name entry while the knight has no name.
 /// </summary>

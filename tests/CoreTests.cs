@@ -5,7 +5,7 @@ using DeltaDNA;
 using Xunit;
 
 /// <summary>
-/// The core classes of issue 5: text, tuning values, XML reading and analytics.
+/// The core classes: text, tuning values, XML reading and analytics.
 /// </summary>
 [Collection("Engine")]
 public class CoreTests

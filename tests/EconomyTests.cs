@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The player's data and the economy of issue 7: currencies, wargear, campaign unlocking, the save
+/// The player's data and the economy: currencies, wargear, campaign unlocking, the save
 /// game, the server settings and the daily rewards list, through GameData as the game joins them.
 /// </summary>
 [Collection("Engine")]

@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The front end's screens and their parts (issue 9), driven as the game drives them: every front
+/// The front end's screens and their parts, driven as the game drives them: every front
 /// end screen that ScreenGroups registers, entered by name in the front end that the start's scene
 /// table builds (those that show what the game's server sent, on its answers); the daily reward that DailyRewards offers over Home, claimed
 /// a day after another, and a claim that fails leaves the day to claim; each VIP benefit's details; the wargear item comparison; and the knight's name entry.

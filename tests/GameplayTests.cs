@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The gameplay classes of issue 8: attackable units, key events, objectives, level actions, the
+/// The gameplay classes: attackable units, key events, objectives, level actions, the
 /// camera manager and patrols.
 /// </summary>
 [Collection("Engine")]

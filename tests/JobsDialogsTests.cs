@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Dialogs as the scene table sets them (issue 21): their words, and the buttons they show answered through their
+/// Dialogs as the scene table sets them: their words, and the buttons they show answered through their
 /// own clicks.
 /// </summary>
 [Collection("Engine")]

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The jobs of the app's services and tools (issue 15), in the scenes of the start's scene table:
+/// The jobs of the app's services and tools, in the scenes of the start's scene table:
 /// game services on an offline phone that is never signed in, the pause while an ad has the
 /// screen, the reminders set when the player leaves the app, the cloud save check, the rating
 /// prompt, the graphics options, the codex that a quest sends the player to, and the dev tools.

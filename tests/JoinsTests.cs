@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The joins of issue 4: names that data, callers and declarations now share.
+/// The joins: names that data, callers and declarations now share.
 /// </summary>
 [Collection("Engine")]
 public class JoinsTests : IDisposable

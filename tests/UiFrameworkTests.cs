@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The UI framework of issue 6, driven as the game drives it: screen groups loaded as scenes,
+/// The UI framework, driven as the game drives it: screen groups loaded as scenes,
 /// PTUIScreenManager moving between screens by name, PTUIDialogManager showing dialog definitions,
 /// PTUINotificationManager showing notices, and PTInterventionSystem starting and ending
 /// interventions at screen changes.
