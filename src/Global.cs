@@ -101,7 +101,7 @@ public class Global : MonoBehaviour
 			DDNACampaignManager.GetInstance().OnResumeApp();
 			IAPSaleManager.GetInstance().RefreshLoadedSales();
 
-			// GUR-4274: Audio Issues. This is a temporary fix for the issue where
+			// This is a temporary fix for the issue where
 			// certain devices take quite a while (up to 30 seconds) to restore external
 			// audio after returning from a suspended state.
 			if (ExternalAudioHandler.Active)

@@ -141,14 +141,14 @@ public class PTLanguages
 		// Turns the enum name into a culture name, for example de_DE to de-DE.
 		string cultureString = s_supportedLanguages[s_currentSupportedLanguageIndex].ToString().Replace('_', '-');
 
-		// GBT-6799 Locale set to turkish breaks string.Format for decimal places.
+		// Locale set to turkish breaks string.Format for decimal places.
 		if (cultureString == "tr-TR")
 		{
 			// The Turkish culture is swapped for Italian for number formatting.
 			cultureString = "it-IT";
 		}
 
-		// GBT-7300 Localisation for English United States
+		// Localisation for English United States
 		string region = GetDeviceCountryString();
 		// GetDeviceCountryString always returns "GB" here, so this branch never runs.
 		if (region == "US")

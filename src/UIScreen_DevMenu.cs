@@ -284,7 +284,7 @@ public class UIScreen_DevMenu : UIScreen
 			else if(ePerf == EPerformanceLevel.Ultra)
 				ePerf = EPerformanceLevel.Low;
 			
-			// DEIMOS-1464: without explicitly setting this, PerformanceManager.ApplyPerformanceSettings will not do anything
+			// Without explicitly setting this, PerformanceManager.ApplyPerformanceSettings will not do anything
 			PerformanceManager.SetPerformanceLevel(ePerf);
 
 			PerformanceManager.ApplyPerformanceSettings();
@@ -304,7 +304,7 @@ public class UIScreen_DevMenu : UIScreen
 		else
 			eRes = (EUserResolutionLevels)((int)eRes + 1);
 		
-		// DEIMOS-1464: without explicitly setting this, PerformanceManager.ApplyPerformanceSettings will sometimes revert to previous level
+		// Without explicitly setting this, PerformanceManager.ApplyPerformanceSettings will sometimes revert to previous level
 		PerformanceManager.SetOutputResolution(eRes);
 			
 		PerformanceManager.ApplyPerformanceSettings();

@@ -549,8 +549,6 @@ public class UIScreen_Multiplayer_SelectOpponent : UIFrontEndScreen
 		// Nothing is recorded or fetched once gameplay has started.
 		if (!Global.IsInGame())
 		{
-			//Catch case on AB-2320, just in case we can detect at least what happens
-
 			PTDeltaDNATransaction currencyPurchase = null;
 
 			// Only a video rescan is counted toward the video rescan limit; a gold rescan leaves
