@@ -30,18 +30,18 @@ public class UINotification : PTUINotification
 		if (m_rectTransform != null)
 		{
 			float a = 1f;
-			if (m_timer < 0.35f)
+			if (m_timer < k_animDuration)
 			{
-				a = m_timer / 0.35f;
+				a = m_timer / k_animDuration;
 			}
 			// Checked after the fade-in, so this wins when m_duration is under 0.7 s. Example:
 			// with a duration of 0.5 and a timer of 0.2, a = 0.3/0.35.
-			if (m_timer > m_duration - 0.35f)
+			if (m_timer > m_duration - k_animDuration)
 			{
-				a = (m_duration - m_timer) / 0.35f;
+				a = (m_duration - m_timer) / k_animDuration;
 			}
 			Vector3 anchoredPos = m_anchoredPos;
-			anchoredPos.y += (1f - PTMath.EaseIn(a)) * 300f;
+			anchoredPos.y += (1f - PTMath.EaseIn(a)) * k_scrollYOffset;
 			m_rectTransform.anchoredPosition = anchoredPos;
 		}
 	}
