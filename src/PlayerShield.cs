@@ -168,8 +168,7 @@ public class PlayerShield : AttackableObject
 		for (int num = count - 1; num >= 0; num--)
 		{
 			m_BlockTaps[num].m_fAge += deltaTime;
-			// Expiry must equal k_fBlockTapValidTime.
-			if (m_BlockTaps[num].m_fAge >= 8f)
+			if (m_BlockTaps[num].m_fAge >= k_fBlockTapValidTime)
 			{
 				m_BlockTaps.RemoveAt(num);
 			}
