@@ -453,7 +453,7 @@ public class MeleePlayer : MeleeAnimator
 		{
 			// After three counted misses the tutorial is rebuilt. Any existing copy is aborted and
 			// destroyed first, so only one exists.
-			if (this.m_tapMissCount >= 3)
+			if (this.m_tapMissCount >= k_missCountBeforeShowingMeleeInteractionTutorial)
 			{
 				if (null != this.m_meleeInteractionTutorial)
 				{
