@@ -60,9 +60,9 @@ public class ProbeTweaker: MonoBehaviour
                 SphericalHarmonicsL2 p = LightmapSettings.lightProbes.bakedProbes[i];
                 for(int l = 0; l < 3; ++l)
                 {
-                    for(int c = 0; c < 9; ++c)
+                    for(int c = 0; c < k_coeffsPerComponent; ++c)
                     {
-                        m_sourceProbeSnapshot[i * k_coeffsPerProbe + l * 9 + c] = p[l, c];
+                        m_sourceProbeSnapshot[i * k_coeffsPerProbe + l * k_coeffsPerComponent + c] = p[l, c];
                     }
                 }
             }
@@ -104,12 +104,12 @@ public class ProbeTweaker: MonoBehaviour
                     if(l == 1) tint = m_tint.g;
                     if(l == 2) tint = m_tint.b;
 
-                    for(int c = 0; c < 9; ++c)
+                    for(int c = 0; c < k_coeffsPerComponent; ++c)
                     {
                         // With a white tint and intensity 1, each coefficient keeps its baked
                         // value; a tint of (1, 0.5, 0) halves green and removes red from nothing
                         // but blue.
-                        p[l, c] = m_sourceProbeSnapshot[i * k_coeffsPerProbe + l * 9 + c] * tint * m_intensity;
+                        p[l, c] = m_sourceProbeSnapshot[i * k_coeffsPerProbe + l * k_coeffsPerComponent + c] * tint * m_intensity;
                     }
 
                     float sky = 0.0f;
