@@ -200,7 +200,7 @@ public class BehaviourHandlerWaypointTiltMovement : BehaviourHandlerWaypointMove
 	{
 		if(m_forkTransform == null)
 			return;
-		float forkRot = -Mathf.Max(Mathf.Min(m_turnAmount * 0.8f, c_forkMaxRotationY), -20.0f );
+		float forkRot = -Mathf.Max(Mathf.Min(m_turnAmount * 0.8f, c_forkMaxRotationY), -c_forkMaxRotationY );
 		float forkMaxInd = Mathf.Min(c_forkMaxRotationY-Mathf.Abs(forkRot),m_additionalForkRotation.y);
 		m_forkTransform.rotation = m_zRotationTransform.rotation * Quaternion.Euler(new Vector3(0,forkRot,0)) * Quaternion.Euler(new Vector3(0, forkMaxInd,0));
 	}
@@ -228,7 +228,7 @@ public class BehaviourHandlerWaypointTiltMovement : BehaviourHandlerWaypointMove
 
 		float dir = -AngleDir(transform.forward, (newSample.vPos - transform.position).normalized, Vector3.up);
 
-		float turn = Mathf.Max ( Mathf.Min(m_diffSteerDirMoveDir * dir * m_tiltFactor * BaseSpeed * m_CurrentSpeedMultiplier, c_maxTilt), -30.0f);
+		float turn = Mathf.Max ( Mathf.Min(m_diffSteerDirMoveDir * dir * m_tiltFactor * BaseSpeed * m_CurrentSpeedMultiplier, c_maxTilt), -c_maxTilt);
 		m_turnAmount = Mathf.Lerp(m_turnAmount, turn, 0.2f);
 
 		if(!m_enableWheelie)
