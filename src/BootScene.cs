@@ -67,7 +67,7 @@ public class BootScene : MonoBehaviour
 
 		GameText.Initialise();
 
-		GameObject loadingSpinner = Instantiate(LoadingSpinnerPrefab, LoadingSpinnerPosition.position, Quaternion.identity) as GameObject;
+		GameObject loadingSpinner = Instantiate(LoadingSpinnerPrefab, LoadingSpinnerPosition.position, Quaternion.identity);
 		// The spinner keeps its world position under the anchor; its scale is then reset so the
 		// parent's scale does not distort it.
 		loadingSpinner.transform.SetParent(LoadingSpinnerPosition, true);

@@ -152,7 +152,7 @@ public class Game : MonoBehaviour
 
 			string knightPrefabPath = KnightModel.GetNPCPrefabPath(multiplayerData.GetCurrentOpponent().GetOpponentKnightState().KnightMesh);
 			var knightObject = Resources.Load<GameObject>(knightPrefabPath);
-			var instantiatedKnight = Instantiate(knightObject) as GameObject;
+			var instantiatedKnight = Instantiate(knightObject);
 			instantiatedKnight.name = "[NPCKnight]";
 
 			m_NPCKnight = instantiatedKnight.GetComponent<NPCKnight>();
@@ -268,7 +268,7 @@ public class Game : MonoBehaviour
 		}
 
 		var knightObject = Resources.Load<GameObject>(knightPrefabPath);
-		var instantiatedKnight = Instantiate(knightObject) as GameObject;
+		var instantiatedKnight = Instantiate(knightObject);
 		m_Player = instantiatedKnight.GetComponent<Player>();		
 		instantiatedKnight.name = "[Player]";
 		m_Player.gameObject.SetActive(true);

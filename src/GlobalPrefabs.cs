@@ -65,7 +65,7 @@ public class GlobalPrefabs : MonoBehaviour
         }
         else
         {
-            return GameObject.Instantiate(pf.Prefab, vPos, qRot) as GameObject;
+            return GameObject.Instantiate(pf.Prefab, vPos, qRot);
         }
     }
 

@@ -49,7 +49,7 @@ public class PTPool
     //---------------------------------------------------------------------------------------------
     public void AddInstance(Vector3 vPos)
     {
-        GameObject kInst = (GameObject)GameObject.Instantiate(m_SourcePrefab, vPos, Quaternion.identity);
+        GameObject kInst = GameObject.Instantiate(m_SourcePrefab, vPos, Quaternion.identity);
         // The counter only grows and is reset only by Clear, so names like "X [Inst #0]" stay
         // unique for the life of one pool.
         kInst.name = string.Format("{0} [Inst #{1}]", m_SourcePrefab.name, m_iTotalInstantiated);
@@ -62,7 +62,7 @@ public class PTPool
     //---------------------------------------------------------------------------------------------
     public void AddInstance()
     {
-        GameObject kInst = (GameObject)GameObject.Instantiate(m_SourcePrefab);
+        GameObject kInst = GameObject.Instantiate(m_SourcePrefab);
         kInst.name = string.Format("{0} [Inst #{1}]", m_SourcePrefab.name, m_iTotalInstantiated);
         kInst.transform.SetParent(m_PoolRoot.transform, false);
         kInst.SetActive(false);

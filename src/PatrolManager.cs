@@ -368,7 +368,7 @@ public class PatrolManager : MonoBehaviour
 		GameObject basePrefabsHolder = new GameObject( "[BasePrefabs]" );
 		for (int i = 0; i < m_startSectionPrefabs.Count; i++)
 		{
-			GameObject patrolSectionObj = Instantiate(m_startSectionPrefabs[i]) as GameObject;
+			GameObject patrolSectionObj = Instantiate(m_startSectionPrefabs[i]);
 			patrolSectionObj.transform.parent = basePrefabsHolder.transform;
 			patrolSectionObj.SetActive( false );
 			PatrolSection patrolSection = patrolSectionObj.GetComponent<PatrolSection>();
@@ -381,7 +381,7 @@ public class PatrolManager : MonoBehaviour
 		// All the middle sections.
 		for (int i = 0; i < amountOfMiddleSections; i++)
 		{
-			GameObject patrolSectionObj = Instantiate(m_sectionPrefabs[i]) as GameObject;
+			GameObject patrolSectionObj = Instantiate(m_sectionPrefabs[i]);
 			patrolSectionObj.transform.parent = basePrefabsHolder.transform;
 			patrolSectionObj.SetActive( false );
 			PatrolSection patrolSection = patrolSectionObj.GetComponent<PatrolSection>();
@@ -397,7 +397,7 @@ public class PatrolManager : MonoBehaviour
 			// m_containsGroundMelee qualify, because the knight comes from the end melee spawner.
 			if( ( kDoesSpecialKnightAtEndExist && m_endSectionPrefabs2[ idx ].m_containsGroundMelee ) || ( !kDoesSpecialKnightAtEndExist ) )
 			{
-				GameObject patrolSectionObj = Instantiate( m_endSectionPrefabs2[ idx ].m_moduleObject ) as GameObject;
+				GameObject patrolSectionObj = Instantiate( m_endSectionPrefabs2[ idx ].m_moduleObject );
 				patrolSectionObj.transform.parent = basePrefabsHolder.transform;
 				patrolSectionObj.SetActive( false );
 				PatrolSection patrolSection = patrolSectionObj.GetComponent<PatrolSection>();
@@ -430,7 +430,7 @@ public class PatrolManager : MonoBehaviour
 			if (i == 0)
 			{
 				int randomStartSectionIndex = m_seededRandom.Range(0, m_startSectionPrefabs.Count);
-				GameObject patrolSectionObj = Instantiate(m_startSectionPrefabs[randomStartSectionIndex]) as GameObject;
+				GameObject patrolSectionObj = Instantiate(m_startSectionPrefabs[randomStartSectionIndex]);
 				PatrolSection patrolSection = patrolSectionObj.GetComponent<PatrolSection>();
 				m_patrolSequence.Add(patrolSection);
 				
@@ -440,7 +440,7 @@ public class PatrolManager : MonoBehaviour
 				int randomMiddleSectionIndex = m_seededRandom.Range(0, selectableMiddleSectionsList.Count);
 				
 				// Create the section
-				GameObject patrolSectionObj = Instantiate(selectableMiddleSectionsList[randomMiddleSectionIndex]) as GameObject;
+				GameObject patrolSectionObj = Instantiate(selectableMiddleSectionsList[randomMiddleSectionIndex]);
 				PatrolSection patrolSection = patrolSectionObj.GetComponent<PatrolSection>();
 
 				// Add it to sequence
@@ -455,7 +455,7 @@ public class PatrolManager : MonoBehaviour
 				rndEndSectionIndex = this.m_endModuleIndexFulfillingRequirementToBeUsed[ m_seededRandom.Range( 0, m_endModuleIndexFulfillingRequirementToBeUsed.Count ) ];
 
 				// Create the section
-				GameObject patrolSectionObj = Instantiate( m_endSectionPrefabs2[ rndEndSectionIndex ].m_moduleObject ) as GameObject;
+				GameObject patrolSectionObj = Instantiate( m_endSectionPrefabs2[ rndEndSectionIndex ].m_moduleObject );
 				PatrolSection patrolSection = patrolSectionObj.GetComponent<PatrolSection>();
 
 				// Add it to sequence
