@@ -1470,8 +1470,7 @@ public class GameData
     //--------------------------------------------------
     public int GetChapterIndexByID(string strID)
     {
-        int result = m_chapters.FindIndex(x => { return x.GetID() == strID; });
-        return result;
+        return m_chapters.FindIndex(x => { return x.GetID() == strID; });
     }
 
     public int GetChapterFromLevel(int missionIndex)

@@ -475,8 +475,7 @@ public class KnightState
 			return null;
 		else
 		{
-			WargearColor ret = WargearDatabase.GetInstance().GetWargearColor(WargearColorUsage.Primary ,primary);
-			return ret;
+			return WargearDatabase.GetInstance().GetWargearColor(WargearColorUsage.Primary ,primary);
 		}
 	}
 
@@ -521,8 +520,7 @@ public class KnightState
 		}
 		else
 		{
-			WargearColor ret = WargearDatabase.GetInstance().GetWargearColor(WargearColorUsage.Secondary ,secondary);
-			return ret;
+			return WargearDatabase.GetInstance().GetWargearColor(WargearColorUsage.Secondary ,secondary);
 		}
 	}
 

@@ -58,9 +58,7 @@ public class PTCollectablesManager
 
     public PTCollectableCampaign GetCollectionCampaign(string campaignReference)
     {
-        PTCollectableCampaign flooby = GetCampaignByRef(campaignReference);
-
-        return flooby;
+        return GetCampaignByRef(campaignReference);
     }
 
     public void OnCollectToken(string tokenReference)
