@@ -426,19 +426,19 @@ public class Player : AttackableObject
 		}
 
 		// check for shield block taps
-		HUDThreatIndicator sbhcp = null;
+		HUDThreatIndicator tappedIndicator = null;
 		if( m_ThreatIndicatorTapAllowed )
 		{
 			// No touch position is available here, so a zero position is passed.
-			sbhcp = Game.GetInstance().GetHUD().CheckForShieldBlockTaps( Vector2.zero );
+			tappedIndicator = Game.GetInstance().GetHUD().CheckForShieldBlockTaps( Vector2.zero );
 		}
 
-		if( sbhcp != null && sbhcp.m_IsMelee && OnTapMeleeThreatIndicator != null )
+		if( tappedIndicator != null && tappedIndicator.m_IsMelee && OnTapMeleeThreatIndicator != null )
 		{
 			OnTapMeleeThreatIndicator();
 		}
 
-		if( sbhcp != null && !sbhcp.m_IsMelee )
+		if( tappedIndicator != null && !tappedIndicator.m_IsMelee )
 		{
 			GameData.GetInstance().GetStatTracker().Increment( "ShieldThreatsBlockedTotalCount", 1 );
 
@@ -448,7 +448,7 @@ public class Player : AttackableObject
             }
 		}
 
-		if( IsShootingAllowed() && sbhcp == null )
+		if( IsShootingAllowed() && tappedIndicator == null )
 		{
 			InputController.EngageSecondary_DualTouch();
 		}
@@ -480,14 +480,14 @@ public class Player : AttackableObject
 			}
 
 			// check for shield block taps
-			HUDThreatIndicator sbhcp = null;
+			HUDThreatIndicator tappedIndicator = null;
 			if( m_ThreatIndicatorTapAllowed )
 			{
-				sbhcp = Game.GetInstance().GetHUD().CheckForShieldBlockTaps( rec.touch().position );
+				tappedIndicator = Game.GetInstance().GetHUD().CheckForShieldBlockTaps( rec.touch().position );
 			}
 
 			// A tap that hits a threat indicator is used as a block and does not shoot.
-			if( sbhcp == null )
+			if( tappedIndicator == null )
 			{
 				// press shoot action
 				if( IsShootingAllowed() )
@@ -509,12 +509,12 @@ public class Player : AttackableObject
 				}
 			}
 
-			if( sbhcp != null &&  sbhcp.m_IsMelee && OnTapMeleeThreatIndicator != null )
+			if( tappedIndicator != null &&  tappedIndicator.m_IsMelee && OnTapMeleeThreatIndicator != null )
 			{
 				OnTapMeleeThreatIndicator();
 			}
 
-			if( sbhcp != null && !sbhcp.m_IsMelee )
+			if( tappedIndicator != null && !tappedIndicator.m_IsMelee )
 			{
 				GameData.GetInstance().GetStatTracker().Increment( "ShieldThreatsBlockedTotalCount", 1 );
                 if( OnTapShieldThreatIndicator != null )
