@@ -439,22 +439,23 @@ public class PTMusic : MonoBehaviour
 
     public void EnableLowPassFilter()
     {
+        StartLowPassFilterFade(EnableLowPassFilterFreq());
+    }
+
+    public void DisableLowPassFilter()
+    {
+        StartLowPassFilterFade(DisableLowPassFilterFreq());
+    }
+
+    private void StartLowPassFilterFade(IEnumerator fade)
+    {
         // Any running filter fade is stopped first, so enable and disable never pull against
         // each other.
         if (m_cLowPassFilterCoroutine != null)
         {
             StopCoroutine(m_cLowPassFilterCoroutine);
         }
-        m_cLowPassFilterCoroutine = StartCoroutine(EnableLowPassFilterFreq());
-    }
-
-    public void DisableLowPassFilter()
-    {
-        if (m_cLowPassFilterCoroutine != null)
-        {
-            StopCoroutine(m_cLowPassFilterCoroutine);
-        }
-        m_cLowPassFilterCoroutine = StartCoroutine(DisableLowPassFilterFreq());
+        m_cLowPassFilterCoroutine = StartCoroutine(fade);
     }
 
     private IEnumerator EnableLowPassFilterFreq()

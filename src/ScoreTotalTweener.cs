@@ -139,30 +139,19 @@ public class ScoreTotalTweener : PTTweener
 			
 			m_ScoreValue.transform.localScale = m_vOriginalScoreValueScale * scale;
 
-			if(m_audioID != string.Empty)
-			{
-				// Once the scale starts to shrink past the peak of the pop, the loop stops and the
-				// end sound plays once.
-				if(oldScale > m_ScoreValue.transform.localScale.magnitude && !m_audioDone)
-				{
-					if( m_audioSrcLoop != null )
-					{
-						PTAudio.GetInstance().StopLoopingSound( m_audioSrcLoop );
-					}
-					
-					PTAudio.GetInstance().Play2D(m_audioID, 1f);
-					m_audioDone = true;
-				}
-			
-			}
-
-			else if(oldScale > m_ScoreValue.transform.localScale.magnitude && !m_audioDone)
+			// Once the scale starts to shrink past the peak of the pop, the loop stops and the
+			// end sound, if there is one, plays once.
+			if(oldScale > m_ScoreValue.transform.localScale.magnitude && !m_audioDone)
 			{
 				if( m_audioSrcLoop != null )
 				{
 					PTAudio.GetInstance().StopLoopingSound( m_audioSrcLoop );
 				}
-
+				
+				if(m_audioID != string.Empty)
+				{
+					PTAudio.GetInstance().Play2D(m_audioID, 1f);
+				}
 				m_audioDone = true;
 			}
 
