@@ -39,8 +39,7 @@ public class PlayerAutoCannon : PlayerRotatingLauncher
 			m_attackInfo = new AttackInfo();
 		}
 
-		// Damage is scaled to the player's current level for display, while FireBurst uses level
-		// 1.
+		// Damage is scaled to the player's current level, as FireBurst fires it.
 		Player player = Game.GetInstance().GetPlayer();
 		int currentLevel = player.GetLevel();
 
@@ -167,7 +166,7 @@ public class PlayerAutoCannon : PlayerRotatingLauncher
 		vTargetHitPos = m_currentTarget.AttackRef.Attackable.transform.TransformPoint(vTargetHitPos);
         
 		// Provide the attack parameters.
-		m_attackDef.GetAttackInfo(m_attackInfo, 1);
+		m_attackDef.GetAttackInfo(m_attackInfo, Game.GetInstance().GetPlayer().GetLevel());
 		m_attackInfo.HitPos = vTargetHitPos;
 		m_attackInfo.SourceFaction = FactionType.DarkAngel;
 

@@ -194,15 +194,14 @@ public class TutorialScreenManager
 
         m_LastTargetID = targetID;        
 
-        Game.GetInstance().GetHUD().GetPauseButton().ToggleButton(false);
-
         // Get the attackableObject first
         AttackableObjectReference regularObjectRef = AttackableObjectManager.GetFirstActiveObjectRefWithID(targetID);
         // Show the tutorial if the has where to show
         if ( regularObjectRef != null && regularObjectRef.IsValid() )
         {
-            // Nothing below runs when the target is missing or invalid; the pause button stays
-            // disabled in that case.
+            // Nothing below runs when the target is missing or invalid, so the pause button stays
+            // enabled then.
+            Game.GetInstance().GetHUD().GetPauseButton().ToggleButton(false);
             PTUIScreenManager.ActivateScreen(tutorialScreens[(int)tutorialScreen], PTUIScreenActivate.Normal, false, false);
 
             switch (tutorialScreen)

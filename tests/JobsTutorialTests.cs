@@ -124,4 +124,17 @@ public class JobsTutorialTests : IDisposable
 		Assert.True(PTInterventionSystem.GetInterventionData().GetIntervention("UJ02AEquipGatling_03").IsCompleted());
 		Assert.Empty(m_errors);
 	}
+
+	[Fact]
+	public void AWeaponTutorialAskedForATargetThatHasGoneLeavesTheMissionPausable()
+	{
+		Assert.True(GameStart.Boot(() => Game.GetInstance() != null && Game.GetInstance().GetPlayer() != null && !Game.IsLevelLoading, 600));
+
+		TutorialScreenManager.GetInstance().ShowTutorialScreen(TutorialScreen.DefaultWeapon, "DespawnedTarget");
+		EngineLoop.Run(5);
+		EngineLoop.SendApplicationPause(true);
+
+		Assert.Equal(Game.EState.Paused, Game.GetInstance().GetState());
+		Assert.Empty(m_errors);
+	}
 }
