@@ -100,7 +100,6 @@ public class UIScreen_FailureScreen : UIScreen
             }
             reviveInfoRect.sizeDelta = rectSize;
 
-            SetupReviveInfoMessages();
             m_reviveInfoTextCycler.gameObject.SetActive(true);
 
             // Loot collected this mission; when non-empty the dialogue panel moves left by 180 to
@@ -109,6 +108,7 @@ public class UIScreen_FailureScreen : UIScreen
             m_hasLostLoot = (m_lostLoot.Count > 0);
             m_lostLootDisplay.Show(m_lostLoot);
             m_lostLootPanel.SetActive(m_hasLostLoot);
+            SetupReviveInfoMessages();
 
             Vector2 dialogPosition = m_dialoguePanel.anchoredPosition;
             dialogPosition.x = m_hasLostLoot ? k_offsetDialogPanelX : k_centredDialogPanelX;

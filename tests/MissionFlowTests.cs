@@ -167,6 +167,25 @@ public class MissionFlowTests : IDisposable
 	}
 
 	[Fact]
+	public void AKnightKilledPastACheckpointWithLootCollectedIsToldToReviveToRecoverIt()
+	{
+		NewPlayer();
+		List<string> errors = GameStart.LoggedErrors();
+
+		Play("RS01", "OrkBoy", 1);
+		Assert.True(EngineLoop.RunUntil(() => ScoreData.GetInstance().HasValidCheckpoint(), 600));
+		// A crate the knight picked up on the way (LootCrate.Collect).
+		ScoreData.GetInstance().AddLootItem(LootDrops.GetInstance().GenerateItemCrate(new LootDroppable(ItemSlot.Helm, ItemSubType.None, 1.0f), 1, ItemQuality.Reinforced, false));
+		Game.GetInstance().GetPlayer().Kill(AttackType.Normal, AttackSource.Enemy);
+		WaitForScreen("FailureScreen");
+
+		UIScreen_FailureScreen screen = (UIScreen_FailureScreen)PTUIScreenManager.GetInstance().GetCurrentScreen();
+		Assert.True(screen.m_lostLootPanel.activeSelf);
+		Assert.Equal(GameText.Get("STR_REVIVETORECOVER"), GameStart.GetField<List<string>>(screen.m_reviveInfoTextCycler, "m_strings")[0]);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
 	public void AReviveBoughtFromItsPreMissionPanelIsSwitchedOnUsedInTheMissionAndTakenFromTheStock()
 	{
 		GameData game = NewPlayer("RS01", "RS02", "RS03");
