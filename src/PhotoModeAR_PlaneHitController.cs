@@ -91,10 +91,6 @@ public class PhotoModeAR_PlaneHitController : MonoBehaviour
 		{
 			if(m_debugTest)
 			{
-				// The previous position is taken from the same transform just before the stability
-				// test, so both arguments are the same point in this frame.
-				m_previousGazePosition = m_currentGazedAtTransform.position;
-
 				if(m_planeFoundThisFrame || m_debugTest)
 				{
 					//Tracking Plane
@@ -130,6 +126,9 @@ public class PhotoModeAR_PlaneHitController : MonoBehaviour
 						}
 					}
 				}
+
+				// Kept after the stability test, so next frame's test compares this frame's position with that frame's.
+				m_previousGazePosition = m_currentGazedAtTransform.position;
 			}
 			else
 			{

@@ -573,8 +573,8 @@ public class UIScreen_KnightPhoto : UIFrontEndScreen
 			if(System.IO.File.Exists(filename))
 			{
 				fileSaved = true;
-				yield return null;
 			} 
+			yield return null;
 		}	
 		#if UNITY_ANDROID
 		if(Prime31.EtceteraAndroid.saveImageToGallery(filename, filename))
@@ -633,8 +633,8 @@ public class UIScreen_KnightPhoto : UIFrontEndScreen
 			if(System.IO.File.Exists(obj.filename))
 			{
 				fileSaved = true;
-				yield return null;
 			} 
+			yield return null;
 		}
         #if UNITY_IPHONE
         PTSocialBinding.PostText("CHECK OUT MY KNIGHT!");
