@@ -71,11 +71,14 @@ public class DrateLinBlock : PTXmlResource
 
 	/// <summary>
 	/// Only the first shared list and the first matching platform list are used, and later
-	/// duplicates are ignored. Call this once per loaded block, because TextLists is set to null at
-	/// the end.
+	/// duplicates are ignored. TextLists is set to null at the end, so a later call on the same
+	/// loaded block keeps the dictionary it made.
 	/// </summary>
 	public void TransferToDictionary(string platform)
 	{
+		if (TextLists == null)
+			return;
+
 		m_textDict = new Dictionary<string, string>();
 
 		// // need to see if the given block was declared for this platform

@@ -1093,6 +1093,9 @@ public class GameData
         m_sCollectionsData.Init();
 
         LoadGame(true);
+
+        // CreateDefault made a new collection, which is subscribed as the constructor subscribes the first.
+        GetPeriodicChallengeCollection().SubscribeToPCRefreshed(OnPeriodicChallengesRefreshed);
     }
 
     public bool IsReviveAllowed()

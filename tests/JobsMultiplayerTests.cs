@@ -85,6 +85,17 @@ public class JobsMultiplayerTests : IDisposable
 		Assert.True(errors.Count == 0, string.Join("; ", errors));
 	}
 
+	/// <summary>A game reset onto the shipped data (as GameStart resets a game already started) takes its multiplayer event from the next refresh of the events.</summary>
+	[Fact]
+	public void AfterAResetTheEventsRefreshGivesTheMultiplayerEvent()
+	{
+		GameStart.NewGame();
+		GameData game = HomeWithServerAnswers();
+
+		Assert.NotNull(game.GetMultiplayerData().GetMultiplayerPeriodicChallenge());
+		Assert.Same(game.GetPeriodicChallengeCollection().GetChallengeByID("Multiplayer"), game.GetMultiplayerData().GetMultiplayerPeriodicChallenge());
+	}
+
 	[Fact]
 	public void AnOpponentWhoseKnightHasAnUnknownModelComesWithoutHisKnightAndTheRestAreListed()
 	{

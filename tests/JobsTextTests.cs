@@ -54,4 +54,18 @@ public class JobsTextTests : IDisposable
 			Assert.Equal(effect.GetDuration() > 0, text.Contains(effect.GetDuration() + " seconds"));
 		}
 	}
+
+	/// <summary>
+	/// A text block unregistered but still loaded is registered again by the next lookup, which finds its text.
+	/// </summary>
+	[Fact]
+	public void ABlockUnregisteredButStillLoadedGivesItsTextOnTheNextLookup()
+	{
+		GameStart.NewGame();
+		DrateLin.UnregisterBlock("TextBlock_Main");
+		GameText.Initialise();
+		DrateLin.UnregisterBlock("TextBlock_Main");
+
+		Assert.Equal("OK", DrateLin.Get("TextBlock_Main", "STR_OK"));
+	}
 }
